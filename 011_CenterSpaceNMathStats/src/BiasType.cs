@@ -1,0 +1,7 @@
+namespace CenterSpace.NMath.Stats
+{
+  /// <summary>
+  /// Selects between the biased and unbiased forms of an estimator.
+  /// </summary>
+  public enum BiasType { Biased, Unbiased }
+}
