@@ -437,6 +437,16 @@ namespace CenterSpace.NMath.Core
       }
     }
 
+    /// <summary>Gets the index of the last element, that is
+    /// <c>Length - 1</c>.</summary>
+    public int MaxIndex
+    {
+      get
+      {
+	return numElements_ - 1;
+      }
+    }
+
     /// <summary>
     /// Gets or sets this <c>DoubleVector</c>'s <c>DoubleDataBlock</c>.
     /// </summary>

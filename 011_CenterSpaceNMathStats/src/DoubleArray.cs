@@ -706,7 +706,7 @@ internal class DoubleArray : IComparable
 
     /// <summary>
     /// Counts values in the bins [range[i], range[i+1]], so k bounds give k-1 counts. Only the last
-    /// bin uses hereClosed; every other bin uses hereOpen.
+    /// bin is closed at both ends; every other bin is [range[i], range[i+1]).
     /// </summary>
     internal static int[] CountRange( double[] dArray, double[] range )
     {
@@ -716,7 +716,7 @@ internal class DoubleArray : IComparable
         for ( int i = 0; i < range.Length-1; i++ )
         {
             FOdTob fo = new If.Between( range[i], range[i+1], 
-                        (i==range.Length-2 ? If.SetOpenType.hereClosed : If.SetOpenType.hereOpen ) );
+                        (i==range.Length-2 ? If.SetOpenType.BothClose : If.SetOpenType.FirstCloseLastOpen ) );
             counts[i] = CountIf( dArray, fo );
         }
 

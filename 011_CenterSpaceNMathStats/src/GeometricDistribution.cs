@@ -102,7 +102,7 @@ namespace CenterSpace.NMath.Stats
       }
       // A p above 1 is not rejected. It passes Log a negative number, which gives NaN.
       double x = Math.Log(1 - p) / Math.Log(1 - p_) + 1;
-      int X = (int) Math.Floor(x);
+      int X = (int) Math.Ceiling(x) - 1;
       int x0 = X - 1;
       return x0 < 0 ? 0 : x0;
     }

@@ -374,8 +374,8 @@ namespace CenterSpace.NMath.Stats {
       /// <returns>The critical F value for a given level of certainty.</returns>
       public double FStatisticCriticalValue(double alpha) {
          // locate the F distribution
-         FDistribution fdist = new FDistribution((double)anovaTable_.DegreesOfFreedomBetween,
-                                                 (double)anovaTable_.DegreesOfFreedomWithin);
+         FDistribution fdist = new FDistribution(anovaTable_.DegreesOfFreedomBetween,
+                                                 anovaTable_.DegreesOfFreedomWithin);
 
          // locate the F critical value
          return fdist.InverseCDF(1.0 - alpha);

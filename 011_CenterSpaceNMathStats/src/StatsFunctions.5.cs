@@ -1935,5 +1935,36 @@ namespace CenterSpace.NMath.Stats
       }
       return Math.Pow( result, 1.0/n );
     }
+
+    /// <summary>
+    /// Returns the median: the middle value of the sorted data, or the mean of the two middle
+    /// values when the length is even.
+    /// </summary>
+    /// <param name="data">Sample input data.</param>
+    /// <returns>Median.</returns>
+    public static double Median( double[] data )
+    {
+      return DoubleArray.Median( data );
+    }
+
+    /// <summary>
+    /// Returns the median of integer data.
+    /// </summary>
+    /// <param name="data">Sample input data.</param>
+    /// <returns>Median.</returns>
+    public static double Median( int[] data )
+    {
+      return DoubleArray.Median( DoubleArray.ToArray( data ) );
+    }
+
+    /// <summary>
+    /// Returns the median of a column.
+    /// </summary>
+    /// <param name="data">Sample input data.</param>
+    /// <returns>Median.</returns>
+    public static double Median( IDFColumn data )
+    {
+      return DoubleArray.Median( data.ToDoubleArray() );
+    }
   }
 }

@@ -405,6 +405,9 @@ namespace CenterSpace.NMath.Stats
         if ( !finished2 ) val2 = sorted2[index2];
         // Once a sample is exhausted its last value stays in val1 or val2, and only the other
         // sample keeps advancing until it is also exhausted.
+        // Decided before sample 1 steps, so exhausting sample 1 in this pass does not also step
+        // sample 2 before the distance is measured.
+        bool step2 = finished1 || ( val2 <= val1 && !finished2 );
         if ( finished2 || ( val1 <= val2 && !finished1 ) )
         {
           num1++;
@@ -418,7 +421,7 @@ namespace CenterSpace.NMath.Stats
             finished1 = true;
           }
         }
-        if ( finished1 || ( val2 <= val1 && !finished2 ) )
+        if ( step2 )
         {
           num2++;
           cdf2 = (double)num2 / N2_;
@@ -469,6 +472,7 @@ namespace CenterSpace.NMath.Stats
       {
         if ( !finished1 ) val1 = sorted1[index1];
         if ( !finished2 ) val2 = sorted2[index2];
+        bool step2 = finished1 || ( val2 <= val1 && !finished2 );
         if ( finished2 || ( val1 <= val2 && !finished1 ) )
         {
           num1++;
@@ -482,7 +486,7 @@ namespace CenterSpace.NMath.Stats
             finished1 = true;
           }
         }
-        if ( finished1 || ( val2 <= val1 && !finished2 ) )
+        if ( step2 )
         {
           num2++;
           cdf2 = (double)num2 / N2_;
@@ -530,6 +534,7 @@ namespace CenterSpace.NMath.Stats
       {
         if ( !finished1 ) val1 = sorted1[index1];
         if ( !finished2 ) val2 = sorted2[index2];
+        bool step2 = finished1 || ( val2 <= val1 && !finished2 );
         if ( finished2 || ( val1 <= val2 && !finished1 ) )
         {
           num1++;
@@ -543,7 +548,7 @@ namespace CenterSpace.NMath.Stats
             finished1 = true;
           }
         }
-        if ( finished1 || ( val2 <= val1 && !finished2 ) )
+        if ( step2 )
         {
           num2++;
           cdf2 = (double)num2 / N2_;
@@ -591,6 +596,7 @@ namespace CenterSpace.NMath.Stats
       {
         if ( !finished1 ) val1 = sorted1[index1];
         if ( !finished2 ) val2 = sorted2[index2];
+        bool step2 = finished1 || ( val2 <= val1 && !finished2 );
         if ( finished2 || ( val1 <= val2 && !finished1 ) )
         {
           num1++;
@@ -604,7 +610,7 @@ namespace CenterSpace.NMath.Stats
             finished1 = true;
           }
         }
-        if ( finished1 || ( val2 <= val1 && !finished2 ) )
+        if ( step2 )
         {
           num2++;
           cdf2 = (double)num2 / N2_;

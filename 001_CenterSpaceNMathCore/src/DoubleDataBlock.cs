@@ -1,0 +1,76 @@
+using System;
+
+namespace CenterSpace.NMath.Core
+{
+  //---------------------------------------------------------------------------
+
+  /// <summary>Contiguous storage of double values shared by vectors and
+  /// matrices.</summary>
+  ///
+  /// <remarks>
+  /// <para>A <c>DoubleDataBlock</c> is a view on a double array that starts at
+  /// <c>Offset</c>. The indexer is relative to the offset, so
+  /// <c>block[i]</c> is <c>Data[Offset + i]</c>. Several blocks may share
+  /// one array; writing through one is seen by the others.</para>
+  /// </remarks>
+  [ Serializable ]
+  public class DoubleDataBlock
+  {
+    #region Private members
+
+    private double[] data_;
+    private int offset_;
+
+    #endregion
+
+    #region Constructors
+
+    /// <summary>Creates a block of the given length, with all elements
+    /// zero.</summary>
+    public DoubleDataBlock( int length )
+    {
+      data_ = new double[ length ];
+      offset_ = 0;
+    }
+
+    /// <summary>Creates a block that views the given array, starting at
+    /// <paramref name="offset"/>. The array is not copied.</summary>
+    public DoubleDataBlock( double[] data, int offset )
+    {
+      data_ = data;
+      offset_ = offset;
+    }
+
+    #endregion
+
+    #region Properties
+
+    /// <summary>Gets the underlying array.</summary>
+    public double[] Data
+    {
+      get { return data_; }
+    }
+
+    /// <summary>Gets the position in <c>Data</c> of element 0.</summary>
+    public int Offset
+    {
+      get { return offset_; }
+    }
+
+    /// <summary>Gets the number of elements from <c>Offset</c> to the end
+    /// of the underlying array.</summary>
+    public int Length
+    {
+      get { return data_.Length - offset_; }
+    }
+
+    /// <summary>Gets/sets the element at <c>Data[Offset + i]</c>.</summary>
+    public double this[ int i ]
+    {
+      get { return data_[ offset_ + i ]; }
+      set { data_[ offset_ + i ] = value; }
+    }
+
+    #endregion
+  }
+}
