@@ -132,7 +132,7 @@ namespace UIControls
     }
 
 
-    public void Show(string title, string message, int helpKey, DialogButtons dialogButtons, EventHandler dialogAction)
+    public void Show(string title, string message, int helpKey = -1, DialogButtons dialogButtons = DialogButtons.OK, EventHandler dialogAction = null)
     {
       this.dialogAction = dialogAction;
       // The dialog reports back through Close_Handler, which then forwards to the caller's

@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
-using DirectIO;
+using Beltetro.DirectIO;
 
 namespace UIControls
 {

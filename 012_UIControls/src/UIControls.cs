@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Globalization;
 
-using DirectIO;
+using Beltetro.DirectIO;
 
 namespace UIControls
 {
@@ -850,7 +850,7 @@ namespace UIControls
 					plateWells.Right		= plateWells.Cols;
 					// Tapping the corner clears the plate if anything is selected, otherwise
 					// selects everything.
-					if(plateWells.GetPlateSelection() == PlateSelection.None)
+					if(plateWells.GetPlateSelection() == PlateSelection.empty)
 					{
 						selectState =	SelectState.unselected;
 					}
