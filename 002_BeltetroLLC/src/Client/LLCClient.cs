@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.IO;
 using Beltetro.LLC.Structures;
 using System.Threading;
 
@@ -234,5 +236,167 @@ namespace Beltetro.LLC.Client
 			}
 		}
 
+	}
+	/// <summary>
+	/// The instrument on the serial link. The work is done by LLCActions run on the client's
+	/// action thread; the work that has no LLCAction yet throws NotImplementedException.
+	/// </summary>
+	public class LLCClient : InstrumentClient
+	{
+		private SerialProtocol.PresentationClient presentationClient = new SerialProtocol.PresentationClient();
+
+		public SerialProtocol.PresentationClient PresentationClient
+		{
+			get { return presentationClient; }
+		}
+
+		/// <summary>
+		/// Called at each abort check of an LLCAction: the action stops once the client's action
+		/// was aborted, which Uninitialize does too.
+		/// </summary>
+		public void CheckUninitialize()
+		{
+			CheckAbort();
+		}
+
+		/// <summary>
+		/// Connects again with the settings in force, waiting for the link as at start.
+		/// </summary>
+		public void DisconnectAndConnect()
+		{
+			Disconnect();
+			Connect();
+		}
+
+		private Exception NotWritten(string work)
+		{
+			return new NotImplementedException("No LLC action for " + work + " yet.");
+		}
+
+		protected override void Connect()
+		{
+			new InitializeAction(null, true).ExecuteDirect(presentationClient, this);
+		}
+
+		protected override void Disconnect()
+		{
+			if (presentationClient.Connected)
+				presentationClient.Disconnect();
+		}
+
+		protected override InstrumentConfig DetectConfig()
+		{
+			DetectConfigAction detectConfig = new DetectConfigAction();
+			detectConfig.ExecuteDirect(presentationClient, this);
+			return detectConfig.Config;
+		}
+
+		public override object DetectHead(string headType)
+		{
+			DetectHeadAction detectHead = new DetectHeadAction(headType);
+			detectHead.ExecuteDirect(presentationClient, this);
+			return detectHead.HeadParams;
+		}
+
+		public override int DetectPlate()
+		{
+			PlateDetectAction plateDetect = new PlateDetectAction();
+			plateDetect.ExecuteDirect(presentationClient, this);
+			return plateDetect.PlateStatus;
+		}
+
+		public override OINT ReadSensors()
+		{
+			ReadSensorsAction readSensors = new ReadSensorsAction();
+			readSensors.ExecuteDirect(presentationClient, this);
+			return readSensors.SensorStatus;
+		}
+
+		public override string ReadNonVolatileDictionary()
+		{
+			throw NotWritten("the non-volatile dictionary");
+		}
+
+		public override void WriteNonVolatileDictionary(string value)
+		{
+			throw NotWritten("the non-volatile dictionary");
+		}
+
+		protected override void ReadAbs(int head, BitArray wells, PROT_ABSB protocol, bool multiRead)
+		{
+			throw NotWritten("absorbance reads");
+		}
+
+		protected override void ReadLumi(int head, BitArray wells, PROT_LUMI protocol, bool multiRead)
+		{
+			throw NotWritten("luminescence reads");
+		}
+
+		protected override void ReadFluo(int head, BitArray wells, PROT_FLUO protocol, bool multiRead)
+		{
+			throw NotWritten("fluorescence reads");
+		}
+
+		protected override bool MoveDoor(bool close)
+		{
+			throw NotWritten("the door");
+		}
+
+		protected override void ShakePlate(PlateTargets target, int xDiameter, int yDiameter, int speed, int seconds,
+			TimeElapsedCallback timeElapsed)
+		{
+			throw NotWritten("shaking");
+		}
+
+		protected override void Incubate(int seconds, TimeElapsedCallback timeElapsed)
+		{
+			throw NotWritten("incubation");
+		}
+
+		protected override void Dispense(int pump, short volume, short rate, string wellMap)
+		{
+			throw NotWritten("dispensing");
+		}
+
+		protected override void Pump(PUMP pump)
+		{
+			throw NotWritten("pump strokes");
+		}
+
+		protected override PLATE_REF PositionCalibration(PlateTargets target, int row, int col, object protocol,
+			int gridCount, int stepsBetweenSamples, PLATE_REF plateRef)
+		{
+			throw NotWritten("position calibration");
+		}
+
+		protected override void LDFUpdate(FileInfo[] files)
+		{
+			throw NotWritten("the firmware update");
+		}
+
+		public override void ActivatePMT(bool state)
+		{
+			throw NotWritten("the PMT");
+		}
+
+		public override void ActivateHeater(float temperature)
+		{
+			throw NotWritten("the heater");
+		}
+
+		public override float ReadTemperature()
+		{
+			throw NotWritten("the temperature");
+		}
+
+		public override void SetSleepMode(bool state)
+		{
+			throw NotWritten("sleep mode");
+		}
+
+		public override void MovePlate(PlateTargets target, int row, int col)
+		{
+			throw NotWritten("plate moves");
+		}
 	}
 }

@@ -90,6 +90,10 @@ namespace Beltetro.LLC.Structures
         ShakerLinY                  =0X50,
         Heater                      =0X11,
 		ReferenceLumi				=18,
+		// Not given anywhere in the sources: a plate position out of the way after a read, and the
+		// injector position of a dispense-and-read.
+		OUT8						=0X288,
+		turnKeyDispenseRead			=0X109,
     };
 
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
-using EDRSource;
+using Beltetro.LLC.Structures.Enumerates;
 using UIControls;
 using System.Runtime.InteropServices;
 using Modulus;
@@ -46,9 +46,9 @@ namespace Beltetro.Instrument {
 		string label = "Protocol";
 		string creator = "User";
 		bool locked = false;
-		int category = (int)ProtocolCat.Custom;
+		int category = (int)ProtocolCat.User;
 		int readerType = (int)OperationType.Absorbance;
-		int fluoroFilter = (int)FluorometerFP.FITC;
+		int fluoroFilter = (int)FluorometerFP.Blue;
 		DateTime dateRead = DateTime.Now;
 		string filename = "";
 		string instrumentSN = "";
@@ -75,7 +75,7 @@ namespace Beltetro.Instrument {
 		float incubateTemp = (float)25.0;
 		bool isHeatedIncubation = false;
 		int shakeTime = 30;
-		int shakeType = (int)ShakeTypes.NonContinuous;
+		int shakeType = (int)ShakeTypes.Linear;
 		int shakeIntensity = (int)ShakeIntensities.Medium;
 		bool multiReadsPerWell = false;
 		short dispenseVolume = (short)100;
@@ -86,6 +86,8 @@ namespace Beltetro.Instrument {
 		//Begin data reduction vars
 		string curveFit = "Measurement";
 		ArrayList cfCoeff = new ArrayList();
+		// Written once, under R2Value; a second copy would be read back into the same list.
+		[XmlIgnore]
 		public ArrayList r2Value = new ArrayList();
 		ArrayList cfStdDev = new ArrayList();
 		ArrayList doseResponseGroupID = new ArrayList();
@@ -102,7 +104,7 @@ namespace Beltetro.Instrument {
 
 		//data structures associated with fluorometer
 		bool[] inject = {false, false};
-		int injector= (int)InjectorID.INJ1;
+		int injector= (int)InjectorID.Left;
 		int[] volume = {100, 100}; 
 		int[] dispSpeed = {200,200}; 
 		float[] delay = {(float)3.0,(float)3.0}; 
@@ -541,11 +543,11 @@ namespace Beltetro.Instrument {
 			// injects, so a protocol with no injection still reads once.
 			this.Inject[(int)injector] = state;
 			this.Read[(int)injector] = state;
-			if (this.Inject[(int)InjectorID.INJ1] == false) {
-				if (this.Inject[(int)InjectorID.INJ2] == false) {
-					this.Read[(int)InjectorID.INJ1] = true;
+			if (this.Inject[(int)InjectorID.Left] == false) {
+				if (this.Inject[(int)InjectorID.Right] == false) {
+					this.Read[(int)InjectorID.Left] = true;
 				} else {
-					this.Read[(int)InjectorID.INJ1] = false;
+					this.Read[(int)InjectorID.Left] = false;
 				}
 			}
 		}

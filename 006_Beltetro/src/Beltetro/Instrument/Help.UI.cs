@@ -218,7 +218,7 @@ namespace Beltetro.Instrument
 			this.Controls.Add(button);
 			button.BringToFront();
 			// Acts on press and repeats while held, so holding a button scrolls continuously.
-			button.Activation = UIControls.TouchButton.ActivationState.Press;
+			button.Activation = UIControls.TouchButton.ActivationState.OnPress;
 			button.Repeat = true;
 			return button;
 		}//end function CreateButton

@@ -6,8 +6,6 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using log4net;
-using Beltetro.Configuration;
-using Beltetro.Utilities;
 using UIControls;
 
 
@@ -135,7 +133,7 @@ namespace Beltetro.Instrument
             else if( File.Exists(filename))                        // File exist and user is overwriting it.
             {
                 DialogFrm dialogFrm = new UIControls.DialogFrm();
-                dialogFrm.Show("New Protocol", "Protocol named " + protocolInfo.Name + " already exists. Overwrite?", -1, UIControls.DialogButtons.Yes_No, null);
+                dialogFrm.Show("New Protocol", "Protocol named " + protocolInfo.Name + " already exists. Overwrite?", -1, UIControls.DialogButtons.YesNo, null);
                 System.Windows.Forms.DialogResult overwriteResult = dialogFrm.DialogResult;
                     if (overwriteResult == System.Windows.Forms.DialogResult.No)
                     {
@@ -177,7 +175,7 @@ namespace Beltetro.Instrument
             if (File.Exists(filename))
             {
                 DialogFrm dialogFrm = new UIControls.DialogFrm();
-                dialogFrm.Show("New Protocol", "Protocol named " + protocolInfo.Name + " already exists. Overwrite?", -1, UIControls.DialogButtons.Yes_No, null);
+                dialogFrm.Show("New Protocol", "Protocol named " + protocolInfo.Name + " already exists. Overwrite?", -1, UIControls.DialogButtons.YesNo, null);
                 System.Windows.Forms.DialogResult overwriteResult = dialogFrm.DialogResult;
                 if (overwriteResult == System.Windows.Forms.DialogResult.No)
                 {
@@ -1019,7 +1017,7 @@ namespace Beltetro.Instrument
                     archiveFiles = GetDateSortedFiles(archiveFiles);
 
                     DialogFrm dialog = new DialogFrm();
-                    dialog.Show("Save Result", "There is not enough space to save results. Do you want to delete oldest file", -1, DialogButtons.Yes_No, null);
+                    dialog.Show("Save Result", "There is not enough space to save results. Do you want to delete oldest file", -1, DialogButtons.YesNo, null);
                     System.Windows.Forms.DialogResult overwriteResult = dialog.DialogResult;
                     if (overwriteResult == System.Windows.Forms.DialogResult.No)
                     {

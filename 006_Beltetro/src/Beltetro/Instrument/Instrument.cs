@@ -739,8 +739,8 @@ namespace Beltetro.Instrument
 						
 					}
 					frmDialog.ShowOnTop("Position Calibration",
-						"Calibrating instrument. Please wait...", -1, DialogButtons.NoButton);
-					PLATE_REF fluoParams = PositionCalibration(PlateTargets.FLUO, Row, Column,
+						"Calibrating instrument. Please wait...", -1, DialogButtons.None, null);
+					PLATE_REF fluoParams = PositionCalibration(PlateTargets.ReferenceFluo, Row, Column,
 						fluoProtocol, gridCount, StepsBetweenSamples);
 					// A null result means the calibration callback never delivered a PLATE_REF,
 					// either because the scan failed or because PositionCalibration caught an
@@ -818,7 +818,7 @@ namespace Beltetro.Instrument
 						fluoRef.ca = 0;
 						fluoRef.rl = 0;
 						fluoRef.cl = 0;
-						PositionCalibration(PlateTargets.FLUO, 0, 0, fluoRef, 0, 0);
+						PositionCalibration(PlateTargets.ReferenceFluo, 0, 0, fluoRef, 0, 0);
 					}
 					catch
 					{
@@ -933,8 +933,8 @@ namespace Beltetro.Instrument
 						
 					}
 					frmDialog.ShowOnTop("Position Calibration",
-						"Calibrating instrument. Please wait...", -1, DialogButtons.NoButton);
-						PLATE_REF absbParams = PositionCalibration(PlateTargets.ABS, Row, Column, absbProtocol, gridCount, StepsBetweenSamples);
+						"Calibrating instrument. Please wait...", -1, DialogButtons.None, null);
+						PLATE_REF absbParams = PositionCalibration(PlateTargets.ReferenceAbs, Row, Column, absbProtocol, gridCount, StepsBetweenSamples);
 					
 					if (absbParams == null)
 						throw new InvalidOperationException("Calibration failed.");
@@ -1004,7 +1004,7 @@ namespace Beltetro.Instrument
 						absbRef.cf = 0;
 						absbRef.rl = 0;
 						absbRef.cl = 0;
-						PositionCalibration(PlateTargets.ABS, 0, 0, absbRef, 0, 0);
+						PositionCalibration(PlateTargets.ReferenceAbs, 0, 0, absbRef, 0, 0);
 					}
 					catch
 					{
@@ -1115,9 +1115,9 @@ namespace Beltetro.Instrument
 						
 					}
 					frmDialog.ShowOnTop("Position Calibration",
-						"Calibrating instrument. Please wait...", -1, DialogButtons.NoButton);
+						"Calibrating instrument. Please wait...", -1, DialogButtons.None, null);
 					
-					PLATE_REF lumiParams = PositionCalibration(PlateTargets.LUMI, Row, Column, lumiProtocol, gridCount, StepsBetweenSamples);
+					PLATE_REF lumiParams = PositionCalibration(PlateTargets.ReferenceLumi, Row, Column, lumiProtocol, gridCount, StepsBetweenSamples);
 					
 					if (lumiParams == null)
 						throw new InvalidOperationException("Calibration failed.");
@@ -1187,7 +1187,7 @@ namespace Beltetro.Instrument
 						lumiRef.cf = 0;
 						lumiRef.ra = 0;
 						lumiRef.ca = 0;
-						PositionCalibration(PlateTargets.LUMI, 0, 0, lumiRef, 0, 0);
+						PositionCalibration(PlateTargets.ReferenceLumi, 0, 0, lumiRef, 0, 0);
 					}
 					catch
 					{
@@ -1953,17 +1953,17 @@ namespace Beltetro.Instrument
 				{
 					if (wellList[index].StandardReplicateGroupId != targetedGroupId && index != 0)
 					{
-						if (wellList[index-1].SelectState == SelectState.Selected)
+						if (wellList[index-1].SelectState == SelectState.standard)
 						{
 							float avgValue = runningSum / runningCount;
 							XKnownData.Add(Convert.ToDouble(wellList[index - 1].ConcDil));
 							YKnownData.Add(Convert.ToDouble(avgValue));
 						}
-						if (wellList[index].SelectState == SelectState.Unknown)
+						if (wellList[index].SelectState == SelectState.unknown)
 						{
 							XUnknownData.Add(Convert.ToDouble(getBlankSubtractedWellResult(runningProtocol, index, runIndex, averageBlank)));
 						}
-						else if (wellList[index].SelectState == SelectState.Selected)
+						else if (wellList[index].SelectState == SelectState.standard)
 						{
 							runningSum = getBlankSubtractedWellResult(runningProtocol, index, runIndex, averageBlank);
 							runningCount = 1;
@@ -1980,11 +1980,11 @@ namespace Beltetro.Instrument
 					}
 					else
 					{
-						if (wellList[index].SelectState == SelectState.Unknown)
+						if (wellList[index].SelectState == SelectState.unknown)
 						{
 							XUnknownData.Add(Convert.ToDouble(getBlankSubtractedWellResult(runningProtocol, index, runIndex, averageBlank)));
 						}
-						else if (wellList[index].SelectState == SelectState.Selected)
+						else if (wellList[index].SelectState == SelectState.standard)
 						{
 							runningSum += getBlankSubtractedWellResult(runningProtocol, index, runIndex, averageBlank);
 							runningCount++;
@@ -2014,7 +2014,7 @@ namespace Beltetro.Instrument
 				selectedWellCount = 0;
 				for (index = startIdx; index < totWells; index++)
 				{
-					if (wellList[index].SelectState == SelectState.Unknown)
+					if (wellList[index].SelectState == SelectState.unknown)
 					{
 						float dilution = wellList[index].ConcDil;
 						// A dilution of 0 is treated as 1. A solved concentration is multiplied by
@@ -2028,7 +2028,7 @@ namespace Beltetro.Instrument
 						setWellConc(runningProtocol, index, Convert.ToSingle(temp[selectedWellCount] * dilution), runIndex);
 						selectedWellCount++;
 					}
-					else if (wellList[index].SelectState == SelectState.Selected)
+					else if (wellList[index].SelectState == SelectState.standard)
 					{
 						setWellConc(runningProtocol, index, wellList[index].ConcDil, runIndex);
 					}
@@ -2317,11 +2317,11 @@ namespace Beltetro.Instrument
 			int totalWells = wellList.Count;
 			for (index = startIdx; index < totalWells; index++)
 			{
-				if (wellList[index].SelectState == SelectState.Unknown)
+				if (wellList[index].SelectState == SelectState.unknown)
 				{
 					calculateOD260Value(protocol, index, runIndex, averageBlank);
 				}
-				else if (wellList[index].SelectState == SelectState.Blank)
+				else if (wellList[index].SelectState == SelectState.reference)
 				{
 					setWellConc(protocol, index, 0, runIndex);
 				}
@@ -2658,10 +2658,19 @@ namespace Beltetro.Instrument
 						{
 							length1 -= runningProtocol.ProtocolList[i].RunCount;
 						}
-						// With two readings and several runs, the second reading of a run lies two
-						// entries after the first, at length1 and length1 + 2.
-						result.Add(wellInfo[length1]);
-						result.Add(wellInfo[length1 + 2]);
+						// With two readings and several runs, absorbance keeps the first readings of
+						// all runs in the front half and the second ones in the back half; the other
+						// reads keep each run's two readings side by side.
+						if (multiplexProtocol.Type == OperationType.Absorbance)
+						{
+							result.Add(wellInfo[length1]);
+							result.Add(wellInfo[length1 + wellInfo.Count / 2]);
+						}
+						else
+						{
+							result.Add(wellInfo[2 * length1]);
+							result.Add(wellInfo[2 * length1 + 1]);
+						}
 					}
 				}
 			}
@@ -2676,12 +2685,13 @@ namespace Beltetro.Instrument
 			if (wellResult.Count == 1)
 			{
 				// Protein wells in OD 260/280 are corrected with the second blank average, which
-				// matches the reading GetWellResult picked.
+				// matches the reading GetWellResult picked: a protein well's only entry is its
+				// second reading.
 				if (multiplexProtocol.CurveFit == "OD 260/280" && getValuesPerWell(protocol, runIndex) == 2)
 				{
 					if (multiplexProtocol.WellList[idx].ExtCoeff == "Protein")
 					{
-						blankSubtractedWellValue = Convert.ToSingle(wellResult[1]) - Convert.ToSingle(averageBlankValue[1]);
+						blankSubtractedWellValue = Convert.ToSingle(wellResult[0]) - Convert.ToSingle(averageBlankValue[1]);
 					}
 					else
 					{
@@ -2799,7 +2809,7 @@ namespace Beltetro.Instrument
 			int totalWells = multiplexProtocol.WellList.Count;
 			for (int index = 0; index < totalWells; index++)
 			{
-				if (multiplexProtocol.WellList[index].SelectState == SelectState.Blank && multiplexProtocol.WellList[index].IsOutlier == false)
+				if (multiplexProtocol.WellList[index].SelectState == SelectState.reference && multiplexProtocol.WellList[index].IsOutlier == false)
 				{
 					ArrayList result = GetWellResult(runningProtocol, index, runIndex);
 					resultValue1 += Convert.ToSingle(result[0]);
@@ -2901,7 +2911,7 @@ namespace Beltetro.Instrument
 			ArrayList result = new ArrayList();
 			foreach (WellDetails wi in runningProtocol.GetMultiplexProtocol(runIndex).WellList)
 			{
-				if (wi.SelectState == SelectState.Selected && wi.IsOutlier == false)
+				if (wi.SelectState == SelectState.standard && wi.IsOutlier == false)
 				{
 					result.Add(wi.ConcDil);
 				}
@@ -2939,7 +2949,7 @@ namespace Beltetro.Instrument
 
 			foreach (WellDetails wi in runningProtocol.GetMultiplexProtocol(runIndex).WellList)
 			{
-				if (wi.SelectState == SelectState.Selected && wi.IsOutlier == false)
+				if (wi.SelectState == SelectState.standard && wi.IsOutlier == false)
 				{
 					result.Add(getBlankSubtractedWellResult(runningProtocol, index, runIndex, averageBlankValue));
 				}
@@ -3710,14 +3720,14 @@ namespace Beltetro.Instrument
 					currentStatus.ResultsFilename = runningProtocol.GetCurrProtocolSerobj().Filename;
 					StatusComplete();
 				}
-				PlateTargets shakeTarget = PlateTargets.SHAKE_LIN;
+				PlateTargets shakeTarget = PlateTargets.ShakerLinX;
 				switch (protocol.GetCurrProtocolSerobj().ShakeType)
 				{
 					case ShakeTypes.Linear:
-						shakeTarget = PlateTargets.SHAKE_LIN;
+						shakeTarget = PlateTargets.ShakerLinX;
 						break;
 					case ShakeTypes.Orbital:
-						shakeTarget = PlateTargets.SHAKE_ORB;
+						shakeTarget = PlateTargets.ShakerOrb;
 						break;
 					default:
 						throw new InvalidOperationException();
@@ -4301,7 +4311,7 @@ namespace Beltetro.Instrument
 				lock (currentStatus)
 				{
 					instrumentClient.EndReadFluo();
-					instrumentClient.BeginMovePlate(PlateTargets.HOME_8, 700, 700, new InstrumentCallback(PlateMoveComplete));
+					instrumentClient.BeginMovePlate(PlateTargets.Home, 700, 700, new InstrumentCallback(PlateMoveComplete));
 				}
 			}
 			catch (Exception e)
@@ -4378,7 +4388,7 @@ namespace Beltetro.Instrument
 				lock (currentStatus)
 				{
 					instrumentClient.EndReadLumi();
-					instrumentClient.BeginMovePlate(PlateTargets.HOME_8, 700, 700, new InstrumentCallback(PlateMoveComplete));
+					instrumentClient.BeginMovePlate(PlateTargets.Home, 700, 700, new InstrumentCallback(PlateMoveComplete));
 				}
 			}
 			catch (Exception e)
@@ -4445,7 +4455,7 @@ namespace Beltetro.Instrument
 				// For variable shaking only the last cycle finishes the step.
 				if (CurrentProtocol.GetCurrProtocolSerobj().ShakeIntensity != ShakeIntensities.Variable || shakeCycleCompleted == totalShakingCycles)
 				{
-					instrumentClient.MovePlate(PlateTargets.HOME_8, 700, 700);
+					instrumentClient.MovePlate(PlateTargets.Home, 700, 700);
 					lock (currentStatus)
 					{
 						currentStatus.IsShaking = false;
@@ -4470,7 +4480,7 @@ namespace Beltetro.Instrument
 			try
 			{
 				instrumentClient.EndIncubate();
-				instrumentClient.MovePlate(PlateTargets.HOME_8, 700, 700);
+				instrumentClient.MovePlate(PlateTargets.Home, 700, 700);
 				lock (currentStatus)
 				{
 					currentStatus.IsIncubating = false;
@@ -4548,7 +4558,7 @@ namespace Beltetro.Instrument
 				lock (currentStatus)
 				{
 					instrumentClient.EndReadAbs();
-					instrumentClient.BeginMovePlate(PlateTargets.HOME_8, 700, 700, new InstrumentCallback(PlateMoveComplete));
+					instrumentClient.BeginMovePlate(PlateTargets.Home, 700, 700, new InstrumentCallback(PlateMoveComplete));
 				}
 			}
 			catch (Exception e)

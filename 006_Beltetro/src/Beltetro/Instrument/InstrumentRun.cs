@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 
 using Modulus;
-using Beltetro.UI.Controls;
 
 namespace Beltetro.Instrument
 {

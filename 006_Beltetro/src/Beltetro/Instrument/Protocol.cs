@@ -203,7 +203,7 @@ namespace Beltetro.Instrument
 					{
 						if (pList[protocolId].WellList[i].StandardReplicateGroupId == groupId)
 						{
-							if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.Unknown)
+							if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.unknown)
 							{
 								isUnknown = true;
 							}
@@ -282,12 +282,12 @@ namespace Beltetro.Instrument
 								conc = "n/a";	
 								break;
 							}
-							else if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.Standard)
+							else if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.standard)
 							{
 								conc = pList[protocolId].WellList[i].ConcDil.ToString();
 								break;
 							}
-							else if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.Unknown)
+							else if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.unknown)
 							{
 								conc = pList[protocolId].WellList[i].AnalyzedValue[readNumber].ToString();
 								break;
@@ -402,18 +402,18 @@ namespace Beltetro.Instrument
 						}
 						break;
 					case WellData.Concentration:
-						if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.Standard)
+						if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.standard)
 						{
 							list[Index1++] = pList[protocolId].WellList[i].ConcDil.ToString();
 						}
-						else if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.Unknown)
+						else if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.unknown)
 						{
 							if (pList[protocolId].WellList[i].AnalyzedValue.Count > readNumber)
 							{
 								list[Index1++] = pList[protocolId].WellList[i].AnalyzedValue[readNumber].ToString();
 							}
 						}
-						else if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.Sample)
+						else if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.reference)
 						{
 							list[Index1++] = "Blank";
 						}
@@ -1058,7 +1058,7 @@ namespace Beltetro.Instrument
 							{ 
 								if (dilution)
 								{
-									if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.Unknown)
+									if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.unknown)
 									{
 									
 										// A dilution of exactly 1 is reported as 0.
@@ -1072,7 +1072,7 @@ namespace Beltetro.Instrument
 								}
 								else if (standard)
 								{
-									if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.Standard)
+									if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.standard)
 									{
 										float fconcDil =  pList[protocolId].WellList[i].ConcDil;
 										result = fconcDil.ToString();
@@ -1084,7 +1084,7 @@ namespace Beltetro.Instrument
 								}
 								else
 								{
-									if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.Unknown)
+									if (pList[protocolId].WellList[i].SelectState == UIControls.SelectState.unknown)
 									{
 										result = pList[protocolId].WellList[i].AvgCalcConc.ToString();
 									}
