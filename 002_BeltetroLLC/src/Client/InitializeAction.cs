@@ -64,9 +64,13 @@ namespace Beltetro.LLC.Client
 				}
 				catch (Exception)
 				{
-					// Any other failure is retried only when wait is true.
+					// Any other failure is retried only when wait is true. A port that opened but
+					// did not answer is let go, so the loop tries it again.
 					if (wait)
+					{
+						presentationClient.Disconnect(false);
 						continue;
+					}
 					throw;
 				}
 			}

@@ -238,8 +238,8 @@ namespace Beltetro.LLC.Client
 
 	}
 	/// <summary>
-	/// The instrument on the serial link. The work is done by LLCActions run on the client's
-	/// action thread; the work that has no LLCAction yet throws NotImplementedException.
+	/// The instrument on the serial link. The work is done by LLCActions run on the calling
+	/// thread (the client's action thread for the Begin* work).
 	/// </summary>
 	public class LLCClient : InstrumentClient
 	{
@@ -266,11 +266,6 @@ namespace Beltetro.LLC.Client
 		{
 			Disconnect();
 			Connect();
-		}
-
-		private Exception NotWritten(string work)
-		{
-			return new NotImplementedException("No LLC action for " + work + " yet.");
 		}
 
 		protected override void Connect()
@@ -314,89 +309,105 @@ namespace Beltetro.LLC.Client
 
 		public override string ReadNonVolatileDictionary()
 		{
-			throw NotWritten("the non-volatile dictionary");
+			NonVolatileDictionaryAction readDictionary = new NonVolatileDictionaryAction(null);
+			readDictionary.ExecuteDirect(presentationClient, this);
+			return readDictionary.Value;
 		}
 
 		public override void WriteNonVolatileDictionary(string value)
 		{
-			throw NotWritten("the non-volatile dictionary");
+			new NonVolatileDictionaryAction(value).ExecuteDirect(presentationClient, this);
 		}
 
 		protected override void ReadAbs(int head, BitArray wells, PROT_ABSB protocol, bool multiRead)
 		{
-			throw NotWritten("absorbance reads");
+			new ReadAction(head, wells, protocol, multiRead, new ReadResultHandler(AddReadResult))
+				.ExecuteDirect(presentationClient, this);
 		}
 
 		protected override void ReadLumi(int head, BitArray wells, PROT_LUMI protocol, bool multiRead)
 		{
-			throw NotWritten("luminescence reads");
+			new ReadAction(head, wells, protocol, multiRead, new ReadResultHandler(AddReadResult))
+				.ExecuteDirect(presentationClient, this);
 		}
 
 		protected override void ReadFluo(int head, BitArray wells, PROT_FLUO protocol, bool multiRead)
 		{
-			throw NotWritten("fluorescence reads");
+			new ReadAction(head, wells, protocol, multiRead, new ReadResultHandler(AddReadResult))
+				.ExecuteDirect(presentationClient, this);
 		}
 
 		protected override bool MoveDoor(bool close)
 		{
-			throw NotWritten("the door");
+			DoorAction door = new DoorAction(close);
+			door.ExecuteDirect(presentationClient, this);
+			return door.PlateDetected;
 		}
 
 		protected override void ShakePlate(PlateTargets target, int xDiameter, int yDiameter, int speed, int seconds,
 			TimeElapsedCallback timeElapsed)
 		{
-			throw NotWritten("shaking");
+			new ShakeAction(target, xDiameter, yDiameter, speed, seconds, timeElapsed)
+				.ExecuteDirect(presentationClient, this);
 		}
 
 		protected override void Incubate(int seconds, TimeElapsedCallback timeElapsed)
 		{
-			throw NotWritten("incubation");
+			new IncubateAction(seconds, timeElapsed).ExecuteDirect(presentationClient, this);
 		}
 
 		protected override void Dispense(int pump, short volume, short rate, string wellMap)
 		{
-			throw NotWritten("dispensing");
+			new DispenseAction(pump, volume, rate, wellMap).ExecuteDirect(presentationClient, this);
 		}
 
 		protected override void Pump(PUMP pump)
 		{
-			throw NotWritten("pump strokes");
+			new PumpAction(pump).ExecuteDirect(presentationClient, this);
+			if (pump.act.IndexOf('I') >= 0)
+				pumpsInitialized = true;
 		}
 
 		protected override PLATE_REF PositionCalibration(PlateTargets target, int row, int col, object protocol,
 			int gridCount, int stepsBetweenSamples, PLATE_REF plateRef)
 		{
-			throw NotWritten("position calibration");
+			// Stored offsets come in place of the protocol (plateRef is always null)
+			PositionCalibrationAction calibration = new PositionCalibrationAction(target, row, col,
+				plateRef != null ? plateRef : protocol, gridCount, stepsBetweenSamples);
+			calibration.ExecuteDirect(presentationClient, this);
+			return calibration.PlateRef;
 		}
 
 		protected override void LDFUpdate(FileInfo[] files)
 		{
-			throw NotWritten("the firmware update");
+			new LDFUpdateAction(files).ExecuteDirect(presentationClient, this);
 		}
 
 		public override void ActivatePMT(bool state)
 		{
-			throw NotWritten("the PMT");
+			new PMTAction(state).ExecuteDirect(presentationClient, this);
 		}
 
 		public override void ActivateHeater(float temperature)
 		{
-			throw NotWritten("the heater");
+			new HeaterAction(temperature).ExecuteDirect(presentationClient, this);
 		}
 
 		public override float ReadTemperature()
 		{
-			throw NotWritten("the temperature");
+			ReadTemperatureAction readTemperature = new ReadTemperatureAction();
+			readTemperature.ExecuteDirect(presentationClient, this);
+			return readTemperature.Temperature;
 		}
 
 		public override void SetSleepMode(bool state)
 		{
-			throw NotWritten("sleep mode");
+			new SleepModeAction(state).ExecuteDirect(presentationClient, this);
 		}
 
 		public override void MovePlate(PlateTargets target, int row, int col)
 		{
-			throw NotWritten("plate moves");
+			new MovePlateAction(target, row, col).ExecuteDirect(presentationClient, this);
 		}
 	}
 }

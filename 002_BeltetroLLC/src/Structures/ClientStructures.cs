@@ -313,6 +313,9 @@ namespace Beltetro.LLC.Structures
         /// </summary>
         [DescriptionAttribute("Initialize/Read/Write bit; (-1) Initialize; (0) Read; (1) Write")]
         public Int16 irw;   // 0- record storage
+        [DescriptionAttribute("dictionary text; at most 1856 characters are kept")]
+        [MaxLength(1856)]
+        public string s;
         [DescriptionAttribute("Status")]
         public Int16 sts;
     };
