@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 
 using UIControls;
-using Beltetro.Graphics;
 
 namespace Modulus {
   /// <summary>
@@ -104,10 +103,10 @@ namespace Modulus {
     protected override bool SaveSetting(int index) {
       string wavelength = cmdWavelength.CurrentValue;
       if (index == 0) {
-        RunWizard.Protocol.GetCurrProtocolSerobj().SetWavelength1(InjectorID.INJ1, wavelength);
+        RunWizard.Protocol.GetCurrProtocolSerobj().SetWavelength1(InjectorID.Left, wavelength);
       }
       else {
-        RunWizard.Protocol.GetCurrProtocolSerobj().SetWavelength2(InjectorID.INJ1, wavelength);
+        RunWizard.Protocol.GetCurrProtocolSerobj().SetWavelength2(InjectorID.Left, wavelength);
       }
       Guide.GuideEnumPad.Visible = false;
       return true;
@@ -120,7 +119,7 @@ namespace Modulus {
       if (Active) {
         DisplayWavelength();
       }
-      if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.INJ1) == 1) {
+      if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.Left) == 1) {
         Result = Guide.Resources.GetString("wavelength");
         Result += " " + cmdWavelength.CurrentValue.ToString() + " " + Guide.Resources.GetString("nanometer");
       }
@@ -133,11 +132,11 @@ namespace Modulus {
       string filterValue;
       if (SubPageIndex == 0) {
         cmdWavelength.PreLabel = "Wavelength 1";
-        filterValue = RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.INJ1);
+        filterValue = RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left);
       }
       else {
         cmdWavelength.PreLabel = "Wavelength 2";
-        filterValue = RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.INJ1);
+        filterValue = RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left);
       }
 
       if (filterValue == "A") {
@@ -187,7 +186,7 @@ namespace Modulus {
     }
 
     protected override void SetSubTitles() {
-      if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.INJ1) == 1) {
+      if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.Left) == 1) {
         Result = Guide.Resources.GetString("wavelength");
         Result += " " + cmdWavelength.CurrentValue.ToString() + " " + Guide.Resources.GetString("nanometer");
         // Single wavelength has no sub pages; dual uses two, one per wavelength.
@@ -201,7 +200,7 @@ namespace Modulus {
     }
 
     public override string GetMainSubTitle() {
-      if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.INJ1) == 1) {
+      if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.Left) == 1) {
         return "";
       }
       else {
@@ -210,7 +209,7 @@ namespace Modulus {
     }
 
     protected override void SetSubValues() {
-      if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.INJ1) == 1) {
+      if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.Left) == 1) {
         subValues = null;
       }
       else {
@@ -226,17 +225,17 @@ namespace Modulus {
       // Wavelength 1 is summarised once past the first sub page; wavelength 2 only after the page
       // is left.
       if (SubPageIndex >= 1) {
-        subValues[0][0] += " " + RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.INJ1).ToString();
+        subValues[0][0] += " " + RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left).ToString();
         subValues[0][0] += " " + Guide.Resources.GetString("nanometer");
       }
       if (SubPageIndex >= 1 && !Active) {
-        subValues[0][1] += " " + RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.INJ1).ToString();
+        subValues[0][1] += " " + RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left).ToString();
         subValues[0][1] += " " + Guide.Resources.GetString("nanometer");
       }
     }
 
     public override string[] GetSubTitles(bool preActive) {
-      if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.INJ1) == 1) {
+      if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.Left) == 1) {
         return base.GetSubTitles(preActive);
       }
       else {

@@ -21,6 +21,11 @@ namespace Modulus
         /// every access to the form goes through BeginInvoke.
         /// </summary>
         static SplashForm splash;
+        static Thread splashThread;
+        /// <summary>
+        /// Set once the splash form is shown, so its handle exists for BeginInvoke.
+        /// </summary>
+        static ManualResetEvent splashShown = new ManualResetEvent(false);
 
         private const int kSplashUpdateInterval_ms = 1000;
         private const int kMinAmountOfSplashTime_ms = 100;
@@ -32,12 +37,18 @@ namespace Modulus
         public static void StartSplash()
         {
             splash = new SplashForm(kSplashUpdateInterval_ms);
+            splash.Shown += delegate { splashShown.Set(); };
             // This is the UI thread.
             Application.Run(splash);
         }
 
         public static void CloseSplash()
         {
+            // A started splash thread may not have made and shown its form yet: BeginInvoke needs
+            // the handle, and a form missed here would never close.
+            if (splashThread != null)
+                splashShown.WaitOne();
+
             if (splash == null)
             {
                 return;
@@ -145,7 +156,7 @@ namespace Modulus
                 // The splash runs on a separate thread so it stays responsive while the instrument
                 // and UI manager initialise on this thread. StartForm is assigned before the
                 // splash is closed.
-                Thread splashThread = new Thread(new ThreadStart(StartSplash));
+                splashThread = new Thread(new ThreadStart(StartSplash));
                 // Setup the splash thread and the owner form as the main thread
                 splashThread.Start();
                 Instrument.Initialize();

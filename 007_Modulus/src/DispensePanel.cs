@@ -219,7 +219,7 @@ namespace Modulus
         {
             UIManager ui = UIManager.Instance();
             Protocol protocol = Beltetro.Instrument.Instrument.CurrentProtocol;
-            protocol.GetCurrProtocolSerobj().SetVolume(InjectorID.LEFT_INJECTOR, (int)this.cmdLeftDispVolume.CurrentValue);
+            protocol.GetCurrProtocolSerobj().SetVolume(InjectorID.Left, (int)this.cmdLeftDispVolume.CurrentValue);
             ui.DispenseVolumeLimitMessage(le);
         }
 
@@ -227,7 +227,7 @@ namespace Modulus
         {
             UIManager ui = UIManager.Instance();
             Protocol protocol = Beltetro.Instrument.Instrument.CurrentProtocol;
-            protocol.GetCurrProtocolSerobj().SetVolume(InjectorID.RIGHT_INJECTOR, (int)this.cmdRightDispVolume.CurrentValue);
+            protocol.GetCurrProtocolSerobj().SetVolume(InjectorID.Right, (int)this.cmdRightDispVolume.CurrentValue);
             ui.DispenseVolumeLimitMessage(le);
         }
 
@@ -239,14 +239,14 @@ namespace Modulus
         {
             UIManager ui = UIManager.Instance();
             Protocol protocol = Beltetro.Instrument.Instrument.CurrentProtocol;
-            protocol.GetCurrProtocolSerobj().SetDispSpeed(InjectorID.LEFT_INJECTOR, (int)this.cmdLeftDispSpeed.CurrentValue);
+            protocol.GetCurrProtocolSerobj().SetDispSpeed(InjectorID.Left, (int)this.cmdLeftDispSpeed.CurrentValue);
         }
 
         private void cmdRightDispSpeed_Action(object sender, SettingControl.LimitsEventArgs le)
         {
             UIManager ui = UIManager.Instance();
             Protocol protocol = Beltetro.Instrument.Instrument.CurrentProtocol;
-            protocol.GetCurrProtocolSerobj().SetDispSpeed(InjectorID.RIGHT_INJECTOR, (int)this.cmdRightDispSpeed.CurrentValue);
+            protocol.GetCurrProtocolSerobj().SetDispSpeed(InjectorID.Right, (int)this.cmdRightDispSpeed.CurrentValue);
         }
 
         /// <summary>
@@ -262,10 +262,10 @@ namespace Modulus
             this.plateSelectionPanel.UpdateScanningSettings(protocol);
             // The setting controls are loaded from the protocol. The left and right values are
             // kept separately even when one injector is hidden.
-            this.cmdLeftDispVolume.CurrentValue = (float)protocol.GetCurrProtocolSerobj().GetVolume(InjectorID.LEFT_INJECTOR); ;
-            this.cmdRightDispVolume.CurrentValue = (float)protocol.GetCurrProtocolSerobj().GetVolume(InjectorID.RIGHT_INJECTOR); ;
-            this.cmdLeftDispSpeed.CurrentValue = (float)protocol.GetCurrProtocolSerobj().GetDispSpeed(InjectorID.LEFT_INJECTOR); ;
-            this.cmdRightDispSpeed.CurrentValue = (float)protocol.GetCurrProtocolSerobj().GetDispSpeed(InjectorID.RIGHT_INJECTOR); ;
+            this.cmdLeftDispVolume.CurrentValue = (float)protocol.GetCurrProtocolSerobj().GetVolume(InjectorID.Left); ;
+            this.cmdRightDispVolume.CurrentValue = (float)protocol.GetCurrProtocolSerobj().GetVolume(InjectorID.Right); ;
+            this.cmdLeftDispSpeed.CurrentValue = (float)protocol.GetCurrProtocolSerobj().GetDispSpeed(InjectorID.Left); ;
+            this.cmdRightDispSpeed.CurrentValue = (float)protocol.GetCurrProtocolSerobj().GetDispSpeed(InjectorID.Right); ;
 
             // On a 384-well plate both injectors are forced off and their buttons disabled.
             // PumpIndex is rewritten to 0 so the protocol agrees with the buttons. Otherwise the
@@ -373,8 +373,8 @@ namespace Modulus
             // The inject flags are taken from the button states set above, not directly from
             // pumpIndex. This keeps the protocol and the buttons in step.
             Protocol protocol = Beltetro.Instrument.Instrument.CurrentProtocol;
-            protocol.GetCurrProtocolSerobj().SetInject(InjectorID.LEFT_INJECTOR, cmdLeftInjector.State);
-            protocol.GetCurrProtocolSerobj().SetInject(InjectorID.RIGHT_INJECTOR, cmdRightInjector.State);
+            protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Left, cmdLeftInjector.State);
+            protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Right, cmdRightInjector.State);
 
             // The setting controls are shown, hidden and relabelled above. Each one is invalidated
             // and updated here so that it repaints now.

@@ -55,7 +55,7 @@ namespace Modulus
 		{
 			UIControls.TouchButton button    = new TouchButton();
             // Buttons fire on release, so a touch dragged off the button does not trigger it.
-            button.Activation = TouchButton.ActivationState.Release;
+            button.Activation = TouchButton.ActivationState.OnRelease;
 
             button.Momentary                 = true;
 			button.Size                      = new Size(width, skinPanel.Height);

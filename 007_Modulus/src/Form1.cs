@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Xml.Serialization;
 using Beltetro.Instrument;
-using Beltetro.Instrument.Help;
+using Help = Beltetro.Instrument.Help;
 using UIControls;
 
 namespace Modulus
@@ -416,8 +416,8 @@ namespace Modulus
 	        bool result = true;
             switch (Instrument.Status.RunState)
             {
-                case RunState.Busy:
-                case RunState.Executing:
+                case RunState.StartingRun:
+                case RunState.Running:
                     result = false;
                     break;
             }
@@ -438,11 +438,11 @@ namespace Modulus
         private void InstrumentRunStateChangedHandler(object sender, System.EventArgs e)
         {
             InstrumentStatus status = Instrument.Status;
-            if (status.RunState == RunState.Busy)
+            if (status.RunState == RunState.StartingRun)
             {
                 footer.ShowStopButton(true);
             }
-            else if (status.RunState == RunState.Executing)
+            else if (status.RunState == RunState.Running)
             {
                 UIManager uiManager = UIManager.Instance();
                 footer.ShowStopButton(true);						// show stop button and finish status field	
@@ -460,7 +460,7 @@ namespace Modulus
                     uiManager.ActivateTab(TabSelector.Tabs.Results);
                 }
             }
-            else if (status.RunState == RunState.Updating)
+            else if (status.RunState == RunState.UpdateComplete)
             {
                 // After a firmware update the instrument must be power cycled, so the final dialog
                 // has no buttons.
@@ -474,7 +474,7 @@ namespace Modulus
             }
             else
             {
-                if (status.RunState == RunState.Complete)
+                if (status.RunState == RunState.RunComplete)
                 {
                     if (Instrument.Status.IsValidResult)
                     {
@@ -513,7 +513,7 @@ namespace Modulus
                     }
                 }
 
-                // Every state other than Busy, Executing and Updating hides the stop button,
+                // Every state other than Busy, Executing and UpdateComplete hides the stop button,
                 // including Complete with no valid result.
                 footer.ShowStopButton(false);
             }
@@ -691,8 +691,8 @@ namespace Modulus
 
             Update updater = new Update();
             System.IO.FileInfo[] ldfFiles = updater.GetLDFFiles();
-            // Sending the files starts the download; completion is reported as the Updating run
-            // state, whose handler closes this dialog.
+            // Sending the files starts the download; completion is reported as the UpdateComplete
+            // run state, whose handler closes this dialog.
             Instrument.SendFiles(ldfFiles);
         }
 
@@ -738,7 +738,7 @@ namespace Modulus
             chkSimulator.Checked = simulator;
             // The PMT checkbox reflects the instrument state: checked only when the PMT is
             // enabled.
-            chkPMTActive.Checked = (Instrument.Status.PMTState == PMTState.Enabled) ? true : false;
+            chkPMTActive.Checked = (Instrument.Status.PMTState == PMTState.Activated) ? true : false;
         }
 
         public void ShowAdvancedPanel(bool state)
@@ -746,9 +746,9 @@ namespace Modulus
             // sync checkbox status with PMT state when panel is opened.
             if (state)
             {
-                chkPMTActive.Checked = (Instrument.Status.PMTState == PMTState.Enabled) ? true : false;
-                // The checkbox is disabled when no PMT is available.
-                chkPMTActive.Enabled = (Instrument.Status.PMTState == PMTState.Unavailable) ? false : true;
+                chkPMTActive.Checked = (Instrument.Status.PMTState == PMTState.Activated) ? true : false;
+                // The checkbox is disabled while the PMT is activating.
+                chkPMTActive.Enabled = (Instrument.Status.PMTState == PMTState.Activating) ? false : true;
             }
             advancedPanel.Visible = state;
         }

@@ -200,7 +200,7 @@ namespace Modulus
             Beltetro.Instrument.RunState runState = Beltetro.Instrument.Instrument.Status.RunState;
             // Both Running and Paused count as busy, since a paused run can still be resumed.
             if (runState == Beltetro.Instrument.RunState.Running
-            || runState == Beltetro.Instrument.RunState.Paused)
+            || runState == Beltetro.Instrument.RunState.StartingRun)
             {
                 // Instrument Busy
                 Beltetro.Instrument.Instrument.MsgBox.MessageDialog(
@@ -225,7 +225,7 @@ namespace Modulus
         {
             Beltetro.Instrument.RunState runState = Beltetro.Instrument.Instrument.Status.RunState;
             if (runState == Beltetro.Instrument.RunState.Running
-            || runState == Beltetro.Instrument.RunState.Paused)
+            || runState == Beltetro.Instrument.RunState.StartingRun)
             {
                 // Instrument Busy
                 Beltetro.Instrument.Instrument.MsgBox.MessageDialog(

@@ -37,7 +37,7 @@ namespace Modulus
             PostLabel = "";
             Text = mainLabel;
             SettingLocation = location;
-            Activation = ActivationState.Auto;
+            Activation = ActivationState.OnPress;
             Momentary = true;
             Notify = false;
             Art = new TouchButtonArt("WizMainNormal.png", "WizMainDown.png");

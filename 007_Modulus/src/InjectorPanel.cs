@@ -75,7 +75,7 @@ namespace Modulus
 			UIManager UI = UIManager.Instance();
 			Point location = new Point(settingLeft, injectorName.Bottom);
 			// The Top injector's controls start at x 70 instead of settingLeft.
-			if(injectorID == InjectorID.Top)
+			if(injectorID == InjectorID.Right)
 				location = new Point(70, injectorName.Bottom);
 			cmdVolume = new NumberSettingControl(UI.NumPad, location, label, units);
 			cmdVolume.EditedAction += new SettingControl.EditedEventHandler(cmdVolume_Action);

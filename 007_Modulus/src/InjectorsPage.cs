@@ -35,23 +35,23 @@ namespace Modulus {
       // Each case sets both injectors so no earlier selection survives.
       switch (ActiveIndex) {
         case 0:
-          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.INJ1, false);
-          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.INJ2, false);
+          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Left, false);
+          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Right, false);
           Result = Guide.Resources.GetString("none");
           break;
         case 1:
-          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.INJ1, true);
-          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.INJ2, false);
+          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Left, true);
+          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Right, false);
           Result = Guide.Resources.GetString("injector1");
           break;
         case 2:
-          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.INJ1, false);
-          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.INJ2, true);
+          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Left, false);
+          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Right, true);
           Result = Guide.Resources.GetString("injector2");
           break;
         case 3:
-          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.INJ1, true);
-          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.INJ2, true);
+          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Left, true);
+          RunWizard.Protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Right, true);
           Result = Guide.Resources.GetString("bothInjectors");
           break;
       }
@@ -59,8 +59,8 @@ namespace Modulus {
 
     private void DisplayProtocol() {
       int index = 0;
-      bool inj1 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.INJ1);
-      bool inj2 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.INJ2);
+      bool inj1 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left);
+      bool inj2 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Right);
       // Both injectors map to index 3, matching the case order in UpdateProtocol.
       if (inj1 && inj2 != false) {
         index = 3;

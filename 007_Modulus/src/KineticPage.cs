@@ -180,13 +180,13 @@ namespace Modulus
         /// </summary>
         public void UpdateKineticInterval()
         {
-            if (RunWizard.Protocol.GetCurrProtocolSerobj().Type == OperationType.spectral)
+            if (RunWizard.Protocol.GetCurrProtocolSerobj().Type == OperationType.Fluorescence)
             {
                 cmdInterval.MinValue = 1F;
                 cmdInterval.MaxValue = 60;
                 cmdInterval.StepValue = 1;
             }
-            else if (RunWizard.Protocol.GetCurrProtocolSerobj().Type == OperationType.kinetic)
+            else if (RunWizard.Protocol.GetCurrProtocolSerobj().Type == OperationType.Luminescence)
             {
                 cmdInterval.MinValue = 0.1F;
                 cmdInterval.MaxValue = 60;

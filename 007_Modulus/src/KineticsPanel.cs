@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using UIControls;
 using Beltetro.Instrument;
-using Beltetro.Instrument.Help;
+using Help = Beltetro.Instrument.Help;
 using Beltetro;
 
 namespace Modulus

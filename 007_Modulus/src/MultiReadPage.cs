@@ -7,6 +7,16 @@ namespace Modulus
 {
     public class MultiReadPage : RadioWizPage
     {
+        /// <summary>
+        /// The options in radio order (ActiveIndex).
+        /// </summary>
+        public enum MultiReadState
+        {
+            Off,
+            Repeat,
+            Kinetic
+        }
+
         public MultiReadPage( Control parent, string title) : base( parent, title)
         {      
             BodyText = Guide.Resources.GetString("multiMessage");
@@ -69,12 +79,12 @@ namespace Modulus
             || RunWizard.Protocol.GetCurrProtocolSerobj().Type == OperationType.Luminescence)
             {
                 // The kinetic option is offered only for fluorescence and luminescence.
-                radioBtns[2].Visible = true;
+                ((TouchButton)radioBtns[2]).Visible = true;
                 BodyText = Guide.Resources.GetString("multiLumiMessage");
             }
             else
             { 
-                radioBtns[2].Visible = false;
+                ((TouchButton)radioBtns[2]).Visible = false;
                 BodyText = Guide.Resources.GetString("multiMessage");
             }
             

@@ -40,12 +40,12 @@ namespace Modulus {
     /// </summary>
     public void TestDoorState() {
       // don't keep checking if we've had a door close.
-      if (handled || Instrument.Status.PMTState == PMTState.DEACTIVATED || Instrument.Busy) {
+      if (handled || Instrument.Status.PMTState == PMTState.Deactivated || Instrument.Busy) {
         return;
       }
       Instrument.DoorState state = Instrument.DoorClosedSensor();
-      if (state != Instrument.DoorState.CLOSED) {
-        manual = (state == Instrument.DoorState.CLOSED_MANUAL);
+      if (state != Instrument.DoorState.Closed) {
+        manual = (state == Instrument.DoorState.OpenManual);
         handled = true;
         doorOpened = System.DateTime.Now;
         doorTimer.Enabled = true;
@@ -57,7 +57,7 @@ namespace Modulus {
       if (!doorTimer.Enabled) {
         return;
       }
-      if (Instrument.DoorClosedSensor() == Instrument.DoorState.CLOSED) {
+      if (Instrument.DoorClosedSensor() == Instrument.DoorState.Closed) {
         doorTimer.Enabled = false;
         if (doorDialog != null) {
           doorDialog.ForceClose();

@@ -83,12 +83,12 @@ namespace Modulus
 			Protocol protocol = Instrument.CurrentProtocol;
 
 			protocol.GetCurrProtocolSerobj().WellMap = platePad.WellMap;
-			// Well parameters and counters are copied only for these four read types; other types
+			// Well parameters and counters are copied only for the read and dispense steps; other types
 			// keep just the well map.
-			if (protocol.GetCurrProtocolSerobj().Type == OperationType.ABSORBANCE ||
-				protocol.GetCurrProtocolSerobj().Type == OperationType.CURVEFIT ||
-				protocol.GetCurrProtocolSerobj().Type == OperationType.FLUORESCENCE ||
-				protocol.GetCurrProtocolSerobj().Type == OperationType.RATIOMETRIC)
+			if (protocol.GetCurrProtocolSerobj().Type == OperationType.Absorbance ||
+				protocol.GetCurrProtocolSerobj().Type == OperationType.Dispense ||
+				protocol.GetCurrProtocolSerobj().Type == OperationType.Fluorescence ||
+				protocol.GetCurrProtocolSerobj().Type == OperationType.Luminescence)
 			{
 				protocol.GetCurrProtocolSerobj().WellList.Clear();
 				protocol.AddWellParams(platePad.SelectionPlate.PlateWells.AllWells, platePad.SelectionPlate.PlateWells.Cols,platePad.SelectionPlate.PlateWells.Rows);
@@ -114,7 +114,7 @@ namespace Modulus
 			( (ReadTabPanel) Parent.Parent ).UpdateTotals();
 			// Fluorescence also refreshes the totals of the immediate parent, which must then be a
 			// ReadLumBody or the cast throws.
-			if (protocol.GetCurrProtocolSerobj().Type == OperationType.FLUORESCENCE)
+			if (protocol.GetCurrProtocolSerobj().Type == OperationType.Fluorescence)
 			{
 				((ReadLumBody)Parent).UpdateTotals();
 			}
@@ -146,28 +146,28 @@ namespace Modulus
 				frm.MessageIcon = MessageBoxIcon.Warning;
 				
 				// Absorbance reading two values per well is cut to one wavelength.
-				if (protocol.GetCurrProtocolSerobj().Type == OperationType.ABSORBANCE &&
+				if (protocol.GetCurrProtocolSerobj().Type == OperationType.Absorbance &&
 					protocol.ValuesPerWell == 2)
 				{
 					frm.Show("MultiScanning", "Dual wavelength will be disabled",
 						-1, DialogButtons.OKCancel, null);
 					if (frm.DialogResult == DialogResult.OK)
-						protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.ONE, 1);
+						protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.Left, 1);
 					else cmdScanning.State = false;
 				}
 
-				if (protocol.GetCurrProtocolSerobj().Type == OperationType.FLUORESCENCE ||
-					protocol.GetCurrProtocolSerobj().Type == OperationType.RATIOMETRIC)
+				if (protocol.GetCurrProtocolSerobj().Type == OperationType.Fluorescence ||
+					protocol.GetCurrProtocolSerobj().Type == OperationType.Luminescence)
 				{
-					if (protocol.GetCurrProtocolSerobj().GetInject(InjectorID.ONE) ||
-						protocol.GetCurrProtocolSerobj().GetInject(InjectorID.TWO))
+					if (protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left) ||
+						protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Right))
 					{
 						frm.Show("MultiScanning", "Injectors will be disabled",
 							-1, DialogButtons.OKCancel, null);
 						if (frm.DialogResult == DialogResult.OK)
 						{
-							protocol.GetCurrProtocolSerobj().SetInject(InjectorID.ONE, false);
-							protocol.GetCurrProtocolSerobj().SetInject(InjectorID.TWO, false);
+							protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Left, false);
+							protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Right, false);
 						}
 						else cmdScanning.State = false;
 					}
@@ -175,8 +175,8 @@ namespace Modulus
 
 				// This check runs even if an earlier prompt was cancelled, so several prompts can
 				// appear in a row.
-				if (protocol.GetCurrProtocolSerobj().Type == OperationType.FLUORESCENCE ||
-					protocol.GetCurrProtocolSerobj().Type == OperationType.RATIOMETRIC)
+				if (protocol.GetCurrProtocolSerobj().Type == OperationType.Fluorescence ||
+					protocol.GetCurrProtocolSerobj().Type == OperationType.Luminescence)
 				{
 					if (protocol.GetCurrProtocolSerobj().Kinetics)
 					{
@@ -364,8 +364,8 @@ namespace Modulus
 			if (activeBtn)
 			{
 				// 384-well plates force both injectors off.
-				Instrument.CurrentProtocol.GetCurrProtocolSerobj().SetInject(InjectorID.ONE, false);
-				Instrument.CurrentProtocol.GetCurrProtocolSerobj().SetInject(InjectorID.TWO, false);
+				Instrument.CurrentProtocol.GetCurrProtocolSerobj().SetInject(InjectorID.Left, false);
+				Instrument.CurrentProtocol.GetCurrProtocolSerobj().SetInject(InjectorID.Right, false);
 			}
 
 			// On 96 and 384 plates multi-point scanning is turned off in every read step of the
@@ -375,8 +375,8 @@ namespace Modulus
 				foreach (Protocol protocol in Instrument.ProtocolFiles.Script)
 				{
 					OperationType pType = protocol.GetCurrProtocolSerobj().Type;
-					if (pType == OperationType.CURVEFIT || pType == OperationType.ABSORBANCE || 
-						pType == OperationType.FLUORESCENCE || pType == OperationType.RATIOMETRIC)
+					if (pType == OperationType.Dispense || pType == OperationType.Absorbance || 
+						pType == OperationType.Fluorescence || pType == OperationType.Luminescence)
 						protocol.GetCurrProtocolSerobj().MultiReadsPerWell = false;
 				}
 				cmdScanning.InActive = true;
@@ -444,17 +444,17 @@ namespace Modulus
 
 
 		/// <summary>
-		/// Scanning stays locked for 12 or 24 plate columns and while a run is running or paused;
-		/// curve-fit steps hide it.
+		/// Scanning stays locked for 12 or 24 plate columns and while a run is starting or running;
+		/// dispense steps hide it.
 		/// </summary>
 		public void UpdateScanningSettings(Protocol protocol)
 		{
 			cmdScanning.State = protocol.GetCurrProtocolSerobj().MultiReadsPerWell;
 			if (protocol.GetCurrProtocolSerobj().PlateColumns == 12 || protocol.GetCurrProtocolSerobj().PlateColumns == 24 ||
-				Instrument.CurrentStatus.RunState == RunState.Running || Instrument.CurrentStatus.RunState == RunState.Paused)
+				Instrument.CurrentStatus.RunState == RunState.Running || Instrument.CurrentStatus.RunState == RunState.StartingRun)
 				cmdScanning.InActive = true;
 			else cmdScanning.InActive = false;
-			if (protocol.GetCurrProtocolSerobj().Type == OperationType.CURVEFIT) cmdScanning.Visible = false;
+			if (protocol.GetCurrProtocolSerobj().Type == OperationType.Dispense) cmdScanning.Visible = false;
 			else cmdScanning.Visible = true;
 		}
 

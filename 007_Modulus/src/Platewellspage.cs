@@ -88,7 +88,7 @@ namespace Modulus
                 // the run state is idle, even while still busy.
                 while (Instrument.Busy == true)
                 {
-                    if (Instrument.Status.RunState == RunState.Idle)
+                    if (Instrument.Status.RunState == RunState.NotDetected)
                         break;
                     Application.DoEvents();
                     System.Threading.Thread.Sleep(100);

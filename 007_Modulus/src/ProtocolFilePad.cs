@@ -121,7 +121,7 @@ namespace Modulus
         private TouchButton CreateTabButton( Point location)
         {
             TouchButton tbutton = new TouchButton();
-            tbutton.Activation = TouchButton.ActivationState.Toggle;
+            tbutton.Activation = TouchButton.ActivationState.OnPress;
             tbutton.Momentary = false;
             tbutton.Size = new Size(userWidth, tabHeight);
             tbutton.Notify = false;

@@ -129,7 +129,7 @@ namespace Modulus
 		{
 			TouchButton radioBtn = new TouchButton();
 			radioBtn.Art = new TouchButtonArt(RadioNormalArt, RadioDownArt);
-			radioBtn.Activation = TouchButton.ActivationState.None;
+			radioBtn.Activation = TouchButton.ActivationState.OnPress;
 			//Places a '>' after text, a line if the state is not known
 			radioBtn.DownTextColor = Color.Black;
 			radioBtn.UseBackColor = true;

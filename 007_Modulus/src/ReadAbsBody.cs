@@ -87,11 +87,11 @@ namespace Modulus
 			// The display is then rebuilt from the protocol.
 			if(cmdWaves.State)
 			{
-			   protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.Bottom,2);
+			   protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.Left,2);
 			}
 			else
 			{
-				protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.Bottom,1);
+				protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.Left,1);
                
 			}
 			
@@ -191,19 +191,19 @@ namespace Modulus
         private void updateWavelengthAAndB()
         {
             Protocol protocol = Instrument.CurrentProtocol;
-            SerializedProtocol sp = protocol.GetCurrProtocolSerobj();
+            ProtocolSerializable sp = protocol.GetCurrProtocolSerobj();
 
             //If either wavelengths are A, setting wavelength A
-            if(sp.GetWavelength1(InjectorID.Bottom) == "A")
-                sp.SetWavelength1(InjectorID.Top, wavelengthA.CurrentValue.ToString());
-            if(sp.GetWavelength2(InjectorID.Bottom) == "A")
-                sp.SetWavelength2(InjectorID.Top, wavelengthA.CurrentValue.ToString());
+            if(sp.GetWavelength1(InjectorID.Left) == "A")
+                sp.SetWavelength1(InjectorID.Right, wavelengthA.CurrentValue.ToString());
+            if(sp.GetWavelength2(InjectorID.Left) == "A")
+                sp.SetWavelength2(InjectorID.Right, wavelengthA.CurrentValue.ToString());
             
             //If either wavelengths are B, setting wavelength B
-            if(sp.GetWavelength1(InjectorID.Bottom) == "B")
-                sp.SetWavelength1(InjectorID.Top, wavelengthB.CurrentValue.ToString());
-            if(sp.GetWavelength2(InjectorID.Bottom) == "B")
-                sp.SetWavelength2(InjectorID.Top, wavelengthB.CurrentValue.ToString());
+            if(sp.GetWavelength1(InjectorID.Left) == "B")
+                sp.SetWavelength1(InjectorID.Right, wavelengthB.CurrentValue.ToString());
+            if(sp.GetWavelength2(InjectorID.Left) == "B")
+                sp.SetWavelength2(InjectorID.Right, wavelengthB.CurrentValue.ToString());
         }
 
 		private void cmdWavelength_Action(object sender, SettingControl.LimitsEventArgs le)
@@ -214,14 +214,14 @@ namespace Modulus
 			
 			string value = ((EnumSettingControl)sender).CurrentValue;
 			if(buttonIndex == 0)
-				protocol.GetCurrProtocolSerobj().SetWavelength1(InjectorID.Bottom, value);
+				protocol.GetCurrProtocolSerobj().SetWavelength1(InjectorID.Left, value);
 			else
-				protocol.GetCurrProtocolSerobj().SetWavelength2(InjectorID.Bottom, value);
+				protocol.GetCurrProtocolSerobj().SetWavelength2(InjectorID.Left, value);
 			
             //Setting wavelength positions and visibility
 			//Wavelength A is first wavelength
-			if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "A" &&
-			   protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "B")
+			if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "A" &&
+			   protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "B")
 			{
 				wavelengthA.Visible = true;
 				wavelengthB.Visible = true;
@@ -229,8 +229,8 @@ namespace Modulus
 				wavelengthB.SettingLocation = new Point(rightCustomWaveX,customWaveTopY);
 			}
             //Wavelength B is first wavelength
-			else if (protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "B" &&
-			         protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "A")
+			else if (protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "B" &&
+			         protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "A")
 			{
 				wavelengthA.Visible = true;
 				wavelengthB.Visible = true;
@@ -238,23 +238,23 @@ namespace Modulus
 				wavelengthB.SettingLocation = new Point(leftCustomWaveX,customWaveTopY);
 			}
 			//Only custom wavelength is A
-			else if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "A" ||
-			        protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "A")
+			else if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "A" ||
+			        protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "A")
 			{
 				wavelengthA.Visible = true;
 				wavelengthB.Visible = false;
-				if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "A")
+				if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "A")
 					wavelengthA.SettingLocation = new Point(leftCustomWaveX,customWaveTopY);
 				else
 					wavelengthA.SettingLocation = new Point(rightCustomWaveX,customWaveTopY);
 			}
 			//Only custom wavelength is B
-			else if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "B" ||
-			        protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "B")
+			else if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "B" ||
+			        protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "B")
 			{
 				wavelengthA.Visible = false;
 				wavelengthB.Visible = true;
-				if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "B")
+				if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "B")
 					wavelengthB.SettingLocation = new Point(leftCustomWaveX,customWaveTopY);
 				else
 					wavelengthB.SettingLocation = new Point(rightCustomWaveX,customWaveTopY);
@@ -279,42 +279,42 @@ namespace Modulus
             plateSelectionPanel.UpdateScanningSettings(protocol);
 
 			// Two buttons are shown only when the protocol's wavelength count is above 1.
-			cmdWaves.State = protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.Bottom) > 1;
+			cmdWaves.State = protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.Left) > 1;
 			string w2;
 			
 			Visible = true;
-			if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "A" &&
-			   protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "B")
+			if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "A" &&
+			   protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "B")
 			{
 				wavelengthA.Visible = true;
 				wavelengthB.Visible = true;
 				wavelengthA.SettingLocation = new Point(leftCustomWaveX,customWaveTopY);
 				wavelengthB.SettingLocation = new Point(rightCustomWaveX,customWaveTopY);
 			}
-			else if (protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "B" &&
-			         protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "A")
+			else if (protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "B" &&
+			         protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "A")
 			{
 				wavelengthA.Visible = true;
 				wavelengthB.Visible = true;
 				wavelengthA.SettingLocation = new Point(rightCustomWaveX,customWaveTopY);
 				wavelengthB.SettingLocation = new Point(leftCustomWaveX,customWaveTopY);
 			}
-			else if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "A" ||
-			        protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "A")
+			else if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "A" ||
+			        protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "A")
 			{
 				wavelengthA.Visible = true;
 				wavelengthB.Visible = false;
-				if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "A")
+				if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "A")
 					wavelengthA.SettingLocation = new Point(leftCustomWaveX,customWaveTopY);
 				else
 					wavelengthA.SettingLocation = new Point(rightCustomWaveX,customWaveTopY);
 			}
-			else if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "B" ||
-			        protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "B")
+			else if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "B" ||
+			        protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "B")
 			{
 				wavelengthA.Visible = false;
 				wavelengthB.Visible = true;
-				if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "B")
+				if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "B")
 					wavelengthB.SettingLocation = new Point(leftCustomWaveX,customWaveTopY);
 				else
 					wavelengthB.SettingLocation = new Point(rightCustomWaveX,customWaveTopY);
@@ -325,7 +325,7 @@ namespace Modulus
 				wavelengthB.Visible = false;
 			}
 			
-			if(protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.Bottom) > 1){
+			if(protocol.GetCurrProtocolSerobj().GetWavelengthCount(InjectorID.Left) > 1){
 				cmdRightWavelength.Visible = true;
 			}
 			else
@@ -333,21 +333,21 @@ namespace Modulus
 				cmdRightWavelength.Visible = false;
 				// With a single wavelength, a custom A or B held only by the hidden second slot
 				// must not show its editor.
-				if(protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "A" && protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) != "A"){
+				if(protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "A" && protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) != "A"){
 					wavelengthA.Visible = false;
 				}
-				if(protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "B" && protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) != "B"){
+				if(protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "B" && protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) != "B"){
 					wavelengthB.Visible = false;
 				}
 				// The second wavelength is reset to "450" in the protocol whenever only one
 				// wavelength is read, so an old A or B there is dropped.
 				w2 = "450";
-				protocol.GetCurrProtocolSerobj().SetWavelength2(InjectorID.Bottom, w2);
-				if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "A")
+				protocol.GetCurrProtocolSerobj().SetWavelength2(InjectorID.Left, w2);
+				if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "A")
 				{
 					wavelengthB.Visible = false;
 				}
-				else if (protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "B")
+				else if (protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "B")
 				{
 					wavelengthA.Visible = false;
 				}
@@ -360,25 +360,25 @@ namespace Modulus
 			
 			// Index 1 of WaveLength1/WaveLength2 holds the custom value written by
 			// updateWavelengthAAndB. Convert.ToSingle throws if it is not numeric.
-			if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "A")
+			if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "A")
 				wavelengthA.CurrentValue = Convert.ToSingle(protocol.GetCurrProtocolSerobj().WaveLength1[1]);
-			else if(protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "A")
+			else if(protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "A")
 				wavelengthA.CurrentValue = Convert.ToSingle( protocol.GetCurrProtocolSerobj().WaveLength2[1]);
-			if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom) == "B")
+			if(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left) == "B")
 				wavelengthB.CurrentValue = Convert.ToSingle(protocol.GetCurrProtocolSerobj().WaveLength1[1]);
-			else if(protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom) == "B")
+			else if(protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left) == "B")
 				wavelengthB.CurrentValue = Convert.ToSingle(protocol.GetCurrProtocolSerobj().WaveLength2[1]);
 			
 			// The wavelength 2 reset above must run first, so the right selector picks up "450"
 			// rather than a stale A or B.
-			cmdLeftWavelength.CurrentValueIndex = FilterIndex(protocol, protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Bottom));
-			cmdRightWavelength.CurrentValueIndex = FilterIndex(protocol, protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Bottom));
+			cmdLeftWavelength.CurrentValueIndex = FilterIndex(protocol, protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left));
+			cmdRightWavelength.CurrentValueIndex = FilterIndex(protocol, protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left));
 
 			
 			// The wave-count toggle is locked while multiple reads per well is set, or while a run
 			// is active or paused.
 			DisableWaveLengthSelection(protocol.GetCurrProtocolSerobj().MultiReadsPerWell || 
-				Instrument.CurrentStatus.RunState == RunState.Paused || Instrument.CurrentStatus.RunState == RunState.Running);
+				Instrument.CurrentStatus.RunState == RunState.StartingRun || Instrument.CurrentStatus.RunState == RunState.Running);
 			
 			Invalidate();
 			Refresh();

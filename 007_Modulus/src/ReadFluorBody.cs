@@ -1,4 +1,3 @@
-using Beltetro.Graphics;
 using Beltetro.Instrument;
 using System;
 using System.Drawing.Drawing2D;

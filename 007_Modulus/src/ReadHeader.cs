@@ -79,7 +79,7 @@ namespace Modulus
 		private TouchButton CreateButton(string label, int width)
 		{
 			TouchButton cmdCreate = new TouchButton();
-			cmdCreate.Activation = TouchButton.ActivationState.Switch;
+			cmdCreate.Activation = TouchButton.ActivationState.OnPress;
 			cmdCreate.Size = new Size(width, skinPanel.Height);
 			cmdCreate.Text = label;
 			cmdCreate.Draw += new EventHandler(skinPanel.TouchButton_Draw);

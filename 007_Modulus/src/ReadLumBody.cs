@@ -280,12 +280,12 @@ namespace Modulus
             cmdKinetics.State = protocol.GetCurrProtocolSerobj().Kinetics;
             // Kinetics cannot be changed with multiple reads per well, on a 24-column plate, or
             // while a run is going or partly complete.
-            DisableKineticsSelection((protocol.GetCurrProtocolSerobj().MultiReadsPerWell || protocol.GetCurrProtocolSerobj().PlateColumns == 24 || Beltetro.Instrument.Instrument.CurrentStatus.RunState == RunState.Running || Beltetro.Instrument.Instrument.CurrentStatus.RunState == RunState.PartialCompletion));
+            DisableKineticsSelection((protocol.GetCurrProtocolSerobj().MultiReadsPerWell || protocol.GetCurrProtocolSerobj().PlateColumns == 24 || Beltetro.Instrument.Instrument.CurrentStatus.RunState == RunState.Running || Beltetro.Instrument.Instrument.CurrentStatus.RunState == RunState.StartingRun));
             UpdateInjectorSettings(protocol); 
             UIManager ui = UIManager.Instance();
             // Injectors are also locked when more than one run is set. DisableInjectors may clear
             // the inject flags, so the GetInject checks below see the corrected values.
-            DisableInjectors(protocol, ((protocol.GetCurrProtocolSerobj().RunCount > 1) || (protocol.GetCurrProtocolSerobj().PlateColumns == 24) || protocol.GetCurrProtocolSerobj().MultiReadsPerWell || (Beltetro.Instrument.Instrument.CurrentStatus.RunState == RunState.Running) || (Beltetro.Instrument.Instrument.CurrentStatus.RunState == RunState.PartialCompletion)));
+            DisableInjectors(protocol, ((protocol.GetCurrProtocolSerobj().RunCount > 1) || (protocol.GetCurrProtocolSerobj().PlateColumns == 24) || protocol.GetCurrProtocolSerobj().MultiReadsPerWell || (Beltetro.Instrument.Instrument.CurrentStatus.RunState == RunState.Running) || (Beltetro.Instrument.Instrument.CurrentStatus.RunState == RunState.StartingRun)));
             bool left, right;
             if (protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left))
 			{
@@ -350,7 +350,7 @@ namespace Modulus
             // starts from the stored filter.
             SetFilterPadSelection(protocol.GetCurrProtocolSerobj().FluoroFilter);
             filterSetting.Text = (protocol.GetCurrProtocolSerobj().FluoroFilter).ToString();
-            if (protocol.GetCurrProtocolSerobj().Type == OperationType.Fluorometer)
+            if (protocol.GetCurrProtocolSerobj().Type == OperationType.Fluorescence)
             {
                 filterSetting.Visible = true;
                 cmdLeftIntegration.Visible = false;
@@ -460,7 +460,7 @@ namespace Modulus
         public void UpdateSetupButton()
         {
             Protocol protocol = Beltetro.Instrument.Instrument.CurrentProtocol;
-            if (setupEnabled && (protocol.GetCurrProtocolSerobj().Type == OperationType.LuminometerFlash || protocol.GetCurrProtocolSerobj().Type == OperationType.Fluorometer))
+            if (setupEnabled && (protocol.GetCurrProtocolSerobj().Type == OperationType.Luminescence || protocol.GetCurrProtocolSerobj().Type == OperationType.Fluorescence))
             {
                 cmdSetupWizard.Visible = true;
             }

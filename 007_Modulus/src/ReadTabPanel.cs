@@ -136,7 +136,7 @@ namespace Modulus
 
 		private void CreateFluoButton()
 		{
-			this.cmdFluo = new ScriptButton(OperationType.Fluorometry, new TouchButtonArt("FluoBtnNormal.png", "FluoBtnDown.png"));
+			this.cmdFluo = new ScriptButton(OperationType.Fluorescence, new TouchButtonArt("FluoBtnNormal.png", "FluoBtnDown.png"));
 			this.cmdFluo.SettingLocation =  new Point(fluoBtnLeft, fluoBtnTop);
 			this.cmdFluo.Art = new UIControls.TouchButtonArt("FluoBtnNormal.png", "FluoBtnDown.png");
 			this.cmdFluo.Momentary = true;
@@ -166,7 +166,7 @@ namespace Modulus
 
 		private void CreateShakeButton()
 		{
-			this.cmdShake = new ScriptButton(OperationType.Shake, new TouchButtonArt("ShakerBtnNormal.png", "ShakerBtnDown.png"));
+			this.cmdShake = new ScriptButton(OperationType.Shaking, new TouchButtonArt("ShakerBtnNormal.png", "ShakerBtnDown.png"));
 			this.cmdShake.SettingLocation =  new Point(shakeBtnLeft, shakeBtnTop);
 			this.cmdShake.Art = new UIControls.TouchButtonArt("ShakerBtnNormal.png", "ShakerBtnDown.png");
 			this.cmdShake.Momentary = true;
@@ -176,7 +176,7 @@ namespace Modulus
 
 		private void CreateIncubateButton()
 		{
-			this.cmdIncubate = new ScriptButton(OperationType.Incubate, new TouchButtonArt("IncubateBtnNormal.png", "IncubateBtnDown.png"));
+			this.cmdIncubate = new ScriptButton(OperationType.Incubation, new TouchButtonArt("IncubateBtnNormal.png", "IncubateBtnDown.png"));
 			this.cmdIncubate.SettingLocation =  new Point(incubateBtnLeft, incubateBtnTop);
 			this.cmdIncubate.Art = new UIControls.TouchButtonArt("IncubateBtnNormal.png", "IncubateBtnDown.png");
 			this.cmdIncubate.Momentary = true;
@@ -220,7 +220,7 @@ namespace Modulus
 		{
 			this.cmdPrevButton = new PlainButton(new Point(95, 20), 
 				"PrevResultNormal.png", "PrevResultDown.png", "PrevResultDown.png", "", new System.EventHandler(cmdPrevButton_Action));
-			this.cmdPrevButton.Activation = TouchButton.ActivationState.Momentary;
+			this.cmdPrevButton.Activation = TouchButton.ActivationState.OnPress;
 			this.Controls.Add(this.cmdPrevButton);
 			this.cmdPrevButton.BringToFront();
 		}
@@ -241,7 +241,7 @@ namespace Modulus
 		{
 			this.cmdNextButton = new PlainButton(new Point(95, 264), 
 				"NextResultNormal.png", "NextResultDown.png", "NextResultDown.png", "", new System.EventHandler(cmdNextButton_Action));
-			this.cmdNextButton.Activation = TouchButton.ActivationState.Momentary;
+			this.cmdNextButton.Activation = TouchButton.ActivationState.OnPress;
 			this.Controls.Add(this.cmdNextButton);
 			this.cmdNextButton.BringToFront();
 		}
@@ -385,28 +385,28 @@ namespace Modulus
 					// Absorbance steps always have kinetics and both injectors switched off before
 					// display.
 					protocol.GetCurrProtocolSerobj().Kinetics = false;
-					protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Injector1, false);
-					protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Injector2, false);
+					protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Left, false);
+					protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Right, false);
 					readingsPanel.Visible = true;
 					readAbsBody.Update(protocol);
 					break;
 				case OperationType.Luminescence:
-					protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.Injector1, 1);
+					protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.Left, 1);
 					readingsPanel.Visible = true;
 					readLumBody.Update(protocol);
 					break;
-				case OperationType.Fluorometry:
+				case OperationType.Fluorescence:
 					// just want to setnumWaveforms set to1 if it not 1, unless sweeping
-					protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.Injector1, 1);
+					protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.Left, 1);
 					readingsPanel.Visible = true;
 					readLumBody.Update(protocol);
 					break;
-				case OperationType.Shake:
+				case OperationType.Shaking:
 					this.shakingPanel.BringToFront();
 					readingsPanel.Visible = false;
 					shakingPanel.Update(protocol);
 					break;
-				case OperationType.Incubate:
+				case OperationType.Incubation:
 					this.incubationPanel.BringToFront();
 					readingsPanel.Visible = false;
 					incubationPanel.Update(protocol);
@@ -494,15 +494,15 @@ namespace Modulus
 		{
 			switch (protocol.GetCurrProtocolSerobj().FluoroFilter)
 			{
-				case FluorometerFP.FiltBlack:
+				case FluorometerFP.None:
 					return new UIControls.TouchButtonArt("FluoBtnNormal.png", "FluoBtnDown.png", "FluoBtnGhost.png"); 
-				case FluorometerFP.FiltBlue:
+				case FluorometerFP.Blue:
 					return new UIControls.TouchButtonArt("FluoBtnBlueNormal.png", "FluoBtnBlueDown.png", "FluoBtnBlueGhost.png"); 
-				case FluorometerFP.FiltGreen:
+				case FluorometerFP.Green:
 					return new UIControls.TouchButtonArt("FluoBtnGreenNormal.png", "FluoBtnGreenDown.png", "FluoBtnGreenGhost.png"); 
-				case FluorometerFP.FiltRed:
+				case FluorometerFP.Red:
 					return new UIControls.TouchButtonArt("FluoBtnRedNormal.png", "FluoBtnRedDown.png", "FluoBtnRedGhost.png"); 
-				case FluorometerFP.FiltUV:
+				case FluorometerFP.UV:
 					return new UIControls.TouchButtonArt("FluoBtnUVNormal.png", "FluoBtnUVDown.png", "FluoBtnUVGhost.png"); 
 				default:
 					return new UIControls.TouchButtonArt("FluoBtnNormal.png", "FluoBtnDown.png", "FluoBtnGhost.png"); 
@@ -513,15 +513,15 @@ namespace Modulus
 		{
 			switch (protocol.GetCurrProtocolSerobj().Type)
 			{
-				case OperationType.Fluorometry:
+				case OperationType.Fluorescence:
 					return GetFluoroTouchBtnArt(protocol);
 				case OperationType.Luminescence:
 					return new UIControls.TouchButtonArt("LumiBtnNormal.png", "LumiBtnDown.png", "LumiBtnGhost.png"); 
 				case OperationType.Absorbance:
 					return new UIControls.TouchButtonArt("AbsBtnNormal.png", "AbsBtnDown.png", "AbsBtnGhost.png");
-				case OperationType.Shake:
+				case OperationType.Shaking:
 					return new UIControls.TouchButtonArt("ShakerBtnNormal.png", "ShakerBtnDown.png", "ShakerBtnGhost.png");
-				case OperationType.Incubate:
+				case OperationType.Incubation:
 					return new UIControls.TouchButtonArt("IncubateBtnNormal.png", "IncubateBtnDown.png", "IncubateBtnGhost.png");
 				case OperationType.Dispense:
 					return new UIControls.TouchButtonArt("DispenseBtnNormal.png", "DispenseBtnDown.png", "DispenseBtnGhost.png");
@@ -728,7 +728,7 @@ namespace Modulus
 		public void InstrumentRunStateChanged(InstrumentStatus newStatus)
 		{
 			// disable all of these buttons if not idle
-			if (newStatus.RunState == RunState.Running || newStatus.RunState == RunState.Paused)
+			if (newStatus.RunState == RunState.Running || newStatus.RunState == RunState.StartingRun)
 			{
 				cmdStart.Visible = false;
 				cmdPMTActivate.Visible = false;	
@@ -769,15 +769,15 @@ namespace Modulus
 			Protocol protocol  = Instrument.CurrentProtocol;
 			// start button should not be displayed until temperature is at the set temperature OR
 			// for lumo PMT needs to be active 
-			if (status.RunState != RunState.Idle && status.LumoAvailable && 
+			if (status.RunState != RunState.NotDetected && status.LumoAvailable && 
 				protocol.GetCurrProtocolSerobj().Type == OperationType.Luminescence &&
-				status.PMTState == PMTState.PMTNotActivated)
+				status.PMTState == PMTState.Deactivated)
 			{
 				pmtStatusOk = false;
 			}
 			// While paused, or while running with activation still in progress, neither button is
 			// shown.
-			if (status.RunState == RunState.Paused || (status.RunState == RunState.Running && status.PMTState == PMTState.PMTActivationInProgress))
+			if (status.RunState == RunState.StartingRun || (status.RunState == RunState.Running && status.PMTState == PMTState.Activating))
 			{
 				this.cmdStart.Visible = false;
 				this.cmdPMTActivate.Visible = false;
@@ -889,15 +889,15 @@ namespace Modulus
 			{
 				switch (operationType)
 				{
-					case OperationType.Fluorometry:
+					case OperationType.Fluorescence:
 						return new Point(fluoBtnLeft, fluoBtnTop);
 					case OperationType.Luminescence:
 						return new Point(lumiBtnLeft, lumiBtnTop);
 					case OperationType.Absorbance:
 						return new Point(absBtnLeft, absBtnTop);
-					case OperationType.Shake:
+					case OperationType.Shaking:
 						return new Point(shakeBtnLeft, shakeBtnTop);
-					case OperationType.Incubate:
+					case OperationType.Incubation:
 						return new Point(incubateBtnLeft, incubateBtnTop);
 					case OperationType.Dispense:
 						return new Point(dispenseBtnLeft, dispenseBtnTop);
@@ -1062,7 +1062,7 @@ namespace Modulus
 					&& (e.Y > scriptingPanelTop - operationTypeBtnLocation.Y) 
 					&& (e.Y < scriptingPanelTop + scriptingPanelHeight - operationTypeBtnLocation.Y) 
 					&& Instrument.Status.RunState != RunState.Running
-					&& Instrument.Status.RunState != RunState.Paused
+					&& Instrument.Status.RunState != RunState.StartingRun
 					)
 				{
 					// create a new protocol of type ScriptButton.operationType
@@ -1090,7 +1090,7 @@ namespace Modulus
 						)
 					{
 						if (Instrument.Status.RunState != RunState.Running
-							&& Instrument.Status.RunState != RunState.Paused)
+							&& Instrument.Status.RunState != RunState.StartingRun)
 						{
 							// remove protocol
 							Instrument.ProtocolFiles.Script.RemoveAt(ButtonIndex);
@@ -1294,7 +1294,7 @@ namespace Modulus
 				{
 					case OperationType.Absorbance:
 					case OperationType.Luminescence:
-					case OperationType.Fluorometry:
+					case OperationType.Fluorescence:
 						((UIControls.PlatePad)pMenu.PlatePadCurveFit).UpdatePlate(((UIControls.PlatePad)pMenu.PlatePadCurveFit).WellCount);
 						break;
 				}
@@ -1305,7 +1305,7 @@ namespace Modulus
 			{
 				foreach (Protocol prot in Instrument.ProtocolFiles.Script)
 				{
-					if (prot.GetCurrProtocolSerobj().Type == OperationType.Fluorometry ||
+					if (prot.GetCurrProtocolSerobj().Type == OperationType.Fluorescence ||
 						prot.GetCurrProtocolSerobj().Type == OperationType.Luminescence ||
 						prot.GetCurrProtocolSerobj().Type == OperationType.Absorbance ||
 						prot.GetCurrProtocolSerobj().Type == OperationType.Dispense)
@@ -1327,7 +1327,7 @@ namespace Modulus
 					// Propagates the source's plate layout to every other read or dispense step,
 					// except multi-reads per well.
 					if (dest != source &&
-						(destSer.Type == OperationType.Fluorometry ||
+						(destSer.Type == OperationType.Fluorescence ||
 						destSer.Type == OperationType.Luminescence ||
 						destSer.Type == OperationType.Absorbance ||
 						destSer.Type == OperationType.Dispense))
@@ -1346,7 +1346,7 @@ namespace Modulus
 				// The loop count is copied for every destination type, not only read steps.
 				destinationSer.LoopCount = source.GetCurrProtocolSerobj().LoopCount;
 
-				if (destinationSer.Type == OperationType.Fluorometry ||
+				if (destinationSer.Type == OperationType.Fluorescence ||
 					destinationSer.Type == OperationType.Luminescence ||
 					destinationSer.Type == OperationType.Absorbance)
 				{

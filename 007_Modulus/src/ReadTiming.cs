@@ -39,7 +39,7 @@ namespace Modulus
 
 			switch ( protocol.GetCurrProtocolSerobj().Type )
 			{
-				case OperationType.endpoint :
+				case OperationType.Absorbance :
 					geigerHome = 0;
 					currentRow = 7;
                     fluorHome = .25F;
@@ -47,8 +47,8 @@ namespace Modulus
                     //well read time
 					if (protocol.ValuesPerWell == 2) 
 					{
-                        filt1 = Instrument.AbsFilterIndex(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Pump1));
-                        filt2 = Instrument.AbsFilterIndex(protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Pump1));
+                        filt1 = Instrument.AbsFilterIndex(protocol.GetCurrProtocolSerobj().GetWavelength1(InjectorID.Left));
+                        filt2 = Instrument.AbsFilterIndex(protocol.GetCurrProtocolSerobj().GetWavelength2(InjectorID.Left));
 						// A difference above 3 is counted the other way round. Example: indices 0
 						// and 5 give 5, which becomes 6 - 5 = 1.
 						filt1 = Math.Abs(filt1 - filt2);
@@ -57,12 +57,12 @@ namespace Modulus
 						move += fluorHome;
 					}
 					break ;
-				case OperationType.kinetic :
+				case OperationType.Luminescence :
                     geigerHome = 11;
                     currentRow = 0;
-                    fluorHome = .1F + protocol.GetCurrProtocolSerobj().GetIntegrationTime(InjectorID.Pump1);
+                    fluorHome = .1F + protocol.GetCurrProtocolSerobj().GetIntegrationTime(InjectorID.Left);
                     break ;
-				case OperationType.spectral :
+				case OperationType.Fluorescence :
 					geigerHome = 11;
 					currentRow = 0;
 					fluorHome = 1.1F;
@@ -105,14 +105,14 @@ namespace Modulus
             // delay 1 adds 2 + 1 + 1, for 24 s.
             float wellTime = protocol.GetCurrProtocolSerobj().KineticIntTime * protocol.GetCurrProtocolSerobj().KineticCount;
             //add injection time
-            if (protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Pump1))  // pump 1
+            if (protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left))  // pump 1
 			{
-                wellTime += 2 + (protocol.GetCurrProtocolSerobj().GetVolume(InjectorID.Pump1) * .01F) + (protocol.GetCurrProtocolSerobj().GetDelay(InjectorID.Pump1));
+                wellTime += 2 + (protocol.GetCurrProtocolSerobj().GetVolume(InjectorID.Left) * .01F) + (protocol.GetCurrProtocolSerobj().GetDelay(InjectorID.Left));
 			}
 
-            if (protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Pump2))  // pump 2
+            if (protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Right))  // pump 2
             {
-                wellTime += 2 + (protocol.GetCurrProtocolSerobj().GetVolume(InjectorID.Pump2) * .01F) + (protocol.GetCurrProtocolSerobj().GetDelay(InjectorID.Pump2));
+                wellTime += 2 + (protocol.GetCurrProtocolSerobj().GetVolume(InjectorID.Right) * .01F) + (protocol.GetCurrProtocolSerobj().GetDelay(InjectorID.Right));
 			}
             return wellTime;
         }

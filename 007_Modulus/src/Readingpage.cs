@@ -17,16 +17,15 @@ namespace Modulus
         private NumberSettingControl cmdSetting;
         private TouchLabel settingMessage;
         /// <summary>
-        /// Sub-item positions within one injector's group of pages; volume is 0 and delay is 1,
-        /// matching the case labels 2 and 3 used for dispense speed and integration time in the
-        /// switches below.
+        /// Sub-item positions within one injector's group of pages, in the order of the case
+        /// labels 2 (dispense speed) and 3 (integration time) used in the switches below.
         /// </summary>
         private enum settingType
         {
             volume,
             delay,
-            integration,
-            speed
+            speed,
+            integration
         }
         bool integration = true;
         public bool Integration
@@ -112,8 +111,8 @@ namespace Modulus
                 InjectorID injectorID = (InjectorID)(index / subItemCount);
                 // When only the second injector is on, its pages start at index 0, so the quotient
                 // would point at the first injector; this redirects them to the second.
-                if (RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Inject1) == false)
-                    injectorID = InjectorID.Inject2;
+                if (RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left) == false)
+                    injectorID = InjectorID.Right;
                 //Sub item order: volume, delay, dispense speed, integration time.
                 switch (index % subItemCount)
                 {
@@ -284,8 +283,8 @@ namespace Modulus
         /// </summary>
         protected override void SetSubTitles()
         {
-            bool inject1 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Inject1);
-            bool inject2 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Inject2);
+            bool inject1 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left);
+            bool inject2 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Right);
             if (!inject1 && !inject2)
             {
                 // Without injectors the summary is the integration time with its unit, for example
@@ -298,8 +297,8 @@ namespace Modulus
             if (inject1 && inject2)
             {
                 subTitles = new string[2]; //for 2 injectors
-                subTitles[(int)InjectorID.Inject1] = Guide.Resources.GetString("injector1");
-                subTitles[(int)InjectorID.Inject2] = Guide.Resources.GetString("injector2");
+                subTitles[(int)InjectorID.Left] = Guide.Resources.GetString("injector1");
+                subTitles[(int)InjectorID.Right] = Guide.Resources.GetString("injector2");
                 // Both injectors on gives two consecutive groups, for example 8 sub-pages with
                 // four items each.
                 subPageCount = subItemCount * 2;
@@ -318,8 +317,8 @@ namespace Modulus
         /// </summary>
         public override string GetMainSubTitle()
         {
-            bool inject1 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Inject1);
-            bool inject2 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Inject2);
+            bool inject1 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left);
+            bool inject2 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Right);
             string injectorName = Guide.Resources.GetString("injector1");
             // With both injectors, indexes from subItemCount upward belong to the second injector.
             if (inject1 && inject2)
@@ -339,8 +338,8 @@ namespace Modulus
         }
         private bool NoInjectors()
         {
-            bool inject1 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Inject1);
-            bool inject2 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Inject2);
+            bool inject1 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left);
+            bool inject2 = RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Right);
 
             return (!inject1 && !inject2);
         }
@@ -356,13 +355,14 @@ namespace Modulus
             }
             // Both rows are always built, even when only one injector is on.
             subValues = new string[2][];
-            subValues[(int)InjectorID.Inject1] = new string[subItemCount];
-            subValues[(int)InjectorID.Inject2] = new string[subItemCount];
+            subValues[(int)InjectorID.Left] = new string[subItemCount];
+            subValues[(int)InjectorID.Right] = new string[subItemCount];
 
             for (int i = 0; i < 2; i++)
             {
                 subValues[i][(int)ReadingPage.settingType.volume] = Guide.Resources.GetString("volume");
                 subValues[i][(int)ReadingPage.settingType.delay] = Guide.Resources.GetString("delay");
+                subValues[i][(int)ReadingPage.settingType.speed] = Guide.Resources.GetString("speed");
                 // The integration name is filled only while that item is counted in subItemCount.
                 if (integration)
                     subValues[i][(int)ReadingPage.settingType.integration] = Guide.Resources.GetString("integration");
@@ -383,13 +383,13 @@ namespace Modulus
             {
                 if (SubPageIndex > 0)
                 {
-                    SetInjectorResults(SubPageIndex, InjectorID.Inject1);
+                    SetInjectorResults(SubPageIndex, InjectorID.Left);
                 }
                 // The second injector's results start after the first group, so its index is
                 // shifted back by subItemCount.
                 if (SubPageIndex > (subItemCount))
                 {
-                    SetInjectorResults(SubPageIndex - (subItemCount), InjectorID.Inject2);
+                    SetInjectorResults(SubPageIndex - (subItemCount), InjectorID.Right);
                 }
             }
         }

@@ -229,10 +229,10 @@ namespace Modulus
                 //
 
                                 
-                    if ((protocol.GetCurrProtocolSerobj().Type == OperationType.LUM ||
-                        protocol.GetCurrProtocolSerobj().Type == OperationType.GLO  )
-                        && (protocol.GetCurrProtocolSerobj().GetInject(InjectorID.One) ||
-                        protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Two)))
+                    if ((protocol.GetCurrProtocolSerobj().Type == OperationType.Luminescence ||
+                        protocol.GetCurrProtocolSerobj().Type == OperationType.Fluorescence  )
+                        && (protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left) ||
+                        protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Right)))
                     {
                         Dialog dialog = new Dialog("Dialog.png");
                         DialogFrm dialogForm = new DialogFrm(dialog);
@@ -240,8 +240,8 @@ namespace Modulus
                         dialogForm.Show("Multiple Readings", "Injectors will be disabled",-1, DialogButtons.OKCancel, null);
                         if (dialogForm.DialogResult == DialogResult.OK)
                         {
-                            protocol.GetCurrProtocolSerobj().SetInject(InjectorID.One, false);
-                            protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Two, false);
+                            protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Left, false);
+                            protocol.GetCurrProtocolSerobj().SetInject(InjectorID.Right, false);
                         }
                         else
                         {

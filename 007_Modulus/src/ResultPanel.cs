@@ -283,9 +283,9 @@ namespace Modulus
 				// Run index is reset before anything else reads it, because PlateRows/PlateColumns
 				// and getMultiplexKinetics below use RunIndex.
 				this.runIndex = 0;
-				// The mean/median choice carries over from the previous protocol to the new one;
-				// with no previous protocol, mean is used.
-				AbsCalc temp = AbsCalc.mean;
+				// The OD/%T/%A choice carries over from the previous protocol to the new one;
+				// with no previous protocol, OD is used.
+				AbsCalc temp = AbsCalc.AB;
 				if ( this.protocol != null )
 				{
 					temp = this.protocol.GetCurrProtocolSerobj().AbsCalc;
@@ -901,7 +901,7 @@ namespace Modulus
 					DrawReferenceWell( g, wellLoc, "NA" );
 				}
 
-				else if ( ( this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.ABS ) && Instrument.CurrentStatus.ResultMode == ResultMode.RawData )
+				else if ( ( this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.Absorbance ) && Instrument.CurrentStatus.ResultMode == ResultMode.Raw )
 				{
 
 					if ( fullPlate == true )
@@ -1022,9 +1022,9 @@ namespace Modulus
 		{
 			// Saturation limits depend on the read type. Other operation types are never
 			// saturated.
-			if ( ( this.protocol.getMultiplexOperationType( this.runIndex ) == OperationType.ABS && valueRead >= 100000000 ) ||
-				( this.protocol.getMultiplexOperationType( this.runIndex ) == OperationType.FI && valueRead >= 1E+26 ) ||
-				( this.protocol.getMultiplexOperationType( this.runIndex ) == OperationType.LUM && valueRead >= 100000000 ) )
+			if ( ( this.protocol.getMultiplexOperationType( this.runIndex ) == OperationType.Absorbance && valueRead >= 100000000 ) ||
+				( this.protocol.getMultiplexOperationType( this.runIndex ) == OperationType.Fluorescence && valueRead >= 1E+26 ) ||
+				( this.protocol.getMultiplexOperationType( this.runIndex ) == OperationType.Luminescence && valueRead >= 100000000 ) )
 			{
 				return true;
 			}
@@ -1038,7 +1038,7 @@ namespace Modulus
 		{
 			// During a scanning run the grid is repainted and all data redrawn each update;
 			// otherwise only new values are drawn on top of the existing picture.
-			if ( this.protocol.GetMultiplexScanning( this.runIndex ) && Instrument.CurrentStatus.RunState == RunState.RunInProgress )
+			if ( this.protocol.GetMultiplexScanning( this.runIndex ) && Instrument.CurrentStatus.RunState == RunState.Running )
 			{
 				DrawGrid( CreateGraphics() );
 				this.DrawData( true, Instrument.CurrentStatus.ResultMode );
@@ -1066,21 +1066,21 @@ namespace Modulus
 			// If a measurement curve fit currently exists and results mode is selected display the 
 			// text outlining how to use the measument. 
 
-			if ( this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.SHAKING ||
-					this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.INCUBATION ||
-					this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.DISPENSE ||
-					this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.USER ||
-					( ( this.protocol.GetMultiplexProtocol( this.RunIndex ).CurveFit == "Measurement" ) && resultMode == ResultMode.FitCurve ) )
+			if ( this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.Shaking ||
+					this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.Incubation ||
+					this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.Dispense ||
+					this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.UserPrompt ||
+					( ( this.protocol.GetMultiplexProtocol( this.RunIndex ).CurveFit == "Measurement" ) && resultMode == ResultMode.Graph ) )
 			{
-				( this.Parent as ResultsTabPanel ).UpdateResultMode( ResultMode.RawData, this.protocol );
+				( this.Parent as ResultsTabPanel ).UpdateResultMode( ResultMode.Raw, this.protocol );
 				this.DrawMessage();
 				return;
 			}
 			// Display raw data 			
-			else if ( resultMode == ResultMode.RawData || resultMode == ResultMode.FitCurve )
+			else if ( resultMode == ResultMode.Raw || resultMode == ResultMode.Graph )
 			{
-				if ( this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.LUM ||
-						this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.FI )
+				if ( this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.Luminescence ||
+						this.protocol.getMultiplexOperationType( this.RunIndex ) == OperationType.Fluorescence )
 				{
 					if ( this.protocol.getMultiplexKinetics( this.RunIndex ) == true )
 					{
@@ -1091,7 +1091,7 @@ namespace Modulus
 			}
 
 			// Analyze data
-			if ( resultMode == ResultMode.Analysis || resultMode == ResultMode.FitCurve )
+			if ( resultMode == ResultMode.Analysis || resultMode == ResultMode.Graph )
 			{
 				// All wells have already been drawn for this analysis; nothing to add until the
 				// next forced draw.
@@ -1126,7 +1126,7 @@ namespace Modulus
 					// so the panel does not keep trying to draw analysis results.
 					MouseCursor.Visible = false;
 					Cursor.Current = Cursors.Default;
-					( this.Parent as ResultsTabPanel ).UpdateResultMode( ResultMode.RawData, this.protocol );
+					( this.Parent as ResultsTabPanel ).UpdateResultMode( ResultMode.Raw, this.protocol );
 
 					this.Parent.Refresh();
 
@@ -1210,9 +1210,9 @@ namespace Modulus
 				Point wellLoc = this.protocol.WellMapLocation( wellIndex, wellMap );
 				int valueIndex = 0;
 
-				if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.High ||
-					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.Med ||
-					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.Low )
+				if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.standard ||
+					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.unknown ||
+					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.reference )
 				{
 					this.DisplayValue( g, wellLoc, valueIndex,
 						Instrument.getWellConc( this.protocol, wellIndex, runIndex ),
@@ -1265,9 +1265,9 @@ namespace Modulus
 				Point wellLoc = this.protocol.WellMapLocation( wellIndex, wellMap );
 				int valueIndex = 0;
 
-				if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.High ||
-					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.Med ||
-					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.Low )
+				if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.standard ||
+					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.unknown ||
+					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.reference )
 				{
 					this.DisplayValue( g, wellLoc, valueIndex,
 						Instrument.getWellConc( this.protocol, wellIndex, runIndex ),
@@ -1275,7 +1275,7 @@ namespace Modulus
 						this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].IsOutlier );
 				}
 			}
-			if ( Instrument.CurrentStatus.ResultMode == ResultMode.FitCurve )
+			if ( Instrument.CurrentStatus.ResultMode == ResultMode.Graph )
 			{
 				( this.Parent as ResultsTabPanel ).cfGraphPanel.CalculateXYArrays( Instrument.CFAnalysis,
 					Instrument.GetXSymbolPoints( this.protocol, runIndex ),
@@ -1325,9 +1325,9 @@ namespace Modulus
 				Point wellLoc = this.protocol.WellMapLocation( wellIndex, wellMap );
 				int valueIndex = 0;
 
-				if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.High ||
-					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.Med ||
-					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.Low )
+				if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.standard ||
+					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.unknown ||
+					this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.reference )
 				{
 					this.DisplayValue( g, wellLoc, valueIndex,
 						Convert.ToSingle( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].EC50Value ),
@@ -1336,7 +1336,7 @@ namespace Modulus
 				}
 			}
 
-			if ( Instrument.CurrentStatus.ResultMode == ResultMode.FitCurve )
+			if ( Instrument.CurrentStatus.ResultMode == ResultMode.Graph )
 			{
 				( this.Parent as ResultsTabPanel ).cfGraphPanel.CalculateXYArrays( Instrument.EC50XValues,
 					Instrument.EC50YValues,
@@ -1388,14 +1388,14 @@ namespace Modulus
 				Point wellLoc = this.protocol.WellMapLocation( wellIndex, wellMap );
 				int valueIndex = 0;
 
-				if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.Med )
+				if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.unknown )
 				{
 					this.DisplayValue( g, wellLoc, valueIndex,
 						Instrument.getWellConc( this.protocol, wellIndex, runIndex ),
 						this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].IsReference,
 						this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].IsOutlier );
 				}
-				else if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.Low )
+				else if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[wellIndex].SelectState == SelectState.reference )
 				{
 					this.DisplayValue( g, wellLoc, valueIndex,
 					0,
@@ -1432,14 +1432,14 @@ namespace Modulus
 
 				switch ( type )
 				{
-					case OperationType.SHAKING:
+					case OperationType.Shaking:
 						parameters = "Shaking: " + multiplexprotocol.shakeTime / 60 + " Min. " + RegionalSettings.RecordSeparator + " " + multiplexprotocol.shakeType + RegionalSettings.RecordSeparator + " " + multiplexprotocol.shakeIntensity;
 						break;
-					case OperationType.INCUBATION:
+					case OperationType.Incubation:
 						parameters = "Incubation: " + multiplexprotocol.incubateTime / 60 + " Min. " + RegionalSettings.RecordSeparator + " " + multiplexprotocol.incubateTemp + "°C";
 						break;
 
-					case OperationType.DISPENSE:
+					case OperationType.Dispense:
 						parameters = "Dispense: ";
 						if ( this.protocol.GetMultiplexProtocol( runIndex ).Inject[0] )
 						{
@@ -1451,7 +1451,7 @@ namespace Modulus
 							parameters += "Right: " + multiplexprotocol.volume[1] + " µL";
 						}
 						break;
-					case OperationType.USER:
+					case OperationType.UserPrompt:
 						parameters = "User Prompt";
 						break;
 					default:
@@ -1464,26 +1464,26 @@ namespace Modulus
 				OperationType type = this.protocol.GetCurrProtocolSerobj().Type;
 				switch ( type )
 				{
-					case OperationType.SHAKING:
+					case OperationType.Shaking:
 						parameters = "Shaking: " + this.protocol.GetCurrProtocolSerobj().ShakeTime / 60 + " Min. " + RegionalSettings.RecordSeparator + " " + this.protocol.GetCurrProtocolSerobj().ShakeType + RegionalSettings.RecordSeparator + " " + this.protocol.GetCurrProtocolSerobj().ShakeIntensity;
 						break;
-					case OperationType.INCUBATION:
+					case OperationType.Incubation:
 						parameters = "Incubation: " + this.protocol.GetCurrProtocolSerobj().IncubateTime / 60 + " Min. " + RegionalSettings.RecordSeparator + " " + this.protocol.GetCurrProtocolSerobj().IncubateTemp + "°C";
 						break;
 
-					case OperationType.DISPENSE:
+					case OperationType.Dispense:
 						parameters = "Dispense: ";
 						if ( this.protocol.GetMultiplexProtocol( runIndex ).Inject[0] )
 						{
-							parameters += "Left: " + this.protocol.GetCurrProtocolSerobj().GetVolume( InjectorID.InjectorA ) + " µL" + RegionalSettings.RecordSeparator + " ";
+							parameters += "Left: " + this.protocol.GetCurrProtocolSerobj().GetVolume( InjectorID.Left ) + " µL" + RegionalSettings.RecordSeparator + " ";
 						}
 
 						if ( this.protocol.GetMultiplexProtocol( runIndex ).Inject[1] )
 						{
-							parameters += "Right: " + this.protocol.GetCurrProtocolSerobj().GetVolume( InjectorID.InjectorB ) + " µL";
+							parameters += "Right: " + this.protocol.GetCurrProtocolSerobj().GetVolume( InjectorID.Right ) + " µL";
 						}
 						break;
-					case OperationType.USER:
+					case OperationType.UserPrompt:
 						parameters = "User Prompt";
 						break;
 					default:
@@ -1749,7 +1749,7 @@ namespace Modulus
 				}
 				Point wellLoc = this.protocol.WellMapLocation( wellIndex, wellMap );
 				ArrayList values;
-				if ( protocolSerializable.Type == OperationType.ABS )
+				if ( protocolSerializable.Type == OperationType.Absorbance )
 				{
 					values = wellList[wellIndex].OD;
 				}
@@ -1831,7 +1831,7 @@ namespace Modulus
 				}
 				Point wellLoc = this.protocol.WellMapLocation( wellIndex, wellMap );
 				ArrayList values;
-				if ( protocolSerializable.Type == OperationType.ABS )
+				if ( protocolSerializable.Type == OperationType.Absorbance )
 				{
 					values = wellList[wellIndex].OD;
 				}
@@ -2175,7 +2175,7 @@ namespace Modulus
 			// scanning run.
 			if ( PlateColumns( RunIndex ) <= 8 &&
 				this.protocol.GetMultiplexScanning( runIndex ) &&
-				Instrument.CurrentStatus.ResultMode == ResultMode.RawData )
+				Instrument.CurrentStatus.ResultMode == ResultMode.Raw )
 			{
 				if ( this.InWellMap( clickedWellRowIndex, clickedWellColIndex, runIndex ) == false )
 				{
@@ -2211,7 +2211,7 @@ namespace Modulus
 					return;
 				}
 
-				if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[clickedWellIndex].SelectState == SelectState.None )
+				if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList[clickedWellIndex].SelectState == SelectState.unselected )
 				{
 					return;
 				}
@@ -2251,7 +2251,7 @@ namespace Modulus
 			if ( this.protocol.GetMultiplexProtocol( runIndex ).WellList.Count > this.clickedWellIndex &&
 				( e.X > left ) && ( e.X < right )
 				&& ( e.Y > top ) && ( e.Y < bottom ) && this.InWellMap( clickedWellRowIndex, clickedWellColIndex, runIndex ) == true
-				&& Instrument.CurrentStatus.ResultMode == ResultMode.RawData && this.protocol.GetMultiplexProtocol( runIndex ).WellList[clickedWellIndex].IsOutlier == false )
+				&& Instrument.CurrentStatus.ResultMode == ResultMode.Raw && this.protocol.GetMultiplexProtocol( runIndex ).WellList[clickedWellIndex].IsOutlier == false )
 			{
 				DialogFrm dialog = new DialogFrm();
 				dialog.Show( "Outliers", " Exclude this result?", -1, DialogButtons.YesNo, null );

@@ -4,11 +4,9 @@ using System.Drawing;
 using System.Runtime.Remoting.Messaging;
 using System.Xml.XPath;
 using Beltetro.Instrument;
-using Beltetro.Instrument.CurveFit;
 using Beltetro.LLC.Client;
 using UIControls;
-using MwArray;
-using Beltetro.Instrument.Help;
+using Help = Beltetro.Instrument.Help;
 using Instrument = Beltetro.Instrument;
 
 namespace Modulus
@@ -88,7 +86,7 @@ namespace Modulus
 			// Notes button shares the results file pad with the file list button, so both edit
 			// through the same pad.
 			cmdExperimentNotes = new ExperimentNotesSettingControl(uim.ResultsFilePad, point, "", "", "NotepadNormal.png", "NotepadDown.png", true);
-			cmdExperimentNotes.Activation = TouchButton.ActivationState.Letter;
+			cmdExperimentNotes.Activation = TouchButton.ActivationState.OnPress;
 			cmdExperimentNotes.Momentary = false;
 			Controls.Add(cmdExperimentNotes);
 			cmdExperimentNotes.BringToFront();
@@ -152,7 +150,7 @@ namespace Modulus
 			PlainButton button = new PlainButton(location,
 												normalArt, downArt, inactiveArt, "",
 												action);
-			button.Activation = TouchButton.ActivationState.None;
+			button.Activation = TouchButton.ActivationState.OnPress;
 			Controls.Add(button);
 			button.BringToFront();
 			return button;
@@ -167,7 +165,7 @@ namespace Modulus
 		{
 			
 			SettingControl button = new SettingControl(pad, location, "", "", normalArt, downArt);
-			button.Activation = TouchButton.ActivationState.Letter;
+			button.Activation = TouchButton.ActivationState.OnPress;
 			//Places a '>' after text, a line if the state is not known
 			button.Momentary = true;
 			Controls.Add(button);
@@ -341,7 +339,7 @@ namespace Modulus
 		private void cmdAnalysis_Action(object sender, EventArgs e)
 		{
 			// Mode changes are ignored while a run is in progress.
-			if(Instrument.Instrument.CurrentStatus.RunState == RunState.Run)
+			if(Instrument.Instrument.CurrentStatus.RunState == RunState.Running)
 			{
 				return;
 			}
@@ -368,9 +366,9 @@ namespace Modulus
 			switch (protocol.GetMultiplexProtocol(resultPanel.RunIndex).Type)
 
 			{
-				case(OperationType.ProteinDetermination):
-				case(OperationType.NucleicAcidDetermination):
-				case(OperationType.DoseResponseDetermination):
+				case(OperationType.Absorbance):
+				case(OperationType.Fluorescence):
+				case(OperationType.Luminescence):
 					ProcessAnalysisAction();
 					break;
 			}
@@ -385,7 +383,7 @@ namespace Modulus
 			int i;
 			// The button cycles Data to CurveFit to CurveGraph to Data; Measurement and OD 260/280
 			// skip the graph and go from CurveFit straight back to Data.
-			if (Instrument.Instrument.CurrentStatus.ResultMode == ResultMode.Data)
+			if (Instrument.Instrument.CurrentStatus.ResultMode == ResultMode.Raw)
 			{
 				//If raw, and mode = 'measurement', then present full data can't cycle
 				if (protocol.GetMultiplexProtocol(resultPanel.RunIndex).CurveFit == "Measurement" &&
@@ -400,7 +398,7 @@ namespace Modulus
 					i = 0;
 					foreach (WellDetails well in protocol.GetMultiplexProtocol(resultPanel.RunIndex).WellList)
 					{
-						if (well.SelectState == SelectState.Sample)
+						if (well.SelectState == SelectState.reference)
 						{
 							i++;
 							break;
@@ -426,17 +424,17 @@ namespace Modulus
 				resultPanel.Show();
 				((ResultsTabPanel)Parent).cfGraphPanel.Hide();
 
-				Instrument.Instrument.CurrentStatus.ResultMode = ResultMode.CurveFit;
+				Instrument.Instrument.CurrentStatus.ResultMode = ResultMode.Analysis;
 				cmdAnalysis.Art = new TouchButtonArt("CalcNormal.png","CalcDown.png");
 				((ResultsTabPanel)Parent).DisplayConcentration(Instrument.Instrument.Status.ResultMode);
 			}
             
-			else if (Instrument.Instrument.CurrentStatus.ResultMode == ResultMode.CurveFit)
+			else if (Instrument.Instrument.CurrentStatus.ResultMode == ResultMode.Analysis)
 			{
 				if (protocol.GetMultiplexProtocol(resultPanel.RunIndex).CurveFit == "Measurement" ||
 					protocol.GetMultiplexProtocol(resultPanel.RunIndex).CurveFit == "OD 260/280")
 				{
-					Instrument.Instrument.CurrentStatus.ResultMode = ResultMode.Data;
+					Instrument.Instrument.CurrentStatus.ResultMode = ResultMode.Raw;
 					cmdAnalysis.Art = new TouchButtonArt("RawBtnNormal.png","RawBtnDown.png");
 				}
 				else
@@ -474,18 +472,18 @@ namespace Modulus
 					// graph again.
 					if (!error)
 					{
-						Instrument.Instrument.CurrentStatus.ResultMode = ResultMode.CurveGraph;
+						Instrument.Instrument.CurrentStatus.ResultMode = ResultMode.Graph;
 						cmdAnalysis.Art = new TouchButtonArt("GraphNormal.png", "GraphDown.png");
 						//Don't display result before curve or is concentration is displayed during  curve
 						resultPanel.Hide();
 					}
 				}
 			}
-			else if (Instrument.Instrument.CurrentStatus.ResultMode == ResultMode.CurveGraph)
+			else if (Instrument.Instrument.CurrentStatus.ResultMode == ResultMode.Graph)
 			{
 				resultPanel.Show();
 				((ResultsTabPanel)Parent).cfGraphPanel.Hide();
-				Instrument.Instrument.CurrentStatus.ResultMode = ResultMode.Data;
+				Instrument.Instrument.CurrentStatus.ResultMode = ResultMode.Raw;
 				cmdAnalysis.Art = new TouchButtonArt("RawBtnNormal.png","RawBtnDown.png");
 			}
 			((ResultsTabPanel)Parent).UpdateFullBtn();

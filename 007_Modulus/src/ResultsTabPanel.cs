@@ -6,10 +6,10 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Modulus.UIControls;
+using UIControls;
 using Beltetro.Instrument;
 using log4net;
-using Beltetro.Instrument.Help;
+using Help = Beltetro.Instrument.Help;
 using Beltetro.LLC.Client;
 
 namespace Modulus
@@ -130,7 +130,7 @@ namespace Modulus
             UpdateAbsMethod();
             UpdateRunPanel();
             UpdateCFSettingControl();
-            UpdateResultMode(ResultMode.OD, protocol); // This modifies the Header Display also
+            UpdateResultMode(ResultMode.Raw, protocol); // This modifies the Header Display also
             Refresh();
         }
 
@@ -138,12 +138,12 @@ namespace Modulus
         {
             Instrument.CurrentStatus.ResultMode = resultMode;
 
-            if (resultMode == ResultMode.OD)
+            if (resultMode == ResultMode.Raw)
             {
                 resultsHeader.cmdAnalysis.Art = new TouchButtonArt("RawBtnNormal.png", "RawBtnDown.png");
                 resultPanel.Show();
                 cfGraphPanel.Hide();
-                if ((resultPanel.getValuesPerWell() == 2) && (protocol.GetMultiplexProtocol(resultPanel.RunIndex).Type != OperationType.Focus))
+                if ((resultPanel.getValuesPerWell() == 2) && (protocol.GetMultiplexProtocol(resultPanel.RunIndex).Type != OperationType.Dispense))
                 {
                     ratioDisplaySetting.Visible = true;
                 }
@@ -151,14 +151,14 @@ namespace Modulus
                 cmdLogX.Visible = false;
                 cmdLogY.Visible = false;
             }
-            else if (resultMode == ResultMode.RawData)
+            else if (resultMode == ResultMode.Analysis)
             {
                 cmdR2Value.Visible = false;
                 cmdLogX.Visible = false;
                 cmdLogY.Visible = false;
                 ratioDisplaySetting.Visible = false;
             }
-            else if (resultMode == ResultMode.Slope)
+            else if (resultMode == ResultMode.Graph)
             {
                 cmdR2Value.Visible = true;
                 cmdLogX.Visible = true;
@@ -180,7 +180,7 @@ namespace Modulus
             // area, so leaving OD mode blanks the bin.
             recycleBinImage = new Bitmap(Resource.ResourceImage("RecycleBin.png"));
             g.FillRectangle(new SolidBrush(System.Drawing.Color.FromArgb(192, 192, 192)), recyclyBinImgLeft, recycleBinImgTop, (recycleBinImage.Width + 10), (recycleBinImage.Height + 10));
-            if (Instrument.CurrentStatus.ResultMode == ResultMode.OD)
+            if (Instrument.CurrentStatus.ResultMode == ResultMode.Raw)
             {
                 g.DrawImage(recycleBinImage, recyclyBinImgLeft, recycleBinImgTop);
             }
@@ -200,7 +200,7 @@ namespace Modulus
             }
 
             // Hide Ratio btn if this was a single wavelength assay
-            if ((valuesPerWell == 2) && (displayProtocol.GetMultiplexProtocol(resultPanel.RunIndex).Type != OperationType.Focus))
+            if ((valuesPerWell == 2) && (displayProtocol.GetMultiplexProtocol(resultPanel.RunIndex).Type != OperationType.Dispense))
             {
                 ratioDisplaySetting.Visible = true;
                 cmdAbsCalc.SettingLocation = new Point(absCalcBtnLeft, scrollBtnTop);
@@ -214,7 +214,7 @@ namespace Modulus
 
         public void UpdateAbsMethod()
         {
-            if (displayProtocol.getMultiplexOperationType(resultPanel.RunIndex) == OperationType.ReadStep)
+            if (displayProtocol.getMultiplexOperationType(resultPanel.RunIndex) == OperationType.Absorbance)
             {
                 int valuesPerWell;
 
@@ -232,7 +232,7 @@ namespace Modulus
                     // and the control locked.
                     cmdAbsCalc.CurrentValueIndex = 0;
                     cmdAbsCalc.InActive = true;
-                    resultPanel.AbsCalcMethod = AbsCalc.OD;
+                    resultPanel.AbsCalcMethod = AbsCalc.AB;
                 }
                 else
                 {
@@ -261,7 +261,7 @@ namespace Modulus
                 (displayProtocol != null && (numberCols == 4)) ||
                 (displayProtocol != null && (numberCols == 6)) ||
                 (displayProtocol != null && (numberCols == 8)) ||
-                Instrument.CurrentStatus.ResultMode == ResultMode.Slope)
+                Instrument.CurrentStatus.ResultMode == ResultMode.Graph)
             {
                 resultPanel.FullPlate = true;
                 cmdFull.Visible = false;
@@ -358,25 +358,25 @@ namespace Modulus
             cmdResultColLeft = CreateButton("ScrollLeftNormal.png", "ScrollLeftDown.png", "ScrollLeftInactive.png",
                 location, "", cmdResultColLeft_Action);
             cmdResultColLeft.Repeat = true;
-            cmdResultColLeft.Activation = TouchButton.ActivationState.MouseUp;
+            cmdResultColLeft.Activation = TouchButton.ActivationState.OnRelease;
 
             location = new Point(colRightBtnLeft, scrollBtnTop);
             cmdResultColRight = CreateButton("ScrollRightNormal.png", "ScrollRightDown.png", "ScrollRightInactive.png",
                 location, "", cmdResultColRight_Action);
             cmdResultColRight.Repeat = true;
-            cmdResultColRight.Activation = TouchButton.ActivationState.MouseUp;
+            cmdResultColRight.Activation = TouchButton.ActivationState.OnRelease;
 
             location = new Point(rowScrollBtnLeft, rowUpBtnTop);
             cmdResultRowUp = CreateButton("ScrollUpNormal.png", "ScrollUpDown.png", "ScrollUpInactive.png",
                 location, "", cmdResultRowUp_Action);
             cmdResultRowUp.Repeat = true;
-            cmdResultRowUp.Activation = TouchButton.ActivationState.MouseUp;
+            cmdResultRowUp.Activation = TouchButton.ActivationState.OnRelease;
 
             location = new Point(rowScrollBtnLeft, rowDownBtnTop);
             cmdResultRowDown = CreateButton("ScrollDownNormal.png", "ScrollDownDown.png", "ScrollDownInactive.png",
                 location, "", cmdResultRowDown_Action);
             cmdResultRowDown.Repeat = true;
-            cmdResultRowDown.Activation = TouchButton.ActivationState.MouseUp;
+            cmdResultRowDown.Activation = TouchButton.ActivationState.OnRelease;
             UpdateColBtns();
             UpdateRowBtns();
 
@@ -580,7 +580,7 @@ namespace Modulus
                 // On a rejected change the pad goes back to the stored method, so the pad and the
                 // protocol stay in agreement.
                 curveFitPad.ActiveIndex = getCFActiveIndex(originalCF);
-                Instrument.MsgBox.MessageDialog("Curve Fitting", "Selected CF method is not compatible to the data", MessageBoxIcon.Error, Help.Keys.Multiplex);
+                Instrument.MsgBox.MessageDialog("Curve Fitting", "Selected CF method is not compatible to the data", MessageBoxIcon.Error, (int)Help.Keys.Multiplex);
             }
         }
 
@@ -702,7 +702,7 @@ namespace Modulus
             get
             {
                 //Ratio Data can only be shown if the displayed protocol is not the one currently being read            
-                return (Instrument.CurrentStatus.RunState != RunState.Reading) || (runningProtocol != displayProtocol);
+                return (Instrument.CurrentStatus.RunState != RunState.Running) || (runningProtocol != displayProtocol);
             }
         }
 
@@ -946,9 +946,9 @@ namespace Modulus
         //---------------------------------------------------------------------
         public void UpdateCFSettingControl()
         {
-            if (displayProtocol.GetMultiplexProtocol(resultPanel.RunIndex).Type == OperationType.Fluoro ||    
-                displayProtocol.GetMultiplexProtocol(resultPanel.RunIndex).Type == OperationType.Inject ||
-                displayProtocol.GetMultiplexProtocol(resultPanel.RunIndex).Type == OperationType.ReadStep)
+            if (displayProtocol.GetMultiplexProtocol(resultPanel.RunIndex).Type == OperationType.Fluorescence ||    
+                displayProtocol.GetMultiplexProtocol(resultPanel.RunIndex).Type == OperationType.Luminescence ||
+                displayProtocol.GetMultiplexProtocol(resultPanel.RunIndex).Type == OperationType.Absorbance)
             {
                 // Unhide the control
                 curveFitSetting.Visible = true;
@@ -1223,7 +1223,7 @@ namespace Modulus
             }
             else
             {
-                protocolInfo.Category = ProtocolCat.UserCreated;
+                protocolInfo.Category = ProtocolCat.User;
             }
 
             flashDirectory = Instrument.ProtocolFiles.GetFlashProtocolDirectory();
@@ -1451,7 +1451,7 @@ namespace Modulus
             // as an outlier.
             if ((includeOutlier == true) && (e.X > resultPanel.gridLeft) && (e.X < (resultPanel.gridLeft + resultPanel.Width)) &&
                (e.Y > resultPanel.gridTop) && (e.Y < resultPanel.Bottom) && (resultPanel.InWellMap(clickedWellRowIndex, clickedWellColIndex, resultPanel.RunIndex)) &&
-               (Instrument.CurrentStatus.ResultMode == ResultMode.OD) && woffset < resultPanel.Protocol.GetMultiplexProtocol(resultPanel.RunIndex).WellList.Count &&
+               (Instrument.CurrentStatus.ResultMode == ResultMode.Raw) && woffset < resultPanel.Protocol.GetMultiplexProtocol(resultPanel.RunIndex).WellList.Count &&
                resultPanel.Protocol.GetMultiplexProtocol(resultPanel.RunIndex).WellList[woffset].IsOutlier == true)
             {
                 DialogFrm dlg = new DialogFrm();
@@ -1482,8 +1482,8 @@ namespace Modulus
                     ProtocolSerializable protocol = list[i];
                     ExportHeader(writer, protocol, i);
 
-                    if (protocol.Type != OperationType.Incubate && protocol.Type != OperationType.Shake &&
-                        protocol.Type != OperationType.Prompt && protocol.Type != OperationType.Focus)
+                    if (protocol.Type != OperationType.Incubation && protocol.Type != OperationType.Shaking &&
+                        protocol.Type != OperationType.UserPrompt && protocol.Type != OperationType.Dispense)
                     {
                         // Incubate, Shake, Prompt and Focus steps have a header line only and no
                         // result tables.
@@ -1495,9 +1495,9 @@ namespace Modulus
                         {
                             ExportPlateResults(writer, protocol, bits);
                         }
-                        if ((protocol.Type == OperationType.ReadStep) || protocol.MultiReadsPerWell == true ||
+                        if ((protocol.Type == OperationType.Absorbance) || protocol.MultiReadsPerWell == true ||
                             (protocol.Kinetics == true) || (protocol.Inject[0] && protocol.Inject[1]
-                            && protocol.Type != OperationType.Focus))
+                            && protocol.Type != OperationType.Dispense))
                         {
                             ExportResults(writer, protocol, bits);
                         }
@@ -1533,7 +1533,7 @@ namespace Modulus
             string secondWaveLength;
             switch (protocol.Type)
             {
-                case OperationType.ReadStep:
+                case OperationType.Absorbance:
                     secondWaveLength = "";
                     if (protocol.WaveLengthCount[0] > 1)
                     {
@@ -1547,7 +1547,7 @@ namespace Modulus
                         GetWellScanning(protocol));
                     break;
 
-                case OperationType.Inject:
+                case OperationType.Luminescence:
                     if (protocol.Inject[0] == true)
                     {
                         writer.Write(RegionalSettings.RecordSeparator + string.Format("{0}µl per well (Injector 1) {1}sec", protocol.Volume[0], protocol.Delay[0]));
@@ -1564,7 +1564,7 @@ namespace Modulus
                     writer.Write("{0}{1} well plate{2}{3}", GetRepeats(protocol.RunCount), RegionalSettings.DecimalSeperator + " " + (((int)protocol.PlateColumns) * ((int)protocol.PlateRows)), GetWellScanning(protocol), GetWellKinetics(protocol));
                     break;
 
-                case OperationType.Fluoro:
+                case OperationType.Fluorescence:
                     writer.Write(RegionalSettings.RecordSeparator + string.Format("{0}", protocol.FluoroFilter));
 
                     if (protocol.Inject[0] == true)
@@ -1582,15 +1582,15 @@ namespace Modulus
                     writer.Write("{1} well plate{2}{3}", GetRepeats(protocol.RunCount), RegionalSettings.DecimalSeperator + " " + (((int)protocol.PlateColumns) * ((int)protocol.PlateRows)), GetWellScanning(protocol), GetWellKinetics(protocol));
                     break;
 
-                case OperationType.Shake:
+                case OperationType.Shaking:
                     writer.Write(RegionalSettings.RecordSeparator + "{0}secs {1} {2}", protocol.ShakeTime, protocol.ShakeIntensity, protocol.ShakeType);
                     break;
 
-                case OperationType.Incubate:
+                case OperationType.Incubation:
                     writer.Write(RegionalSettings.RecordSeparator + "{0}secs {1}°C", protocol.IncubateTime, protocol.IncubateTemp);
                     break;
 
-                case OperationType.Focus:
+                case OperationType.Dispense:
                     if (protocol.Inject[0] == true)
                     {
                         writer.Write(RegionalSettings.RecordSeparator + string.Format("{0}µl per well (Injector 1)", protocol.Volume[0]));
@@ -1605,7 +1605,7 @@ namespace Modulus
                     }
                     break;
 
-                case OperationType.Prompt:
+                case OperationType.UserPrompt:
                     writer.Write(RegionalSettings.RecordSeparator + protocol.PromptText);
                     break;
             }
@@ -1663,7 +1663,7 @@ namespace Modulus
         //---------------------------------------------------------------------
         private void ExportResultsTable(StreamWriter writer, ProtocolSerializable protocol, BitArray bits)
         {
-            if (protocol.Type == OperationType.ReadStep)
+            if (protocol.Type == OperationType.Absorbance)
             {
                 if (protocol.RunCount > 1)
                 {
@@ -1704,7 +1704,7 @@ namespace Modulus
 
             for (int run = 0; run < protocol.RunCount; run++)
             {
-                if ((protocol.Type == OperationType.ReadStep) && (protocol.RunCount > 1))
+                if ((protocol.Type == OperationType.Absorbance) && (protocol.RunCount > 1))
                 {
                     writer.Write(RegionalSettings.RecordSeparator + string.Format("Run {0}{1}{2}", run + 1, RegionalSettings.RecordSeparator + protocol.Ref1WaveLength1,
                         RegionalSettings.RecordSeparator + protocol.Ref2WaveLength1));
@@ -1724,7 +1724,7 @@ namespace Modulus
             int index = 0;
             // With repeated dual-wavelength reads, Result holds all first-wavelength values and
             // then all second-wavelength values.
-            bool doubleWaveReadRepeat = (protocol.Type == OperationType.ReadStep) && (protocol.RunCount > 1) && (protocol.WaveLengthCount[0] > 1);
+            bool doubleWaveReadRepeat = (protocol.Type == OperationType.Absorbance) && (protocol.RunCount > 1) && (protocol.WaveLengthCount[0] > 1);
             for (int r = 0; r < protocol.PlateRows; r = r + 1)
             {
                 for (int c = 0; c < protocol.PlateColumns; c = c + 1)
@@ -1801,7 +1801,7 @@ namespace Modulus
         //---------------------------------------------------------------------
         private void ExportMultiReadsPerWellAndKineticsResultsTable(StreamWriter writer, ProtocolSerializable protocol, BitArray bits)
         {
-            if (protocol.Type == OperationType.ReadStep)
+            if (protocol.Type == OperationType.Absorbance)
             {
                 writer.WriteLine(RegionalSettings.RecordSeparator + string.Format("{0}{1}", protocol.RefOnOff[0], RegionalSettings.RecordSeparator + protocol.Ref1WaveLength1));
                 writer.WriteLine(RegionalSettings.RecordSeparator + string.Format("{0}{1}", protocol.RefOnOff[1], RegionalSettings.RecordSeparator + protocol.Ref2WaveLength1));
@@ -1870,7 +1870,7 @@ namespace Modulus
 
             // Dual wavelength, or both injectors on (except for Focus), writes two plate tables,
             // one for read 0 and one for read 1.
-            if (protocol.WaveLengthCount[0] != 1 || protocol.Inject[0] && protocol.Inject[1] && protocol.Type != OperationType.Focus)
+            if (protocol.WaveLengthCount[0] != 1 || protocol.Inject[0] && protocol.Inject[1] && protocol.Type != OperationType.Dispense)
             {
                 action(writer, protocol, bits, 0);
                 action(writer, protocol, bits, 1);
@@ -1884,7 +1884,7 @@ namespace Modulus
         //---------------------------------------------------------------------
         private void ExportMultiRunPlateResultsTable(StreamWriter writer, ProtocolSerializable protocol, BitArray bits, int readNumber)
         {
-            if (protocol.Type == OperationType.ReadStep)
+            if (protocol.Type == OperationType.Absorbance)
             {
                 string waveLength = GetProtocolWaveLength(protocol, readNumber);
                 writer.WriteLine(RegionalSettings.RecordSeparator + string.Format("Read {0}{1}nm", readNumber +
@@ -1922,7 +1922,7 @@ namespace Modulus
                         if (bits[(r * protocol.PlateColumns) + c])
                         {
                             ArrayList results;
-                            if (protocol.Type == OperationType.ReadStep)
+                            if (protocol.Type == OperationType.Absorbance)
                             {
                                 // For a read step the plate table takes raw OD values; all other
                                 // step types take the computed Result values.
@@ -1933,7 +1933,7 @@ namespace Modulus
                                 results = protocol.WellList[index].Result;
                             }
                             writer.Write(RegionalSettings.RecordSeparator);
-                            if (protocol.Type == OperationType.ReadStep && protocol.WaveLengthCount[0] > 1)
+                            if (protocol.Type == OperationType.Absorbance && protocol.WaveLengthCount[0] > 1)
                             {
                                 if (readNumber == 0)
                                 {
@@ -1984,7 +1984,7 @@ namespace Modulus
         //---------------------------------------------------------------------
         private void ExportOneRunPlateResultsTable(StreamWriter writer, ProtocolSerializable protocol, BitArray bits, int readNumber)
         {
-            if (protocol.Type == OperationType.ReadStep)
+            if (protocol.Type == OperationType.Absorbance)
             {
                 string waveLength = GetProtocolWaveLength(protocol, readNumber);
                 writer.WriteLine(RegionalSettings.RecordSeparator + string.Format("Read {0}{1}nm", readNumber +
@@ -2011,10 +2011,10 @@ namespace Modulus
                 {
                     // Focus steps never print values, even for mapped wells. Because index does
                     // not advance for them, WellList is not read.
-                    if (bits[(r * protocol.PlateColumns) + c] && protocol.Type != OperationType.Focus)
+                    if (bits[(r * protocol.PlateColumns) + c] && protocol.Type != OperationType.Dispense)
                     {
                         ArrayList results;
-                        if (protocol.Type == OperationType.ReadStep)
+                        if (protocol.Type == OperationType.Absorbance)
                         {
                             results = protocol.WellList[index].OD;
                         }
@@ -2092,9 +2092,9 @@ namespace Modulus
 
         public void InstrumentRunStateChanged(InstrumentStatus newStatus)
         {
-            // Fit, ratio, notes and analysis controls are locked while reading and after reading
-            // completes.
-            ProtocolInActive(newStatus.RunState == RunState.ReadingComplete || newStatus.RunState == RunState.Reading);
+            // Fit, ratio, notes and analysis controls are locked while a run starts and while it
+            // reads.
+            ProtocolInActive(newStatus.RunState == RunState.StartingRun || newStatus.RunState == RunState.Running);
         }
 
         private void ProtocolInActive(bool state)

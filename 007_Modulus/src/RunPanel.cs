@@ -106,9 +106,9 @@ namespace Modulus
 
             // Only the kinetic trace view needs an explicit redraw here. Other result modes are
             // redrawn later by UpdatePanel through CalcGrid and the parent's Refresh.
-            if (Instrument.Instrument.CurrentStatus.ResultMode == ResultMode.KINETICTRACE)
+            if (Instrument.Instrument.CurrentStatus.ResultMode == ResultMode.Raw)
             {
-                resultPanel.DrawData(true, ResultMode.KINETICTRACE);
+                resultPanel.DrawData(true, ResultMode.Raw);
             }
             UpdatePanel();
         }
@@ -116,9 +116,9 @@ namespace Modulus
         {
             resultPanel.NextRun();
 
-            if (Instrument.Instrument.CurrentStatus.ResultMode == ResultMode.KINETICTRACE)
+            if (Instrument.Instrument.CurrentStatus.ResultMode == ResultMode.Raw)
             {
-                resultPanel.DrawData(true, ResultMode.KINETICTRACE);
+                resultPanel.DrawData(true, ResultMode.Raw);
             }
             UpdatePanel();
         }

@@ -189,11 +189,11 @@ namespace Modulus
 			switch (ActiveIndex)
 			{
 				case 0:
-					RunWizard.Protocol.GetCurrProtocolSerobj().SetWavelengthCount(Beltetro.Instrument.InjectorID.Injector1, 1);
+					RunWizard.Protocol.GetCurrProtocolSerobj().SetWavelengthCount(Beltetro.Instrument.InjectorID.Left, 1);
 					Result = Guide.Resources.GetString("single");
 					break;
 				case 1:
-					RunWizard.Protocol.GetCurrProtocolSerobj().SetWavelengthCount(Beltetro.Instrument.InjectorID.Injector1, 2);
+					RunWizard.Protocol.GetCurrProtocolSerobj().SetWavelengthCount(Beltetro.Instrument.InjectorID.Left, 2);
 					Result = Guide.Resources.GetString("dual");
 					break;
 			}
@@ -203,7 +203,7 @@ namespace Modulus
 		{
 			int index = 0;
 			// More than one wavelength selects the second option.
-			if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(Beltetro.Instrument.InjectorID.Injector1) > 1)
+			if (RunWizard.Protocol.GetCurrProtocolSerobj().GetWavelengthCount(Beltetro.Instrument.InjectorID.Left) > 1)
 				index = 1;
 			ActivateRadio(index);
 		}

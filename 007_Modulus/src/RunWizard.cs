@@ -1,7 +1,7 @@
 using System;
 using System.Resources;
 using System.Windows.Forms;
-using Modulus.RunProtocol;
+using Help = Beltetro.Instrument.Help;
 using Beltetro.Instrument;
 using UIControls;
 
@@ -197,8 +197,8 @@ namespace Modulus
 					else
 						ResetPage(injectorsPage);
 
-					bool inject0 = (Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Injector_1) == true); 
-					bool inject1 = (Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Injector_2) == true);
+					bool inject0 = (Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left) == true); 
+					bool inject1 = (Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Right) == true);
 					if (inject0 == true || inject1 == true) 
 					{
 						wizPages.Insert(pageIndex++,readingPage);				

@@ -4,7 +4,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Beltetro.Graphics;
 using Beltetro.Instrument;
 using UIControls;
 

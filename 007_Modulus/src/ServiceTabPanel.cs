@@ -64,7 +64,7 @@ namespace Modulus
 
 		private void Instrument_HeaterActivationChange()
 		{
-			 if(Beltetro.Instrument.Instrument.Status.HeaterState == HeaterState.Off)
+			 if(Beltetro.Instrument.Instrument.Status.HeaterState == HeaterState.Deactivated)
 			 {
 				cmdHeater.State = false;
 			 }
@@ -191,13 +191,13 @@ namespace Modulus
 					if(cmdHeater.State)
 					{
 						Beltetro.Instrument.Instrument.SetTemperature(Convert.ToSingle(cmdTargetTemp.Text));
-						Beltetro.Instrument.Instrument.HeaterStatus(HeaterState.On);
+						Beltetro.Instrument.Instrument.HeaterStatus(HeaterState.Activated);
 						Beltetro.Instrument.Instrument.TargetTemp = Convert.ToSingle(cmdTargetTemp.Text);
 					}
 					else
 					{
 						Beltetro.Instrument.Instrument.SetTemperature(0.0F);
-						Beltetro.Instrument.Instrument.HeaterStatus(HeaterState.Off);
+						Beltetro.Instrument.Instrument.HeaterStatus(HeaterState.Deactivated);
 					}
 				}
 				catch(InvalidOperationException)
@@ -210,7 +210,7 @@ namespace Modulus
 			}
 			// While only in the Connect state the heater cannot stay on, so the button is forced
 			// back off even after a successful call.
-			if(Beltetro.Instrument.Instrument.Status.RunState == RunState.Connect && cmdHeater.State)
+			if(Beltetro.Instrument.Instrument.Status.RunState == RunState.NotDetected && cmdHeater.State)
 			{
 				cmdHeater.State = false;
 			}
@@ -331,7 +331,7 @@ namespace Modulus
 			UIManager ui = UIManager.Instance();
 			Dialog dialog = ui.Dialog;
 			dialog.Modal = true;
-			dialog.Show("Delete Results", "Archived results deleted.", DialogButtons.Ok, null);
+			dialog.Show("Delete Results", "Archived results deleted.", DialogButtons.OK, null);
 		}
 
 		private void SaveResults( object sender, EventArgs e)
@@ -343,7 +343,7 @@ namespace Modulus
 			TouchButton cmdButton = new TouchButton();
 			cmdButton.SettingLocation = location;
 			cmdButton.Art = new TouchButtonArt(normalArt, downArt, "");
-			cmdButton.Activation = TouchButton.ActivationState.MouseDown;
+			cmdButton.Activation = TouchButton.ActivationState.OnPress;
 			cmdButton.Momentary = true;
 			cmdButton.SetFont(new Font("Tahoma", 14, FontStyle.Regular));
 			cmdButton.DownTextColor = Color.Black;
@@ -745,7 +745,7 @@ namespace Modulus
 		/// </summary>
 		public void InstrumentRunStateChanged(InstrumentStatus newStatus)
 		{
-			if(newStatus.RunState == RunState.Running || newStatus.RunState == RunState.PreRun)
+			if(newStatus.RunState == RunState.Running || newStatus.RunState == RunState.StartingRun)
 			{
 				if(cmdExternal != null)
 					cmdExternal.Visible = false;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using UIControls;
 using Beltetro;
 using Beltetro.Instrument;
-using Beltetro.Graphics;
 
 namespace Modulus
 {

@@ -53,7 +53,7 @@ namespace Modulus
                 if (hideComplete != value)
                 {
                     hideComplete = value;
-                    if (newStatus.RunState == RunState.Complete)
+                    if (newStatus.RunState == RunState.RunComplete)
                     {
                         // The redraw happens only when Complete is showing, since the flag changes
                         // nothing in any other state. g is set here because the draw helpers need
@@ -206,14 +206,14 @@ namespace Modulus
             {
                 switch (newStatus.RunState)
                 {
-                    case RunState.InReadyState:
+                    case RunState.Ready:
                         MonitorInReadyState(forceUpdate);
                         break;
 
-                    case RunState.Starting:
+                    case RunState.StartingRun:
                         MonitorHeater(true);
 
-                        if (newStatus.OperationType == OperationType.Lumo)
+                        if (newStatus.OperationType == OperationType.Luminescence)
                             MonitorPMTStatus(forceUpdate);
                         else
                             MonitorProgressBar(); // fluoro or abs run
@@ -237,7 +237,7 @@ namespace Modulus
                         MonitorHeater(true);
                         break;
 
-                    case RunState.Complete:
+                    case RunState.RunComplete:
                         if (hideComplete)
                             MonitorInReadyState(forceUpdate);
                         break;
@@ -447,7 +447,7 @@ namespace Modulus
             // and the event handler.
             Graphics newGraph = CreateGraphics();
 
-            if (Instrument.Status.HeaterState == HeaterState.Enabled)
+            if (Instrument.Status.HeaterState == HeaterState.Activated)
             {
                 float temp = Instrument.GetTemperature();
                 newGraph.FillRectangle(iconBrush, heaterIconLeft, iconTop, 26, 27);
@@ -480,19 +480,19 @@ namespace Modulus
 
             switch (newStatus.RunState)
             {
-                case RunState.NoInstrument:
+                case RunState.NotDetected:
                     DrawMessage(MessageLine.middle, noInstrumentMessage);
                     break;
 
-                case RunState.InReadyState:
+                case RunState.Ready:
                     DrawReadyState();
                     break;
 
-                case RunState.Starting:
+                case RunState.StartingRun:
                     DrawStartingState();
                     break;
 
-                case RunState.CheckingFirmware:
+                case RunState.Updating:
                     DrawMessage(MessageLine.middle, updatingMessage);
                     break;
 
@@ -504,7 +504,7 @@ namespace Modulus
                     DrawRunningState();
                     break;
 
-                case RunState.Complete:
+                case RunState.RunComplete:
                     if (hideComplete)
                         DrawReadyState();
                     else
@@ -558,7 +558,7 @@ namespace Modulus
 
                 switch (operationType)
                 {
-                    case OperationType.Abs:
+                    case OperationType.Absorbance:
                         if (newStatus.AbsAvailable)
                         {
                             DrawIcon(absIconBmp, iconTop, absIconLeft);
@@ -566,7 +566,7 @@ namespace Modulus
                         }
                         break;
 
-                    case OperationType.Lumo:
+                    case OperationType.Luminescence:
                         if (newStatus.LumoAvailable)
                         {
                             DrawIcon(lumoIconBmp, iconTop, lumoIconLeft);
@@ -574,7 +574,7 @@ namespace Modulus
                         }
                         break;
 
-                    case OperationType.Fluoro:
+                    case OperationType.Fluorescence:
                         if (newStatus.FluoroAvailable)
                         {
                             DrawIcon(fluoroIconBmp, iconTop, fluoroIconLeft);
@@ -587,7 +587,7 @@ namespace Modulus
             }
 
             // check PMT state for portable instruments, since could transition from ready state in mean time
-            if (newStatus.LumoAvailable && (operationType == OperationType.Lumo))
+            if (newStatus.LumoAvailable && (operationType == OperationType.Luminescence))
                 MonitorPMTStatus(forceUpdate);
         }
 
@@ -604,7 +604,7 @@ namespace Modulus
                         break;
 
                     case PMTState.Activating:
-                        if (newStatus.RunState == RunState.Starting)
+                        if (newStatus.RunState == RunState.StartingRun)
                         {
                             DrawMessage(MessageLine.top, startingMessage);
                         }
@@ -615,7 +615,7 @@ namespace Modulus
                         break;
 
                     case PMTState.Activated:
-                        if (newStatus.RunState == RunState.Starting)
+                        if (newStatus.RunState == RunState.StartingRun)
                         {
                             if (Instrument.GetRepeatRun)
                             {
@@ -655,7 +655,7 @@ namespace Modulus
                 spanRemaining = Instrument.ActivationSpan.Subtract(elapsedTimeSpan);
             }
 
-            if (newStatus.RunState == RunState.Starting)
+            if (newStatus.RunState == RunState.StartingRun)
             {
                 TimeSpan delaySpan = newStatus.DelayedRunStartTime.Subtract(DateTime.Now);
 
@@ -700,7 +700,7 @@ namespace Modulus
         {
             DrawRunningType(newStatus.OperationType);
 
-            if (((newStatus.OperationType == OperationType.Lumo) || (newStatus.OperationType == OperationType.Fluoro))
+            if (((newStatus.OperationType == OperationType.Luminescence) || (newStatus.OperationType == OperationType.Fluorescence))
                 && !Instrument.GetRepeatRun)
             {
                 // Lumo and fluoro runs take their delay in whole minutes from PreRunDelay. Repeat
@@ -709,7 +709,7 @@ namespace Modulus
                 maxDelaySpan = new TimeSpan(0, Instrument.CurrentProtocol.GetCurrProtocolSerobj().PreRunDelay, 0);
 
                 // start checking for PMT state changes for lumo run
-                if (newStatus.OperationType == OperationType.Lumo)
+                if (newStatus.OperationType == OperationType.Luminescence)
                     MonitorPMTStatus(true);
                 else
                     DrawMessage(MessageLine.middle, startingMessage);
@@ -785,15 +785,15 @@ namespace Modulus
         {
             switch (operationType)
             {
-                case OperationType.Lumo:
+                case OperationType.Luminescence:
                     DrawIcon(lumoIconBmp, iconTop, readerTypeIconLeft);
                     break;
 
-                case OperationType.Fluoro:
+                case OperationType.Fluorescence:
                     DrawIcon(fluoroIconBmp, iconTop, readerTypeIconLeft);
                     break;
 
-                case OperationType.Abs:
+                case OperationType.Absorbance:
                     DrawIcon(absIconBmp, iconTop, readerTypeIconLeft);
                     break;
             }

@@ -85,7 +85,7 @@ namespace Modulus
 		private TouchButton CreateTabButton(string label)
 		{
             TouchButton button = new TouchButton();
-            button.Activation = TouchButton.ActivationState.Down;
+            button.Activation = TouchButton.ActivationState.OnPress;
 			button.DownTextColor = Color.Black;
 			button.TextDownOffset = new Point(0, 1);
 			button.Momentary = false;

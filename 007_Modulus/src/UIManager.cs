@@ -76,8 +76,12 @@ namespace Modulus {
             FlashStateChanged += new EventHandler(softwareUpdate.FlashStatusHandler);
            
             sleepScreen = new SleepForm();
+            // The sleep timer's handlers call BeginInvoke on these forms from a pool thread, which
+            // needs their handles; the forms may not have been shown, so the handles are made here.
+            IntPtr handle = sleepScreen.Handle;
+            handle = mainForm.Handle;
             // set the first operation type
-            Beltetro.Instrument.Instrument.CurrentInfo.OperationType = Beltetro.Instrument.OperationType.Kinetic;
+            Beltetro.Instrument.Instrument.CurrentInfo.OperationType = Beltetro.Instrument.OperationType.Luminescence;
 
             // parameters if the protocols could not be restored... default protocols.
             // these need to be set because restorePrtotocol could set the current protocol to null.
@@ -133,18 +137,18 @@ namespace Modulus {
             // if inactive for too long, turn off the heater, turn off the pmt
             if (!Beltetro.Instrument.Instrument.Status.IsRunningScript)
             {
-                if (Beltetro.Instrument.Instrument.Status.HeaterState == Beltetro.Instrument.HeaterState.On)
+                if (Beltetro.Instrument.Instrument.Status.HeaterState == Beltetro.Instrument.HeaterState.Activated)
                 {
                     // The setpoint is zeroed before the heater is switched off.
                     Beltetro.Instrument.Instrument.SetTemperature(0f);
-                    Beltetro.Instrument.Instrument.ChangeHeaterState(Beltetro.Instrument.HeaterState.Off);
+                    Beltetro.Instrument.Instrument.ChangeHeaterState(Beltetro.Instrument.HeaterState.Deactivated);
 
                     // This handler may not run on the UI thread, so control updates are marshalled
                     // through BeginInvoke on the form.
                     this.mainForm.BeginInvoke(new EventHandler(this.UpdateHeaterButton));
                 }
 
-                if (Beltetro.Instrument.Instrument.Status.PMTState == Beltetro.Instrument.PMTState.On)
+                if (Beltetro.Instrument.Instrument.Status.PMTState == Beltetro.Instrument.PMTState.Activated)
                 {
                     Beltetro.Instrument.Instrument.ActivatePMT(false);
 
@@ -212,7 +216,7 @@ namespace Modulus {
 			Beltetro.LLC.Client.ConfigSettings.Application.Load();
 			RestoreProtocol();
 	
-			Beltetro.Instrument.Instrument.CurrentInfo.OperationType = (Beltetro.Instrument.OperationType)Beltetro.LLC.Client.ConfigSettings.Application.GetValue("UserInterface", "ReaderType", (int)Beltetro.Instrument.OperationType.Kinetic);
+			Beltetro.Instrument.Instrument.CurrentInfo.OperationType = (Beltetro.Instrument.OperationType)Beltetro.LLC.Client.ConfigSettings.Application.GetValue("UserInterface", "ReaderType", (int)Beltetro.Instrument.OperationType.Luminescence);
 			Beltetro.LLC.Client.ConfigSettings.Application.Save();
 		}
 		
@@ -226,9 +230,9 @@ namespace Modulus {
 			
 			string name = (string)Beltetro.LLC.Client.ConfigSettings.Application.GetValue("UserInterface", "LastProtocol", typeof(string));
 
-			Beltetro.Instrument.ProtocolCat category = (Beltetro.Instrument.ProtocolCat)Beltetro.LLC.Client.ConfigSettings.Application.GetValue("UserInterface", "LastProtocolCategory", (int)Beltetro.Instrument.ProtocolCat.Custom);
+			Beltetro.Instrument.ProtocolCat category = (Beltetro.Instrument.ProtocolCat)Beltetro.LLC.Client.ConfigSettings.Application.GetValue("UserInterface", "LastProtocolCategory", (int)Beltetro.Instrument.ProtocolCat.User);
 			
-			Beltetro.Instrument.OperationType type = (Beltetro.Instrument.OperationType)Beltetro.LLC.Client.ConfigSettings.Application.GetValue("UserInterface", "ReaderType", (int)Beltetro.Instrument.OperationType.Kinetic);
+			Beltetro.Instrument.OperationType type = (Beltetro.Instrument.OperationType)Beltetro.LLC.Client.ConfigSettings.Application.GetValue("UserInterface", "ReaderType", (int)Beltetro.Instrument.OperationType.Luminescence);
 
 			if((name == null) || (name == ""))
 			{
@@ -250,9 +254,9 @@ namespace Modulus {
 					switch(Beltetro.Instrument.Instrument.ProtocolFiles[0].GetCurrProtocolSerobj().Type)
 					{
 						// Use saved plate size for Read and Kinetic Protocols
-						case Beltetro.Instrument.OperationType.Read:
-						case Beltetro.Instrument.OperationType.Kinetic:
-						case Beltetro.Instrument.OperationType.DualRead:
+						case Beltetro.Instrument.OperationType.Absorbance:
+						case Beltetro.Instrument.OperationType.Luminescence:
+						case Beltetro.Instrument.OperationType.Fluorescence:
 							platePadCurveFit.UpdatePlate(platePadCurveFit.WellCount);
 						break;
 					}
@@ -336,7 +340,7 @@ namespace Modulus {
                 // recorded, so lastRunState and lastIsReadingState keep their old values and the
                 // change is seen again on the next tick once that condition clears; listeners are
                 // only notified after it clears.
-                if (!(Beltetro.Instrument.Instrument.Status.RunState == Beltetro.Instrument.RunState.Busy && Beltetro.Instrument.Instrument.Status.IsValidResult && Beltetro.Instrument.Instrument.SuspendSerialization))
+                if (!(Beltetro.Instrument.Instrument.Status.RunState == Beltetro.Instrument.RunState.StartingRun && Beltetro.Instrument.Instrument.Status.IsValidResult && Beltetro.Instrument.Instrument.SuspendSerialization))
                 {
                     lastRunState = currentRunState;
                     lastIsReadingState = currentIsReadingState;
@@ -514,10 +518,10 @@ namespace Modulus {
             foreach (Beltetro.Instrument.Protocol p in Beltetro.Instrument.Instrument.ProtocolFiles.Script)
             {
                 Beltetro.Instrument.OperationType type = p.GetCurrProtocolSerobj().Type;
-                if (type == Beltetro.Instrument.OperationType.DualRead
-                    || type == Beltetro.Instrument.OperationType.Kinetic
-                    || type == Beltetro.Instrument.OperationType.Read
-                    || type == Beltetro.Instrument.OperationType.Lumikinetic)
+                if (type == Beltetro.Instrument.OperationType.Fluorescence
+                    || type == Beltetro.Instrument.OperationType.Luminescence
+                    || type == Beltetro.Instrument.OperationType.Absorbance
+                    || type == Beltetro.Instrument.OperationType.Dispense)
                 {
                     Beltetro.Instrument.Instrument.UpdateProtocolInfo(p, plateRow, plateCol, wellMap, refWellMap);
                 }

@@ -95,7 +95,7 @@ namespace Modulus
         private void ldfUpdateOptions()
         {
             updateDialog = new DialogFrm();
-            updateDialog.Show(dialogTitle, "Update the firmware?", -1, DialogButtons.OkCancel,
+            updateDialog.Show(dialogTitle, "Update the firmware?", -1, DialogButtons.OKCancel,
                 new EventHandler(cmdUpdate_Action));
         }
 
@@ -143,7 +143,7 @@ namespace Modulus
                 ConfigSettings.Application.Save();
                 DialogFrm donotifyDialog = new DialogFrm();
                 donotifyDialog.Show(dialogTitle, "To start the firmware update, turn the instrument off, " +
-                    "remove USB memory stick, then turn the instrument on.", -1, DialogButtons.Alert,
+                    "remove USB memory stick, then turn the instrument on.", -1, DialogButtons.OK,
                     null);
             }
             else
@@ -165,8 +165,8 @@ namespace Modulus
         }
         public void FlashStatusHandler(object sender, EventArgs e)
         {
-            if (Beltetro.Instrument.Instrument.Status.RunState != RunState.RunInProgress &&
-                Beltetro.Instrument.Instrument.Status.RunState != RunState.UpdateInProgress)
+            if (Beltetro.Instrument.Instrument.Status.RunState != RunState.Running &&
+                Beltetro.Instrument.Instrument.Status.RunState != RunState.Updating)
             {
                 ConfirmUpdate(false);
             }
@@ -219,7 +219,7 @@ namespace Modulus
                 if (files.Length > 0)
                 {
                     updateDialog = new DialogFrm();
-                    updateDialog.Show(dialogTitle, "Copy protocol files?", -1, DialogButtons.OkCancel,
+                    updateDialog.Show(dialogTitle, "Copy protocol files?", -1, DialogButtons.OKCancel,
                         new EventHandler(cmdCopyProtocol_Action));
                 }
             }
@@ -239,7 +239,7 @@ namespace Modulus
                 string message = string.Format("Install software version {0}?", newVersion);
                 UIManager uiManager = UIManager.Instance();
                 updateDialog = new DialogFrm();
-                updateDialog.Show(dialogTitle, message, -1, DialogButtons.OkCancel,
+                updateDialog.Show(dialogTitle, message, -1, DialogButtons.OKCancel,
                     new EventHandler(cmdInstall_Action));
             }
         }
@@ -283,7 +283,7 @@ namespace Modulus
                 DirectoryInfo dir = new DirectoryInfo(FlashDrive.Root + @"\Promega\Protocol");
                 FileInfo[] files = dir.GetFiles("*");
                 ProtocolInfo protocolInfo = new ProtocolInfo();
-                protocolInfo.Category = ProtocolCat.Default;
+                protocolInfo.Category = ProtocolCat.Factory;
                 DirectoryInfo newDir = Beltetro.Instrument.Instrument.ProtocolFiles.GetProtocolDirectory(protocolInfo);
                 for (int i = 0; i < files.Length; ++i )
                 {

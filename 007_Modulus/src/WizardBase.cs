@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using UIControls;
 using Beltetro.Instrument;
+using Help = Beltetro.Instrument.Help;
 
 namespace Modulus
 {

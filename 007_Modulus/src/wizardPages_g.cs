@@ -39,8 +39,8 @@ namespace Modulus
                     // disable 384 plate selection in kenetic mode and injection mode
 
                     if ( RunWizard.Protocol.GetCurrProtocolSerobj().Kinetics ||
-                        RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(Beltetro.Instrument.InjectorID.injector1) ||
-                        RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(Beltetro.Instrument.InjectorID.injector2))
+                        RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(Beltetro.Instrument.InjectorID.Left) ||
+                        RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(Beltetro.Instrument.InjectorID.Right))
                     {
 						 // Index 3 is the 384-well radio because of the order of the AddRadio
 						 // calls. Time-course runs and runs using either injector may not use it,
@@ -166,23 +166,23 @@ namespace Modulus
 			switch (ActiveIndex)
 			{
 				case 0:
-					RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter = Beltetro.Instrument.FluorometerFP.uv;
+					RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter = Beltetro.Instrument.FluorometerFP.UV;
 					Result = Guide.Resources.GetString("uvFilter");
 					break;
 				case 1:
-					RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter = Beltetro.Instrument.FluorometerFP.blue;
+					RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter = Beltetro.Instrument.FluorometerFP.Blue;
 					Result = Guide.Resources.GetString("blueFilter");
 					break;
 				case 2:
-					RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter = Beltetro.Instrument.FluorometerFP.green;
+					RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter = Beltetro.Instrument.FluorometerFP.Green;
 					Result = Guide.Resources.GetString("greenFilter");
 					break;
 				case 3:
-					RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter = Beltetro.Instrument.FluorometerFP.red;
+					RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter = Beltetro.Instrument.FluorometerFP.Red;
 					Result = Guide.Resources.GetString("redFilter");
 					break;
 				case 4:
-					RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter = Beltetro.Instrument.FluorometerFP.custom;
+					RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter = Beltetro.Instrument.FluorometerFP.AFC;
 					Result = Guide.Resources.GetString("customFilter");
 					break;
 			} // switch
@@ -196,19 +196,19 @@ namespace Modulus
 			// saves uv unless the user picks another.
 			switch (RunWizard.Protocol.GetCurrProtocolSerobj().FluoroFilter)
 			{
-				case Beltetro.Instrument.FluorometerFP.uv:
+				case Beltetro.Instrument.FluorometerFP.UV:
 					index = 0;
 					break;
-				case Beltetro.Instrument.FluorometerFP.blue:
+				case Beltetro.Instrument.FluorometerFP.Blue:
 					index = 1;
 					break;
-				case Beltetro.Instrument.FluorometerFP.green:
+				case Beltetro.Instrument.FluorometerFP.Green:
 					index = 2;
 					break;
-				case Beltetro.Instrument.FluorometerFP.red:
+				case Beltetro.Instrument.FluorometerFP.Red:
 					index = 3;
 					break;
-				case Beltetro.Instrument.FluorometerFP.custom:
+				case Beltetro.Instrument.FluorometerFP.AFC:
 					index = 4;
 					break;
 				default:

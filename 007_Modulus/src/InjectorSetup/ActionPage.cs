@@ -48,17 +48,17 @@ namespace Modulus.InjectorSetup
 			switch(ActiveIndex)
 			{
 				case 0 :	// Priming
-					SetupWizard.Actions = ActionOptions.Prime ;
+					SetupWizard.Actions = ActionOptions.prime ;
 		            Result = SetupWizard.GetResString("prime");
 					break;
 
 				case 1 :	// Flushing
-					SetupWizard.Actions = ActionOptions.Flush ;
+					SetupWizard.Actions = ActionOptions.flush ;
 		            Result = SetupWizard.GetResString("flush");
 					break;
 
 				case 2 :	// Reverse purging
-					SetupWizard.Actions = ActionOptions.ReversePurge ;
+					SetupWizard.Actions = ActionOptions.purge ;
 		            Result = SetupWizard.GetResString("reversePurge");
 					break;
 			}

@@ -34,20 +34,20 @@ namespace Modulus.InjectorSetup {
       // Text and door button depend on the action the setup wizard just ran; other actions leave
       // both as they were.
       switch (SetupWizard.Actions) {
-        case ActionOptions.PRIME:
+        case ActionOptions.prime:
           BodyText = SetupWizard.GetResString("primeCompleted");
           cmdDoor.Visible = true;
           break;
-        case ActionOptions.FLUSH:
+        case ActionOptions.flush:
           cmdDoor.Visible = true;
-          if (SetupWizard.FlushType == FlushOptions.STANDARD) {
+          if (SetupWizard.FlushType == FlushOptions.standard) {
             BodyText = SetupWizard.GetResString("standardCompleted");
           }
           else {
             BodyText = SetupWizard.GetResString("customCompleted");
           }
           break;
-        case ActionOptions.PURGE:
+        case ActionOptions.purge:
           cmdDoor.Visible = false;
           BodyText = SetupWizard.GetResString("purgeCompleted");
           break;

@@ -78,7 +78,7 @@ namespace Modulus.InjectorSetup
 			{
 				DisplayPumpDialog();
 			}
-			else if(pumpState == RunState.Complete)
+			else if(pumpState == RunState.RunComplete)
 			{
 
 				// Setting the pump back to Ready makes the Complete state a one-shot, so the next
@@ -130,19 +130,19 @@ namespace Modulus.InjectorSetup
 			switch(SetupWizard.Actions)
 			{
 					// Display the next page which is Done...
-				case ActionOptions.Prime:
+				case ActionOptions.prime:
 					primeCompleted = true;
 					break;
-				case ActionOptions.Flush:
+				case ActionOptions.flush:
 					// A standard flush has one flag per liquid step; sub-pages 1 to 4 map to flags
 					// 0 to 3, so sub-page 3 (second water) sets flag 2. Sub-page 0 is the tray
 					// step and never starts the pump.
-					if(SetupWizard.FlushType == FlushOptions.Standard)
+					if(SetupWizard.FlushType == FlushOptions.standard)
 						stdFlushCompleted[SubPageIndex-1] = true;
 					else
 						customFlushesCompleted++;
 					break;
-				case ActionOptions.Purge:
+				case ActionOptions.purge:
 					purgeCompleted = true;
 					break;
 			}
@@ -158,11 +158,11 @@ namespace Modulus.InjectorSetup
 			{
 				switch(SetupWizard.Actions)
 				{
-					case ActionOptions.Prime:
+					case ActionOptions.prime:
 						return Keys.PumpPrime;
-					case ActionOptions.Flush:
+					case ActionOptions.flush:
 						return Keys.PumpFlush;
-					case ActionOptions.Purge:
+					case ActionOptions.purge:
 						return Keys.PumpPurge;
 					default:
 						return Keys.PressInjectors;
@@ -239,15 +239,15 @@ namespace Modulus.InjectorSetup
 				string titleRes;
 				switch(SetupWizard.Actions)
 				{
-					case ActionOptions.Prime:
+					case ActionOptions.prime:
 						resPrefix = "priming";
 						titleRes = "injectorPrime";
 						break;
-					case ActionOptions.Flush:
+					case ActionOptions.flush:
 						resPrefix = "flushing";
 						titleRes = "injectorFlush";
 						break;
-					case ActionOptions.Purge:
+					case ActionOptions.purge:
 						resPrefix = "purging";
 						titleRes = "injectorPurge";
 						break;
@@ -260,13 +260,13 @@ namespace Modulus.InjectorSetup
 				string msgString;
 				switch(SetupWizard.Injectors)
 				{
-					case InjectorOptions.Injector1:
+					case InjectorOptions.injector1:
 						msgString = SetupWizard.GetResString(resPrefix+"Injector1");
 						break;
-					case InjectorOptions.Injector2:
+					case InjectorOptions.injector2:
 						msgString = SetupWizard.GetResString(resPrefix+"Injector2");
 						break;
-					case InjectorOptions.Both:
+					case InjectorOptions.bothInjectors:
 						msgString = SetupWizard.GetResString(resPrefix+"BothInjectors");
 						break;
 					default:
@@ -289,7 +289,7 @@ namespace Modulus.InjectorSetup
 			// chosen count.
 			int numFlushes = 0;
 			// a custom flush uses the chosen number of cycles
-			if(SetupWizard.FlushType == FlushOptions.Custom)
+			if(SetupWizard.FlushType == FlushOptions.custom)
 				numFlushes = SetupWizard.FlushCycles;
 
 			Beltetro.Instrument.Instrument.StartPumpSequence(SetupWizard.Injectors, SetupWizard.Actions, numFlushes, new PumpCallback(PumpProgress));
@@ -370,16 +370,16 @@ namespace Modulus.InjectorSetup
 
 			switch(SetupWizard.Actions)
 			{
-				case ActionOptions.Prime:
+				case ActionOptions.prime:
 					ConfigurePrimePage();
 					return;
-				case ActionOptions.Flush:
-					if(SetupWizard.FlushType == FlushOptions.Standard)
+				case ActionOptions.flush:
+					if(SetupWizard.FlushType == FlushOptions.standard)
 						ConfigureStandardFlushPage();
 					else
 						ConfigureCustomFlushPage();
 					return;
-				case ActionOptions.Purge:
+				case ActionOptions.purge:
 					BodyText = SetupWizard.GetResString("purgeMessage");
 					DisplayLongPumpButton("reversePurge");
 					// Next stays hidden until a purge has been done, so purge cannot be passed
@@ -525,7 +525,7 @@ namespace Modulus.InjectorSetup
 		{
 			switch(SetupWizard.Actions)
 			{
-				case ActionOptions.Prime:
+				case ActionOptions.prime:
 					subTitles = new string[1];
 					subTitles[0] = SetupWizard.GetResString("prime");
 					// The sub-page count must match the cases in the matching Configure method:
@@ -533,9 +533,9 @@ namespace Modulus.InjectorSetup
 					// (tray, cycles, flush).
 					subPageCount = 2;
 					break;
-				case ActionOptions.Flush:
+				case ActionOptions.flush:
 					subTitles = new string[1];
-					if(SetupWizard.FlushType == FlushOptions.Standard)
+					if(SetupWizard.FlushType == FlushOptions.standard)
 					{
 						subTitles[0] = SetupWizard.GetResString("standardFlush");
 						subPageCount = 5;
@@ -546,7 +546,7 @@ namespace Modulus.InjectorSetup
 						subPageCount = 3;
 					}
 					break;
-				case ActionOptions.Purge:
+				case ActionOptions.purge:
 					// Purge has no sub-pages; its result is set in GetSubTitles.
 					subPageCount = 0;
 					break;
@@ -558,11 +558,11 @@ namespace Modulus.InjectorSetup
 			string result = string.Empty;
 			switch(SetupWizard.Actions)
 			{
-				case ActionOptions.Prime:
+				case ActionOptions.prime:
 					result = SetupWizard.GetResString("prime");
 					break;
-				case ActionOptions.Flush:
-					if(SetupWizard.FlushType == FlushOptions.Standard)
+				case ActionOptions.flush:
+					if(SetupWizard.FlushType == FlushOptions.standard)
 						result = SetupWizard.GetResString("standardFlush");
 					else
 						result = SetupWizard.GetResString("customFlush");
@@ -575,15 +575,15 @@ namespace Modulus.InjectorSetup
 		{
 			switch(SetupWizard.Actions)
 			{
-				case ActionOptions.Prime:
+				case ActionOptions.prime:
 					subValues = new string[1][];
 					subValues[0] = new string[2];
 					subValues[0][0] = SetupWizard.GetResString("tray");
 					subValues[0][1] = SetupWizard.GetResString("prime");
 					break;
-				case ActionOptions.Flush:
+				case ActionOptions.flush:
 					subValues = new string[1][];
-					if(SetupWizard.FlushType == FlushOptions.Standard)
+					if(SetupWizard.FlushType == FlushOptions.standard)
 					{
 						// The five entries follow sub-pages 0 to 4 of the standard flush in order.
 						subValues[0] = new string[5];
@@ -601,7 +601,7 @@ namespace Modulus.InjectorSetup
 						subValues[0][2] = SetupWizard.GetResString("flush");
 					}
 					break;
-				case ActionOptions.Purge:
+				case ActionOptions.purge:
 					subValues = null;
 					break;
 			}
@@ -632,11 +632,11 @@ namespace Modulus.InjectorSetup
 			
 			switch(SetupWizard.Actions)
 			{
-				case ActionOptions.Prime:
+				case ActionOptions.prime:
 					return subTitles;
-				case ActionOptions.Flush:
+				case ActionOptions.flush:
 					return subTitles;
-				case ActionOptions.Purge:
+				case ActionOptions.purge:
 					// Result is updated each time the subtitles are asked for, so the summary
 					// shows whether purge was actually run.
 					if(purgeCompleted)

@@ -16,9 +16,9 @@ namespace Modulus.InjectorSetup
 	/// </summary>
 	public class SetupWizard : WizardBase
 	{
-		public static InjectorOptions Injectors = InjectorOptions.NONE;
-		public static ActionOptions Actions = ActionOptions.NONE;
-		public static FlushOptions FlushType = FlushOptions.STANDARD;
+		public static InjectorOptions Injectors = InjectorOptions.injector1;
+		public static ActionOptions Actions = ActionOptions.prime;
+		public static FlushOptions FlushType = FlushOptions.standard;
 		public static int FlushCycles = 3;
 
 		/// <summary>
@@ -142,13 +142,16 @@ namespace Modulus.InjectorSetup
 		/// </summary>
 		protected override void PageChanged()
 		{
-			if (Actions == ActionOptions.PRIME)
+			if (Actions == ActionOptions.prime)
 			{
 				// The check stops the page being inserted twice on later page changes.
 				if (wizPages[3] != sequencePage)
 					wizPages.Insert(3, sequencePage);
 			}
 			else wizPages.Remove(sequencePage);
+			// The injectors page's radios (none, injector 1, injector 2, both) sit one above the
+			// InjectorOptions values that the pump page sends.
+			Injectors = (InjectorOptions)(injectorsPage.ActiveIndex - 1);
 
 			base.PageChanged();
 		}
@@ -202,11 +205,11 @@ namespace Modulus.InjectorSetup
 			switch (ActiveIndex)
 			{
 				case 0: 
-					SetupWizard.FlushType = FlushOptions.STANDARD;
+					SetupWizard.FlushType = FlushOptions.standard;
 					Result = SetupWizard.GetResString("standardFlush");
 					break;
 				case 1: 
-					SetupWizard.FlushType = FlushOptions.CUSTOM;
+					SetupWizard.FlushType = FlushOptions.custom;
 					Result = SetupWizard.GetResString("customFlush");
 					break;
 			}

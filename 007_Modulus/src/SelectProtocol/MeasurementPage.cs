@@ -2,7 +2,7 @@ using System.Windows.Forms;
 using UIControls;
 using Beltetro.Instrument;
 using Beltetro.LLC.Client;
-using Beltetro.Instrument.Help;
+using Help = Beltetro.Instrument.Help;
 
 namespace Modulus.SelectProtocol
 {

@@ -2,9 +2,9 @@ namespace Modulus.SelectProtocol
 {
     using System.Windows.Forms;
 
-    using Guide;
+    using static Guide;
     using Beltetro.Instrument;
-    using Beltetro.Instrument.Help;
+    using Help = Beltetro.Instrument.Help;
     using UIControls;
 
     public class ProtocolPage : WizardPage

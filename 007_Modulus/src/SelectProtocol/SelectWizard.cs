@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using UIControls;
 using Modulus.SelectProtocol;
 using Beltetro.Instrument;
+using Help = Beltetro.Instrument.Help;
 
 namespace Modulus.SelectProtocol
 {

@@ -20,7 +20,14 @@ namespace Beltetro.Instrument
             StartStopRun, InjectorCare, ChangeStoredProtocols, FluNotIn, LumNotIn, AbsNotIn, ErrorNoFilter, 
             ErrorWrongFilter, PMTact, CFMethodNotCompatible, FieldHasZeroValue, WillResetWellMap,
             InjectorWizard, InjectorRetrieval, InjectorPrime, InjectorFlush, ResultsDisplay, Results,
-            USBIcon, USBPort, Tools, Home
+            USBIcon, USBPort, Tools, Home,
+            // Keys the screens open; added after the ones above, which keep their values.
+            About, ActionOptions, GUIDE_PROTOCOL_F, GUIDE_PROTOCOL_U, LoadProtocol, LoadProtocolFactory,
+            LoadResults, Main, Multiplex, PressInjectors, PrimePumps, PumpFlush, PumpPrime, PumpPurge,
+            ReadProtocol, ReaderTypeAbs, ReaderTypeFlo, ReaderTypeLum, RunWizardMainScreen, SWFlash,
+            SWResults, SetupGuide, StaticRead3C, StaticRead3D, WELCOME, WellFormatSelection, WellSelection,
+            READERTYPE, MULTIREADS, PLATEFORMAT, DARKADAPT, WAVELENGTH, FILTERS, COMPOUNDS, READ,
+            PLATEWIZARD, FINISH, FINISH_ABSORBANCE, FINISH_FLUORESCENCE, FINISH_LUMINESCENCE, SELECTPROTOCOL
         }
 
 

@@ -1,0 +1,48 @@
+using System.Reflection;
+using System.Windows.Forms;
+using InstrumentTests;
+using Modulus.Tests.Controls;
+using Xunit;
+using Instr = Beltetro.Instrument.Instrument;
+
+namespace Modulus.Tests.Program
+{
+	/// <summary>
+	/// The program's start as App.Main does it, on the simulator that the flash-drive settings
+	/// choose: the UIManager builds every screen, the Guide is the start page, and Instrument
+	/// Control opens Form1 on its Read tab.
+	/// </summary>
+	[Collection("Instrument")]
+	public class StartTests
+	{
+		[Fact]
+		public void StartBuildsTheGuideAndInstrumentControlOpensForm1()
+		{
+			Rig.Prepare();
+			Instr.Initialize();
+			UIManager ui = UIManager.Instance();
+			ui.Initialize();
+			Instr.StartForm = ui.StartForm;
+			Guide guide = Assert.IsType<Guide>(ui.StartForm);
+			try
+			{
+				guide.Show();
+				Assert.False(ui.mainForm.Visible);
+				typeof(Guide).GetMethod("cmdInstCtrl_Action", BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(guide, new object[] { null, null });
+				Assert.True(ui.mainForm.Visible);
+				Assert.False(guide.Visible);
+				Assert.True(Touch.Part<ReadTabPanel>(ui.mainForm, "readTabPanel").Visible);
+				Assert.False(Touch.Part<ResultsTabPanel>(ui.mainForm, "resultsTabPanel").Visible);
+			}
+			finally
+			{
+				// Left running, the status timer would drain the results of the instrument tests.
+				((Timer)typeof(UIManager).GetField("statusTimer", BindingFlags.NonPublic | BindingFlags.Instance)
+					.GetValue(ui)).Enabled = false;
+				ui.mainForm.Hide();
+				guide.Hide();
+			}
+		}
+	}
+}
