@@ -18,11 +18,7 @@ namespace Modulus.Tests.Program
 		[Fact]
 		public void StartBuildsTheGuideAndInstrumentControlOpensForm1()
 		{
-			Rig.Prepare();
-			Instr.Initialize();
-			UIManager ui = UIManager.Instance();
-			ui.Initialize();
-			Instr.StartForm = ui.StartForm;
+			UIManager ui = Screens.Start();
 			Guide guide = Assert.IsType<Guide>(ui.StartForm);
 			try
 			{
@@ -37,9 +33,7 @@ namespace Modulus.Tests.Program
 			}
 			finally
 			{
-				// Left running, the status timer would drain the results of the instrument tests.
-				((Timer)typeof(UIManager).GetField("statusTimer", BindingFlags.NonPublic | BindingFlags.Instance)
-					.GetValue(ui)).Enabled = false;
+				Screens.StatusTimer(false);
 				ui.mainForm.Hide();
 				guide.Hide();
 			}
