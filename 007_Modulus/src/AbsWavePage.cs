@@ -78,9 +78,9 @@ namespace Modulus {
 
     private void wavelengthA_Action(object sender, UIControls.SettingControl.LimitsEventArgs e) {
       UIManager ui = UIManager.Instance();
-      // Custom A is kept as text in element 1 of WaveLength1; B goes to WaveLength2 in the same
-      // way.
-      RunWizard.Protocol.GetCurrProtocolSerobj().WaveLength1[1] = wavelengthA.CurrentValue.ToString();
+      // A custom value is kept as text in element 1 of the wavelength it is chosen for (sub page 0:
+      // WaveLength1, sub page 1: WaveLength2), where the Read tab looks for it; B the same way.
+      (SubPageIndex == 0 ? RunWizard.Protocol.GetCurrProtocolSerobj().WaveLength1 : RunWizard.Protocol.GetCurrProtocolSerobj().WaveLength2)[1] = wavelengthA.CurrentValue.ToString();
       ui.wavelengthLimitMessage(e);
     }
 
@@ -97,7 +97,7 @@ namespace Modulus {
       return wavelengthB;
     }
     private void wavelengthB_Action(object sender, UIControls.SettingControl.LimitsEventArgs e) {
-      RunWizard.Protocol.GetCurrProtocolSerobj().WaveLength2[1] = wavelengthB.CurrentValue.ToString();
+      (SubPageIndex == 0 ? RunWizard.Protocol.GetCurrProtocolSerobj().WaveLength1 : RunWizard.Protocol.GetCurrProtocolSerobj().WaveLength2)[1] = wavelengthB.CurrentValue.ToString();
     }
 
     protected override bool SaveSetting(int index) {
