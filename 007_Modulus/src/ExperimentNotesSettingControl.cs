@@ -61,12 +61,12 @@ namespace Modulus
                 // rewrites the saved result file, and other mode updates protocol objects in
                 // memory only.
                 dialog.Show("Experiment Notes", "",
-                    DialogButtons.YesNo, new EventHandler(cmdEditNotes_Action));
+                    DialogButtons.OKCancel, new EventHandler(cmdEditNotes_Action));
             }
             else
             {
                 dialog.Show("Experiment Notes", "",
-                    DialogButtons.YesNo, new EventHandler(cmdSaveNotes_Action));
+                    DialogButtons.OKCancel, new EventHandler(cmdSaveNotes_Action));
             }
 
         }

@@ -71,7 +71,7 @@ namespace Modulus
                     editDialog.EditText = Instrument.Instrument.CurrentInfo.Name;
                     editDialog.OKLabel = "Save";
                     editDialog.Show("Save Protocol As", "",
-                        DialogButtons.YesNo,
+                        DialogButtons.OKCancel,
                         new EventHandler(cmdSaveName_Action));
                     break;
 

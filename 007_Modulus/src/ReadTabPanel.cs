@@ -1052,6 +1052,7 @@ namespace Modulus
 
 				// The drag image is removed first, whatever kind of drop follows.
 				Parent.Controls.Remove(picturebox);
+				picturebox = null;
 				Point operationTypeBtnLocation = GetOperationTypeBtnLocation();
 
 				// e is relative to this palette button. The panel bounds are shifted by the
@@ -1154,6 +1155,7 @@ namespace Modulus
 						Instrument.ProtocolFiles.Script.RemoveAt(DraggedButtonIdx);
 						Instrument.ProtocolFiles.Script.Insert(DroppedButtonIdx + 1, draggedProtocol);
 					}
+					Instrument.CurrentInfo.ProtocolIndex = Instrument.ProtocolFiles.Script.IndexOf(draggedProtocol);
 
 					Control readTabPanel = Parent.Parent;
 					// The scroll position is read before UpdateScriptingList rebuilds the buttons
@@ -1169,7 +1171,7 @@ namespace Modulus
 					}
 					else
 					{
-						((ScriptButton)((ReadTabPanel)(readTabPanel)).scriptingPanel.Controls[DroppedButtonIdx]).State = true;
+						((ScriptButton)((ReadTabPanel)(readTabPanel)).scriptingPanel.Controls[Instrument.CurrentInfo.ProtocolIndex]).State = true;
 					}
 				}
 

@@ -62,6 +62,11 @@ namespace Modulus.Tests.Controls
 		}
 
 		/// <summary>
+		/// The message of the last dialog form answered by AnswerNextDialog.
+		/// </summary>
+		public static string Answered;
+
+		/// <summary>
 		/// Presses the labelled button of the next modal dialog form that opens.
 		/// </summary>
 		public static void AnswerNextDialog(string label)
@@ -73,6 +78,7 @@ namespace Modulus.Tests.Controls
 				DialogFrm frm = Application.OpenForms.OfType<DialogFrm>().FirstOrDefault(d => d.Visible);
 				if (frm == null) return;
 				timer.Stop();
+				Answered = frm.DialogControl.Message;
 				Tap(Button(frm, label));
 			};
 			timer.Start();
