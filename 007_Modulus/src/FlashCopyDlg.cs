@@ -49,7 +49,7 @@ namespace Modulus
 			MessageLabel.ForeColor = System.Drawing.Color.Black;
 			// The Yes button is relabelled "Copy All Files" and No becomes "OK". dialogAction
 			// receives the user's choice.
-			Show("Copy Results", "Copy this file to USB flash drive", 32, UIControls.DialogButtons.OKCancel, dialogAction);
+			Show("Copy Results", "Copy this file to USB flash drive", 32, UIControls.DialogButtons.YesNoCancel, dialogAction);
 		}
 	}
 }

@@ -110,7 +110,7 @@ namespace Modulus
             {
                 string message = String.Format("Permanently delete selected results?\n" +
                                                "Hint: To delete multiple files at one time, press the multi select button.");
-                confirmDlg.Show("Confirm Delete", message, DialogButtons.YesNo,
+                confirmDlg.Show("Confirm Delete", message, DialogButtons.OKCancel,
                                 new EventHandler(DeleteFile));
                 // The pad stays disabled until DeleteFile runs from the dialog callback, which
                 // turns it back on.
@@ -131,7 +131,7 @@ namespace Modulus
                 multiModeDlg.MessageFont = new Font("Tahoma", 14, FontStyle.Regular);
                 multiModeDlg.Show("Multi Select Mode", "Entering Multi Select mode. "
                     + "Highlight multiple files to save or delete."
-                    + "De-select the multi selection button to exit multi select mode", DialogButtons.YesNo,
+                    + "De-select the multi selection button to exit multi select mode", DialogButtons.OKCancel,
                  new EventHandler(SelectMultiMode));
 
                 return;
@@ -224,7 +224,7 @@ namespace Modulus
 		{
             try
             {
-                // The pad is re-enabled before the result is checked, so a No answer or a failed
+                // The pad is re-enabled before the result is checked, so a Cancel answer or a failed
                 // delete also restores it.
                 this.EnablePad(true);
                 if (this.confirmDlg.DialogResult == DialogResult.OK)

@@ -1579,7 +1579,7 @@ namespace Modulus
                         }
                         writer.Write(string.Format(" {0}µl per well (Injector 2) {1}sec", protocol.Volume[1], protocol.Delay[1]));
                     }
-                    writer.Write("{1} well plate{2}{3}", GetRepeats(protocol.RunCount), RegionalSettings.DecimalSeperator + " " + (((int)protocol.PlateColumns) * ((int)protocol.PlateRows)), GetWellScanning(protocol), GetWellKinetics(protocol));
+                    writer.Write("{0}{1} well plate{2}{3}", GetRepeats(protocol.RunCount), RegionalSettings.DecimalSeperator + " " + (((int)protocol.PlateColumns) * ((int)protocol.PlateRows)), GetWellScanning(protocol), GetWellKinetics(protocol));
                     break;
 
                 case OperationType.Shaking:

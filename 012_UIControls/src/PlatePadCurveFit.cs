@@ -695,7 +695,7 @@ namespace UIControls
             switch (WellCount)
             {
                 case 6:
-                    SelectionPlate.ResetWellMap = "EE";
+                    SelectionPlate.ResetWellMap = "00";
                     break;
                 case 12:
                     SelectionPlate.ResetWellMap = "000";
