@@ -89,6 +89,14 @@ namespace Modulus
 	            return resultsTabPanel.HelpKey;
 	        }
 	    }
+
+	    public ResultsTabPanel ResultsTab
+	    {
+	        get
+	        {
+	            return resultsTabPanel;
+	        }
+	    }
 	    
 	    private bool readPanelActivated = true;
         private string fileExtension = ".xml";

@@ -279,7 +279,7 @@ namespace Modulus
 			
 			if(dialogFrm.DialogResult == DialogResult.Yes)
 			{
-				ResultsTabPanel resultsTab = new ResultsTabPanel(Parent);
+				ResultsTabPanel resultsTab = ((Form1)Parent).ResultsTab;
 				resultsTab.deleteOnServiceTab = true;
 				resultsTab.copyAll = true;
 				UIManager ui = UIManager.Instance();
@@ -291,6 +291,7 @@ namespace Modulus
 					DeleteArchiveFiles();
 					ShowDeleteComplete();
 				}
+				resultsTab.deleteOnServiceTab = false;
 			}
 			else 
 			{
@@ -381,7 +382,8 @@ namespace Modulus
 			Uri exe = new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase);
 			// get directory of .exe assembly
 			string dir = Path.GetDirectoryName(exe.LocalPath);
-			DirectoryInfo soft_root = new DirectoryInfo(dir + AppConstants.LogsPath);
+			// the logs folder only exists once log4net has written to it; without it there are no logs to copy
+			DirectoryInfo soft_root = Directory.CreateDirectory(dir + AppConstants.LogsPath);
 			FileInfo[] logArray = soft_root.GetFiles("EventLog*");
 
 			FileInfo configSettings = new FileInfo(Path.Combine(Beltetro.LLC.Client.ConfigSettings.ConfigPath, "ConfigSettings.xml"));

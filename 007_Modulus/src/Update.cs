@@ -80,7 +80,8 @@ namespace Modulus
 
         public FileInfo[] GetLDFFiles()
         {
-            DirectoryInfo dir = new DirectoryInfo(ConfigSettings.ConfigPath);
+            // an empty ConfigPath is the current directory
+            DirectoryInfo dir = new DirectoryInfo(Path.Combine(ConfigSettings.ConfigPath, "."));
             FileInfo[] ldfList = dir.GetFiles("*.ldf");
             if (ldfList.Length > 0)
             {
@@ -159,7 +160,7 @@ namespace Modulus
             FileInfo[] ldfList = GetUSBLDFFiles();
             for (int i = 0; i < ldfList.Length; i++)
             {
-                string newLocation = configPath + @"\" + ldfList[i].Name;
+                string newLocation = Path.Combine(configPath, ldfList[i].Name);
                 ldfList[i].CopyTo(newLocation, true);
             }
         }

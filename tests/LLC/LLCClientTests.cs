@@ -57,7 +57,7 @@ namespace LLCTests
 			Rig.WaitFor(() => Instr.Config != null && Instr.Status.RunState == RunState.Ready && !Instr.Busy);
 		}
 
-		static Reader Start(Reader reader = null)
+		internal static Reader Start(Reader reader = null)
 		{
 			reader = reader ?? new Reader();
 			reader.Start(Port());
