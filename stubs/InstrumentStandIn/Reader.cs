@@ -101,6 +101,11 @@ namespace InstrumentStandIn
 		/// </summary>
 		public List<float> Readings = new List<float>();
 
+		/// <summary>
+		/// The pump strokes taken, as pump, action and volume ("3 A 300").
+		/// </summary>
+		public List<string> Strokes = new List<string>();
+
 		public Reader()
 		{
 			foreach (object o in new object[] { llc, instrum, oint, opmode, plateMove, plateRef, plateDet, new RESULT(), exception,
@@ -440,6 +445,7 @@ namespace InstrumentStandIn
 				}
 				if (a == 'I')
 					pumpsInitialized = true;
+				Strokes.Add(ix + " " + a + " " + volume);
 				yield return null;
 			}
 		}

@@ -119,6 +119,8 @@ namespace InstrumentTests
 		public void HelpShowsTheTopicOfTheKey()
 		{
 			string file = Path.Combine(Path.GetDirectoryName(typeof(Help).Assembly.Location), "gen_hlp.txt");
+			// The program's help topics, copied beside the tests, are put back afterwards.
+			string topics = File.ReadAllText(file);
 			File.WriteAllText(file, "preamble\n<HEADER> Intro\n<KEY>Home\nShort line\n<HEADER>Second\n<KEY>PMTact\ntext\n<END>\n<HEADER>Ignored\n");
 			try
 			{
@@ -131,7 +133,7 @@ namespace InstrumentTests
 			}
 			finally
 			{
-				File.Delete(file);
+				File.WriteAllText(file, topics);
 			}
 		}
 	}

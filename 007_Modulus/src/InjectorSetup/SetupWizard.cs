@@ -75,7 +75,7 @@ namespace Modulus.InjectorSetup
 
 
 		/// <summary>
-		/// The sequence page is not added here; PageChanged inserts it only for priming.
+		/// The sequence page is not added here; PageChanged inserts it only for flushing.
 		/// </summary>
 		protected override void CreatePages()
 		{
@@ -138,11 +138,11 @@ namespace Modulus.InjectorSetup
 		}
 		/// <summary>
 		/// Keeps the sequence page at index 3, before the pump page, only while the action is
-		/// PRIME; this must run before the base moves pages.
+		/// FLUSH; this must run before the base moves pages.
 		/// </summary>
 		protected override void PageChanged()
 		{
-			if (Actions == ActionOptions.prime)
+			if (Actions == ActionOptions.flush)
 			{
 				// The check stops the page being inserted twice on later page changes.
 				if (wizPages[3] != sequencePage)
@@ -171,7 +171,7 @@ namespace Modulus.InjectorSetup
 
 
 	/// <summary>
-	/// Lets the user choose standard or custom flush when priming.
+	/// Lets the user choose standard or custom flush when flushing.
 	/// </summary>
 	public class SequencePage : RadioWizPage
 	{

@@ -252,6 +252,7 @@ namespace Beltetro.Instrument
 		{
 			SelectKeyTopic(key);
 			this.Visible = true;
+			this.BringToFront();
 			topicsListBox.Focus();
 			// Scrolls the list so the chosen topic is on screen when the window appears.
 			topicsListBox.EnsureVisible(topicsListBox.ItemsListIndex);
