@@ -69,10 +69,13 @@ namespace Modulus {
       if (ts >= quietTime) {
         if (doorDialog == null) {
           doorDialog = new PMTDoorOpenDialog((int) maxDoorTime.TotalSeconds);
-          doorDialog.Start(new EventHandler(cmdPMTDoorOpen_Action), manual);
-          // Timer stops once the dialog opens, so the countdown below is reached only if the timer
-          // is enabled again.
-          doorTimer.Enabled = false;
+          // Mono does not tick a timer again while its handler waits in a modal dialog, so the
+          // dialog opens after this tick and the countdown below runs while it is shown; the
+          // timer stops once the dialog closes.
+          form1.BeginInvoke(new MethodInvoker(delegate {
+            doorDialog.Start(new EventHandler(cmdPMTDoorOpen_Action), manual);
+            doorTimer.Enabled = false;
+          }));
           return;
         }
         // Elapsed seconds past the quiet minute; e.g. 95 s open gives 95 - 60 = 35 on the bar.

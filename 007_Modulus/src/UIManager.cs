@@ -336,11 +336,11 @@ namespace Modulus {
 			
 			if((currentRunState != lastRunState) || (currentIsReadingState != lastIsReadingState))
 			{
-                // A Busy state with a valid result while serialization is suspended is not
+                // A completed run with a valid result while serialization is suspended is not
                 // recorded, so lastRunState and lastIsReadingState keep their old values and the
                 // change is seen again on the next tick once that condition clears; listeners are
                 // only notified after it clears.
-                if (!(Beltetro.Instrument.Instrument.Status.RunState == Beltetro.Instrument.RunState.StartingRun && Beltetro.Instrument.Instrument.Status.IsValidResult && Beltetro.Instrument.Instrument.SuspendSerialization))
+                if (!(Beltetro.Instrument.Instrument.Status.RunState == Beltetro.Instrument.RunState.RunComplete && Beltetro.Instrument.Instrument.Status.IsValidResult && Beltetro.Instrument.Instrument.SuspendSerialization))
                 {
                     lastRunState = currentRunState;
                     lastIsReadingState = currentIsReadingState;

@@ -1706,11 +1706,12 @@ namespace Beltetro.Instrument
 						currentInfo.ProtocolIndex = i;
 						PrepareToRun(ProtocolFiles[i]);
 
-						// Waits for the step to finish. SuspendSerialization is set only while the
-						// UI thread pumps messages.
+						// Waits for the step to finish and for the UI to take its last readings
+						// from the queue. SuspendSerialization is set only while the UI thread
+						// pumps messages.
 						while (Status.RunState == RunState.Running  ||
 							Status.RunState == RunState.StartingRun ||
-							Status.IsUserPrompt || Status.IsCalibrating)
+							Status.IsUserPrompt || Status.IsCalibrating || dataQueue.Count > 0)
 						{
 							SuspendSerialization = true;
 							System.Windows.Forms.Application.DoEvents();
@@ -4463,7 +4464,8 @@ namespace Beltetro.Instrument
 						currentStatus.RunError = 0;
 						StatusComplete();
 					}
-					BuzzAlarm();
+					// The buzzer runs on its own thread so the next step can start at once.
+					new Thread(new System.Threading.ThreadStart(BuzzAlarm)).Start();
 				}
 			}
 			catch (Exception e)
@@ -4497,7 +4499,8 @@ namespace Beltetro.Instrument
 					}
 					StatusComplete();
 				}
-				BuzzAlarm();
+				// The buzzer runs on its own thread so the next step can start at once.
+				new Thread(new System.Threading.ThreadStart(BuzzAlarm)).Start();
 			}
 			catch (Exception e)
 			{
