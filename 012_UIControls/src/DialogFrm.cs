@@ -50,6 +50,7 @@ namespace UIControls
       this.MaximizeBox = false;
       this.MinimizeBox = false;
       this.Name = "DialogFrm";
+      this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
       this.Text = "DialogFrm";
       this.ResumeLayout(false);
 

@@ -205,6 +205,11 @@ namespace UIControls
 
         public SelectState SelectionState(int col, int row)
         {
+            // A map sets isSelected alone, so a plain well's state follows that flag.
+            if (allWells[col, row].selectState == SelectState.unselected || allWells[col, row].selectState == SelectState.selected)
+            {
+                return allWells[col, row].isSelected ? SelectState.selected : SelectState.unselected;
+            }
             return allWells[col, row].selectState;
         }
 

@@ -43,6 +43,10 @@ namespace Modulus.Tests.Controls
 			Assert.Equal("FFF", pad.WellMap);
 			TapWell(plate, 1, 0);
 			Assert.Equal("BFF", pad.WellMap);
+			// A well a map selects is cleared by one tap.
+			pad.WellMap = "FFF";
+			TapWell(plate, 1, 0);
+			Assert.Equal("BFF", pad.WellMap);
 
 			Touch.Tap(pad.CmdOK);
 			Assert.False(pad.Visible);
