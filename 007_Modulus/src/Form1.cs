@@ -755,8 +755,8 @@ namespace Modulus
             if (state)
             {
                 chkPMTActive.Checked = (Instrument.Status.PMTState == PMTState.Activated) ? true : false;
-                // The checkbox is disabled while the PMT is activating.
-                chkPMTActive.Enabled = (Instrument.Status.PMTState == PMTState.Activating) ? false : true;
+                // The checkbox is disabled when no PMT is available.
+                chkPMTActive.Enabled = (Instrument.Status.LumoAvailable == false) ? false : true;
             }
             advancedPanel.Visible = state;
         }

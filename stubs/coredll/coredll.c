@@ -2,8 +2,8 @@
  * Stand-in for the Windows CE system library coredll.dll: the memory, disk, locale, power and
  * clock calls the program makes with no WinCE guard (Instrument.LogMemory and
  * GetFreeSpaceAvailable in 006, RegionalSettings in 003, DateTimeDialog in 012). Figures are
- * read from this machine; the locale, power and clock requests are checked and accepted, but
- * reboot nothing and leave this machine's clock alone.
+ * read from this machine; the locale, power and clock requests are checked and accepted, and
+ * leave this machine's clock alone; a reset ends the program instead of rebooting.
  */
 #include <errno.h>
 #include <stdio.h>
@@ -187,7 +187,7 @@ BOOL SetSystemDefaultLCID(DWORD locale)
 }
 
 /* Accepts a named power state or one of the states the program names (on, off, suspend,
-   reset), and changes nothing: the program goes on running where the device would restart. */
+   reset). Reset ends the program, as the device's restart does; the others change nothing. */
 DWORD SetSystemPowerState(const char *psState, DWORD stateFlags, DWORD options)
 {
     DWORD state = stateFlags & (POWER_STATE_ON | POWER_STATE_OFF | POWER_STATE_SUSPEND | POWER_STATE_RESET);
@@ -198,6 +198,8 @@ DWORD SetSystemPowerState(const char *psState, DWORD stateFlags, DWORD options)
         errno = ERROR_INVALID_PARAMETER;
         return ERROR_INVALID_PARAMETER;
     }
+    if (state == POWER_STATE_RESET)
+        _exit(0);
     return ERROR_SUCCESS;
 }
 

@@ -5,12 +5,12 @@ namespace Modulus.Tests.Coredll
 {
     public class RegionalSettingsLocaleTests
     {
-        // Tools tab > Set Locale > Yes makes these two calls (ServiceTabPanel.localeSelectorComboBox_Action).
+        // Tools tab > Set Locale > Yes first sets the new default locale (ServiceTabPanel.localeSelectorComboBox_Action);
+        // the restart that follows ends the program.
         [Fact]
         public void ToolsTabLocaleChangeIsAccepted()
         {
             Assert.True(RegionalSettings.SetSystemDefaultLCID(RegionalSettings.GetKey("German (Germany)")));
-            Assert.Equal(0, RegionalSettings.SetSystemPowerState(null, 0x00800000, 0x00001000));
         }
     }
 }

@@ -12,6 +12,7 @@ using LLCTests;
 using Modulus.Tests.Controls;
 using UIControls;
 using Xunit;
+using log4net.Config;
 using Instr = Beltetro.Instrument.Instrument;
 
 namespace Modulus.Tests.Program
@@ -144,21 +145,23 @@ namespace Modulus.Tests.Program
 		[Fact]
 		public void CopyEventLogPutsTheLogsAndTheSettingsOnTheFlashDrive()
 		{
+			// As App.Main configures the log, from the settings file shipped beside the program.
+			XmlConfigurator.Configure(new FileInfo(Path.Combine(Path.GetDirectoryName(Logs()), AppConstants.Log4NetConfigFileName)));
 			Rig.Start();
 			ConfigSettings.Application.Save();
-			Directory.CreateDirectory(Logs());
-			File.WriteAllText(Path.Combine(Logs(), "EventLog.txt"), "Started");
 			Tools();
 			try
 			{
 				List<string> said = Answer("OK");
 				Touch.Tap(Part<TouchButton>("cmdCopyLog"));
 				Assert.Equal(new[] { "Log file(s) copied to flash drive" }, said);
-				Assert.Equal("Started", File.ReadAllText(Path.Combine(FlashDrive.Root, "EventLog.txt")));
+				Assert.Contains("INFO  Beltetro.Instrument.Instrument - Configuration: ABS: True; FLUO: True; LUMI: True",
+					File.ReadAllText(Path.Combine(FlashDrive.Root, "EventLog.txt")));
 				Assert.True(File.Exists(Path.Combine(FlashDrive.Root, "ConfigSettings.xml")));
 			}
 			finally
 			{
+				log4net.LogManager.ResetConfiguration();
 				Directory.Delete(Logs(), true);
 				Leave();
 			}
@@ -346,6 +349,29 @@ namespace Modulus.Tests.Program
 			finally
 			{
 				Touch.Tap(Touch.Button(tools, "Advanced"));
+				Leave();
+			}
+		}
+
+		[Fact]
+		public void PMTActiveTickedDuringTheWarmUpActivatesThePMTAtOnce()
+		{
+			Rig.Start();
+			Tools();
+			try
+			{
+				Assert.True(Instr.ActivatePMT(true));
+				Rig.WaitFor(() => Instr.Status.PMTState == PMTState.Activating);
+				ui.mainForm.ShowAdvancedPanel(true);
+				CheckBox pmt = Touch.Part<CheckBox>(ui.mainForm, "chkPMTActive");
+				Assert.True(pmt.Enabled);
+				pmt.CheckState = CheckState.Checked;
+				Rig.WaitFor(() => Instr.Status.PMTState == PMTState.Activated);
+			}
+			finally
+			{
+				Instr.ActivatePMT(false);
+				ui.mainForm.ShowAdvancedPanel(false);
 				Leave();
 			}
 		}
