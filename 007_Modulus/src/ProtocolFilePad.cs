@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Xml;
 using System.Collections;
+using System.Collections.Generic;
 
 using UIControls;
 using Beltetro.Instrument;
@@ -372,6 +373,12 @@ namespace Modulus
                     newName + fileExtension;
                 // MoveTo throws when the target already exists; cmdRenameFile_Action catches that.
                 dataFiles[0].MoveTo(fileName);
+                // The protocols inside carry the name too; opening the file shows their label.
+                List<ProtocolSerializable> protocols = null;
+                XMLUtility.DeserializeData(fileName, ref protocols);
+                foreach (ProtocolSerializable protocol in protocols)
+                    protocol.Label = newName;
+                XMLUtility.SerializeData(fileName, protocols);
                 CreateFileList(-1);
                 ShowCurrentFile(newName);
             }

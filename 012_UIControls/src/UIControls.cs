@@ -850,7 +850,7 @@ namespace UIControls
 					plateWells.Right		= plateWells.Cols;
 					// Tapping the corner clears the plate if anything is selected, otherwise
 					// selects everything.
-					if(plateWells.GetPlateSelection() == PlateSelection.empty)
+					if(plateWells.GetPlateSelection() != PlateSelection.empty)
 					{
 						selectState =	SelectState.unselected;
 					}

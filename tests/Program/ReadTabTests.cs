@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Beltetro.Instrument;
+using Beltetro.LLC.Client;
 using Modulus.Tests.Controls;
 using UIControls;
 using Xunit;
@@ -186,9 +187,14 @@ namespace Modulus.Tests.Program
 			Touch.Tap(pad.CmdOK);
 			Assert.Equal(new[] { OperationType.Absorbance, OperationType.Shaking },
 				Instr.ProtocolFiles.Script.Cast<Protocol>().Select(p => p.GetCurrProtocolSerobj().Type).ToArray());
-
+			Assert.Equal("rtnew", Part<SettingControl>("readHeader", "cmdProtocol").Text);
+			Assert.Equal("rtnew", (string)ConfigSettings.Application.GetValue("UserInterface", "LastProtocol", typeof(string)));
+			// Save offers the name it opened under and writes that file alone.
 			Touch.Tap(Part<SettingControl>("readHeader", "cmdProtocol"));
-			Touch.Tap(Touch.Button(ui.Dialog, "Discard"));
+			Touch.Tap(Touch.Button(ui.Dialog, "Save"));
+			Touch.Tap(Touch.Button(ui.EditDialog, "Save"));
+			Assert.True(Saved("rtnew") && !Saved("rtone"));
+
 			pad.ShowCurrentFile("rtnew");
 			Touch.Tap(Touch.Part<Control>(pad, "cmdDelete"));
 			Touch.Tap(Touch.Button(Touch.Part<Dialog>(pad, "confirmDlg"), "OK"));

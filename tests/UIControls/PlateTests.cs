@@ -39,6 +39,9 @@ namespace Modulus.Tests.Controls
 			Assert.Equal("400", pad.WellMap);
 			Touch.Tap(plate, plate.PlateWells.AllWells[3, 0].rect.X + 5, 2);
 			Assert.Equal("511", pad.WellMap);
+			// The corner clears a partly selected plate and fills an empty one.
+			Touch.Tap(plate, 2, 2);
+			Assert.Equal("000", pad.WellMap);
 			Touch.Tap(plate, 2, 2);
 			Assert.Equal("FFF", pad.WellMap);
 			TapWell(plate, 1, 0);
