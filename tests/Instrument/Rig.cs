@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.IO;
 using System.Threading;
@@ -152,19 +153,41 @@ namespace InstrumentTests
 		/// </summary>
 		public static void Press(string label)
 		{
-			foreach (Form form in Application.OpenForms)
-				foreach (Control dialog in form.Controls)
-					foreach (Control button in dialog.Controls)
-						if (button.Text == label && button.Visible && form.Visible && pressed.Add(form))
-							form.BeginInvoke(new MethodInvoker(delegate
-							{
-								MouseEventArgs touch = new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0);
-								foreach (string handler in new string[] { "OnMouseDown", "OnMouseUp" })
-									typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { touch });
-							}));
+			try
+			{
+				foreach (Form form in Application.OpenForms)
+					foreach (Control dialog in form.Controls)
+						foreach (Control button in dialog.Controls)
+							if (button.Text == label && button.Visible && form.Visible && pressed.Add(form))
+								form.BeginInvoke(new MethodInvoker(delegate
+								{
+									MouseEventArgs touch = new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0);
+									foreach (string handler in new string[] { "OnMouseDown", "OnMouseUp" })
+										typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { touch });
+								}));
+			}
+			catch (InvalidOperationException)
+			{
+				// The run's own thread changed a list while it was read; the next tick looks again.
+			}
 		}
 
 		static HashSet<Form> pressed = new HashSet<Form>();
+
+		/// <summary>
+		/// The open forms; when the run's own thread opens one while the list is read, it is read again.
+		/// </summary>
+		public static Form[] Forms()
+		{
+			while (true)
+				try
+				{
+					return Application.OpenForms.Cast<Form>().ToArray();
+				}
+				catch (InvalidOperationException)
+				{
+				}
+		}
 
 		public static void ActivatePMT()
 		{

@@ -86,7 +86,7 @@ namespace Modulus.Tests.Program
 				timer.Interval = 50;
 				timer.Tick += delegate
 				{
-					foreach (DialogFrm message in Application.OpenForms.OfType<DialogFrm>().Where(frm => frm.Visible).ToArray())
+					foreach (DialogFrm message in Rig.Forms().OfType<DialogFrm>().Where(frm => frm.Visible))
 						if (Touch.Button(message, "OK") != null)
 						{
 							messages.Add(message.DialogControl.Message);
