@@ -211,9 +211,8 @@ namespace CenterSpace.NMath.Core {
           P_ = new DoubleComplexMatrix(LU_.Rows, LU_.Rows);
           P_.Diagonal().Set(Slice.All, (DoubleComplex)1.0);  // 1s on the diagonal
           DoubleComplexVector tempRow = new DoubleComplexVector(P_.Cols);
-          // Applying the pivot row swaps in order reproduces the permutation. The last pivot is
-          // skipped because the final row has no later row to swap with.
-          for (int i = 0; i < ipvt_.Length - 1; i++) {
+          // Applying the pivot row swaps in order reproduces the permutation.
+          for (int i = 0; i < ipvt_.Length; i++) {
             tempRow[Slice.All] = P_.Row(i);
             P_.Row(i)[Slice.All] = P_.Row(ipvt_[i]);
             P_.Row(ipvt_[i])[Slice.All] = tempRow;
@@ -271,9 +270,9 @@ namespace CenterSpace.NMath.Core {
 
       // A is copied, so the caller's matrix is left untouched and LU_ owns the packed factors.
       this.LU_ = (DoubleComplexMatrix)A.Clone();
-      // The pivot array is sized by the larger dimension, which exceeds the pivots produced for a
+      // The pivot array is sized by the smaller dimension, which matches the pivots produced for a
       // non-square matrix.
-      int numElts = (A.Rows > A.Cols) ? A.Rows : A.Cols;  // number of elements in ipvt
+      int numElts = (A.Rows < A.Cols) ? A.Rows : A.Cols;  // number of elements in ipvt
       ipvt_ = new int[numElts];
       // A negative info_ means an argument was invalid. A positive value marks an exactly zero
       // pivot on U's diagonal, and IsSingular reports that case.
