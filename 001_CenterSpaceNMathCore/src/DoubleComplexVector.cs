@@ -1008,10 +1008,11 @@ namespace CenterSpace.NMath.Core
     /// <include file='doc_core2/Vector_Class_Methods.xml' path='//Method[@name="Resize(System.Int32)"]/*'/>
     public DoubleComplexVector ResizeAndClear(int elements)
     {
-      // The old contents are dropped and stride is left unchanged; the fresh block is stride-1
-      // sized.
+      // The old contents are dropped and stride is reset to 1 to match the fresh stride-1
+      // sized block.
       numElements_ = elements;
       block_ = new DoubleComplexDataBlock(numElements_);
+      stride_ = 1;
       return this;
     }
 
@@ -1077,9 +1078,9 @@ namespace CenterSpace.NMath.Core
       var next = reader.Read();
       while (next > -1)
       {
-        // A space, ')' or ']' ends a token; ')' is dropped, so a token is the text from '(' up to
-        // it.
-        if (next == ' ' || next == ')' || next == ']')
+        // A space outside a pair, ')' or ']' ends a token; ')' is dropped, so a token is the text
+        // from '(' up to it.
+        if ((next == ' ' && !(sb.Length > 0 && sb[0] == '(')) || next == ')' || next == ']')
         {
           // parse
           if (sb.Length > 0)
@@ -1093,7 +1094,7 @@ namespace CenterSpace.NMath.Core
             sb = new StringBuilder();
           }
         }
-        else
+        else if (next != ' ')
         {
           // Every other character, including '(' and ',', is kept in the token for
           // DoubleComplex.Parse.
