@@ -156,7 +156,7 @@ namespace CenterSpace.NMath.Core
                     
                     DoubleVector itmp = new DoubleVector(P_.Cols);
                     
-                    for (int i = 0; i < ipvt_.Length - 1; i++)
+                    for (int i = 0; i < Math.Min(LU_.Rows, LU_.Cols); i++)
                     {
                         itmp[Slice.All] = P_.Row(i);
                         P_.Row(i)[Slice.All] = P_.Row(ipvt_[i]);
