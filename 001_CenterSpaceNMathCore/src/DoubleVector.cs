@@ -1155,6 +1155,7 @@ namespace CenterSpace.NMath.Core
       // The old contents and any sharing are dropped; the new block replaces them.
       numElements_ = elements;
       dataBlock_ = new DoubleDataBlock( numElements_ );
+      stride_ = 1;
       return this;
     }
 
@@ -1389,17 +1390,24 @@ namespace CenterSpace.NMath.Core
 
       numElements_ = reader.ReadContentAsInt();
       dataBlock_ = new DoubleDataBlock( numElements_ );
-      // Reads exactly Length Datum elements under Data. Extra elements are left unread.
+      // Reads exactly Length Datum elements under Data, then the closing tags of Data and of this
+      // element.
       if ( reader.Read() )
       {
 	if ( reader.Name.Equals( XmlDataElement ) )
 	{
+	  bool emptyData = reader.IsEmptyElement;
 	  reader.Read();
 	  for ( int i = 0; i < dataBlock_.Length; i++ )
 	  {
 	    double d = reader.ReadElementContentAsDouble();
 	    dataBlock_[i] = d;
 	  }
+	  if ( !emptyData )
+	  {
+	    reader.ReadEndElement();
+	  }
+	  reader.ReadEndElement();
 	}
       }
     }
