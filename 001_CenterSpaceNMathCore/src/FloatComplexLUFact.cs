@@ -165,14 +165,13 @@ namespace CenterSpace.NMath.Core
                 if ( (object) P_ == null )
                 {
                     // P is built by applying the recorded row interchanges in order to an identity
-                    // matrix. The loop stops one short of ipvt_.Length, so the last pivot entry is
-                    // never applied.
+                    // matrix.
                     P_ = new FloatComplexMatrix( LU_.Rows, LU_.Rows );
                     P_.Diagonal().Set( Slice.All, new FloatComplex( 1, 0 ) );
                     // The row is copied into a separate vector first, because both of the next two
                     // assignments write rows of P_ itself.
                     FloatComplexVector row = new FloatComplexVector( P_.Cols );
-                    for ( int i = 0; i < ipvt_.Length - 1; i++ )
+                    for ( int i = 0; i < ipvt_.Length; i++ )
                     {
                         row[ Slice.All ] = P_.Row( i );
                         P_.Row( i )[ Slice.All ] = P_.Row( ipvt_[i] );
@@ -332,9 +331,9 @@ namespace CenterSpace.NMath.Core
             // A is cloned so the factorization can overwrite LU_ in place without changing the
             // caller's matrix.
             LU_ = (FloatComplexMatrix) A.Clone();
-            // The pivot array is sized to the larger dimension, so both tall and wide matrices
-            // fit.
-            int size = ( A.Rows > A.Cols ) ? A.Rows : A.Cols;
+            // The pivot array is sized to the smaller dimension, one entry per elimination step,
+            // so both tall and wide matrices fit.
+            int size = ( A.Rows < A.Cols ) ? A.Rows : A.Cols;
             ipvt_ = new int[ size ];
 
             info_ = DotNetBlas.LUFactorization( LU_.Rows, LU_.Cols, LU_.DataBlock, ipvt_ );
