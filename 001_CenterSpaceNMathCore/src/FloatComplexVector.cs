@@ -1049,6 +1049,7 @@ namespace CenterSpace.NMath.Core
       // any sharing with other vectors, is dropped.
       numElements_ = elements;
       block_ = new FloatComplexDataBlock(numElements_);
+      stride_ = 1;
       
       return this;
     }
