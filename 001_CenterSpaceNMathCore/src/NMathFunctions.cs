@@ -2065,7 +2065,7 @@ namespace CenterSpace.NMath.Core {
     /// </remarks>
     //---------------------------------------------------------------------------
     public static DoubleVector Arg(DoubleVector v) {
-      return v;
+      return new DoubleVector(v.Length);
     }
 
     //---------------------------------------------------------------------------
@@ -3426,7 +3426,7 @@ namespace CenterSpace.NMath.Core {
     /// </remarks>
     //---------------------------------------------------------------------------
     public static FloatMatrix Arg(FloatMatrix A) {
-      return A;
+      return new FloatMatrix(A.Rows, A.Cols);
     }
 
     //---------------------------------------------------------------------------
@@ -4214,7 +4214,7 @@ namespace CenterSpace.NMath.Core {
     /// </remarks>
     //---------------------------------------------------------------------------
     public static DoubleMatrix Arg(DoubleMatrix A) {
-      return A;
+      return new DoubleMatrix(A.Rows, A.Cols);
     }
 
     //---------------------------------------------------------------------------
@@ -6287,9 +6287,11 @@ namespace CenterSpace.NMath.Core {
       if (Dest.Rows != m * Src.Rows || Dest.Cols != Src.Cols * n) {
         throw new MismatchedSizeException("RepMat", Src, Dest);
       }
-      // Row stride 1 and column stride equal to Rows mean Src's columns lie back to back, so whole
-      // columns can be block-copied. Any other layout takes the slower slice path.
-      if (Src.RowStride == 1 && Src.ColStride == Src.Rows) {
+      // Row stride 1, column stride equal to Rows and a zero offset, in both Src and Dest, mean the
+      // columns lie back to back from index 0, so whole columns can be block-copied. Any other
+      // layout takes the slower slice path.
+      if (Src.RowStride == 1 && Src.ColStride == Src.Rows && Src.DataBlock.Offset == 0 &&
+        Dest.RowStride == 1 && Dest.ColStride == Dest.Rows && Dest.DataBlock.Offset == 0) {
         RepMatCompactStrides(Src, m, n, Dest);
         return;
       }
