@@ -662,8 +662,8 @@ namespace CenterSpace.NMath.Core
         /// <returns>The difference s - p.</returns>
         public static Polynomial operator -(double s, Polynomial p)
         {
-            DoubleVector c = (DoubleVector)p.Coeff.Clone();
-            c[0] = s - c[0];
+            DoubleVector c = -p.Coeff;
+            c[0] += s;
             return new Polynomial(c);
         }
 
