@@ -200,9 +200,10 @@ namespace CenterSpace.NMath.Core {
       // Starts from a default instance, then replaces both gamma generators with new ones that
       // carry the current orders.
       RandGenBeta r = new RandGenBeta();
-      r.alpha_ = new RandGenGamma(Alpha, 1.0);
-      r.beta_ = new RandGenGamma(Beta, 1.0);
-      r.UniformDeviateMethod = (UniformRandomNumber)rand_.Clone();
+      UniformRandomNumber rand = CloneUniformSource();
+      r.alpha_ = new RandGenGamma(Alpha, 1.0, rand);
+      r.beta_ = new RandGenGamma(Beta, 1.0, rand);
+      r.UniformDeviateMethod = rand;
       return r;
     }
 

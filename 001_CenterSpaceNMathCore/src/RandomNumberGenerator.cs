@@ -97,6 +97,16 @@ namespace CenterSpace.NMath.Core {
             return -tmp + System.Math.Log(2.5066282746310007 * ser / xx);
         }
 
+        // A copy of rand_ bound to a copy of its source object when that object can be cloned, so
+        // a cloned generator continues the same sequence independently.
+        protected UniformRandomNumber CloneUniformSource() {
+            ICloneable source = rand_.Target as ICloneable;
+            if (source != null) {
+                return (UniformRandomNumber)Delegate.CreateDelegate(typeof(UniformRandomNumber), source.Clone(), rand_.Method);
+            }
+            return (UniformRandomNumber)rand_.Clone();
+        }
+
         protected UniformRandomNumber rand_;
 
         private static double[] cof = new double[6] {
