@@ -102,7 +102,7 @@ namespace CenterSpace.NMath.Core
             // sequence independently.
             RandGenExponential rng = new RandGenExponential();
             rng.lambda_ = this.lambda_;
-            rng.UniformDeviateMethod = (RandomNumberGenerator.UniformRandomNumber)this.rand_.Clone();
+            rng.UniformDeviateMethod = CloneUniformSource();
 
             return rng;
         }
