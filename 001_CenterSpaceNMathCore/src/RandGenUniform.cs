@@ -183,12 +183,30 @@ namespace CenterSpace.NMath.Core {
             if (interval.IntervalType.Equals(Interval.Type.Closed)) {
                 return SetRange(interval.Min, interval.Max);
             } else if (interval.IntervalType.Equals(Interval.Type.ClosedOpen)) {
-                return SetRange(interval.Min, interval.Max - Double.Epsilon);
+                return SetRange(interval.Min, NextDown(interval.Max));
             } else if (interval.IntervalType.Equals(Interval.Type.OpenClosed)) {
-                return SetRange(interval.Min + Double.Epsilon, interval.Max);
+                return SetRange(NextUp(interval.Min), interval.Max);
             } else {
-                return SetRange(interval.Min + Double.Epsilon, interval.Max - Double.Epsilon);
+                return SetRange(NextUp(interval.Min), NextDown(interval.Max));
             }
+        }
+
+        // smallest double greater than x
+        private static double NextUp(double x) {
+            if (Double.IsNaN(x) || Double.IsPositiveInfinity(x)) {
+                return x;
+            }
+            if (x == 0.0) {
+                return Double.Epsilon;
+            }
+            long bits = BitConverter.DoubleToInt64Bits(x);
+            bits += (x > 0.0) ? 1 : -1;
+            return BitConverter.Int64BitsToDouble(bits);
+        }
+
+        // largest double less than x
+        private static double NextDown(double x) {
+            return -NextUp(-x);
         }
 
         private double lowerBound_;
