@@ -124,9 +124,13 @@ namespace CenterSpace.NMath.Core
     /// </returns>
     public virtual object Clone()
     {
-      // The copy is rebuilt through Set, which rejects the count of -1 held by position-based
-      // slices.
-      return new Slice(this.start_, this.numElements_, this.stride_);
+      // The fields are copied directly, so position-based slices keep their marker values.
+      Slice s = new Slice();
+      s.start_ = this.start_;
+      s.end_ = this.end_;
+      s.numElements_ = this.numElements_;
+      s.stride_ = this.stride_;
+      return s;
     }
 
     /// <summary>
@@ -201,7 +205,7 @@ namespace CenterSpace.NMath.Core
                     break;
                 default:
                     if ( stride_ < 0 )
-                        retLen = ( start_ / ( -stride_ ) ) + 1;
+                        retLen = ( ( len - 1 - end_ ) / ( -stride_ ) ) + 1;
                     else
                         retLen = 1;
                     break;
@@ -356,8 +360,14 @@ namespace CenterSpace.NMath.Core
 
       switch( position ) {
       case Position.Start:
-	    // This is the same as an explicit slice from 0. Here end is passed as the element count.
-	    this.Set( 0, end, stride );
+        // An explicit slice from 0 up to end. The fields are set here, not through the virtual
+        // Set(int, int, int), which Range overrides to take an end index.
+        if( stride < 0 && end > 0 )
+          throw new InvalidArgumentException( "Stride of " + stride +
+            " is invalid.  Start is less than end so stride must be positive." );
+        start_ = 0;
+        numElements_ = ( end / stride ) + 1;
+        end_ = ( numElements_ - 1 ) * stride;
         break;
       case Position.MidPoint:
         start_ = (int)Position.MidPoint;
