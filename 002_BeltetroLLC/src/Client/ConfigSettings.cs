@@ -74,9 +74,9 @@ namespace Beltetro.LLC.Client
 					DateTime lastWrite = fileInfo.LastWriteTime;
 					if(lastWrite > updateTime || forceLoad)
 					{
-						// Clear drops rows from earlier loads but keeps table and column
-						// definitions.
-						dataSet.Clear();
+						// The file is read into a separate set first; rows from earlier loads are
+						// dropped only once it reads whole, and table and column definitions are kept.
+						DataSet loaded = new DataSet(dataSet.DataSetName);
 						XmlReaderSettings readerSettings = new XmlReaderSettings();
 						// DTDs are refused and no resolver is set, so the file cannot pull in
 						// external content.
@@ -84,8 +84,11 @@ namespace Beltetro.LLC.Client
 						readerSettings.XmlResolver = null;
 						using(XmlReader reader = XmlReader.Create(fileInfo.FullName, readerSettings))
 						{
-							dataSet.ReadXml(reader);
+							loaded.ReadXml(reader);
 						}
+						dataSet.Clear();
+						dataSet.Merge(loaded);
+						loaded.Dispose();
 						// Marks the loaded data as unchanged, so Save writes nothing until a value
 						// is set.
 						dataSet.AcceptChanges();
@@ -141,6 +144,7 @@ namespace Beltetro.LLC.Client
 			} 
 			catch 
 			{
+				val = null;
 			}
 			return val;
 		}
