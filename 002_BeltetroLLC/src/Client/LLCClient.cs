@@ -16,6 +16,7 @@ namespace Beltetro.LLC.Client
 		private ManualResetEvent completeEvent = new ManualResetEvent(false);
 		private bool aborted;
 		private bool complete;
+		private bool started;
 		private Exception exception;
 		private InstrumentClient client;
 		private InstrumentCallback callback;
@@ -28,7 +29,8 @@ namespace Beltetro.LLC.Client
 				aborted = true;
 				// Blocks until the worker has finished, so the events are not closed while
 				// ThreadProc still sets them.
-				completeEvent.WaitOne();
+				if (started)
+					completeEvent.WaitOne();
 				stoppedEvent.Close();
 				stoppedEvent = null;
 				completeEvent.Close();
@@ -72,6 +74,7 @@ namespace Beltetro.LLC.Client
 			exception = null;
 			// Only completeEvent is reset; stoppedEvent stays set once Stop has been called.
 			completeEvent.Reset();
+			started = true;
 			Thread thread = new Thread(new ThreadStart(ThreadProc));
 			thread.IsBackground = true;
 			thread.Start();
