@@ -235,6 +235,8 @@ namespace Beltetro.SerialProtocol
 
 			// Open the port and handshake at the boot load rate
 			OpenPort(port);
+			try
+			{
 			// Throws ProtocolViolationException when no ACK arrives, before any file is read.
 			SendLoader(programCMD);
 
@@ -291,8 +293,12 @@ namespace Beltetro.SerialProtocol
 				System.Threading.Thread.Sleep(sendTimeout);
 			}
 
-			// Shut down the port
-			Disconnect();
+			}
+			finally
+			{
+				// Shut down the port
+				Disconnect();
+			}
 		}
 
 		/// <summary>
