@@ -884,6 +884,7 @@ namespace Beltetro.Instrument {
 		bool userAbort;
 		PumpCallback pumpCallback;
 		InjectorOptions injectors;
+		System.Threading.Timer pauseTimer;
 
 		public InstrumentPump(InstrumentClient instrumentClient)
 		{
@@ -1044,7 +1045,7 @@ namespace Beltetro.Instrument {
 					// calls onPause, which re-enters this method to run the next step.
 					if( ((PUMP)sequenceProtocols[sequenceState]).act.ToUpper() == "P" )
 					{
-						new System.Threading.Timer(new System.Threading.TimerCallback(onPause), null, ((PUMP)sequenceProtocols[sequenceState]).rate, -1);
+						pauseTimer = new System.Threading.Timer(new System.Threading.TimerCallback(onPause), null, ((PUMP)sequenceProtocols[sequenceState]).rate, -1);
 					}
 					else
 					{
@@ -1082,6 +1083,10 @@ namespace Beltetro.Instrument {
 		/// </summary>
 		private void onPause(object state)
 		{
+			System.Threading.Timer timer = pauseTimer;
+			pauseTimer = null;
+			if( timer != null )
+				timer.Dispose();
 			StartNextPumpAction(null, null);
 		}
 		/// <summary>
