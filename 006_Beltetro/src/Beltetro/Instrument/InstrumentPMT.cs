@@ -45,6 +45,10 @@ namespace Beltetro.Instrument
 
                 // One-shot timer: fires once after the activation span, period -1 disables
                 // repeats. Its callback runs on a thread-pool thread, not the UI thread.
+                if (activationTimer != null)
+                {
+                    activationTimer.Dispose();
+                }
                 activationTimer = new Timer(new TimerCallback(onActivated), null, (int)activationSpan.TotalMilliseconds, -1);
             }
             else
