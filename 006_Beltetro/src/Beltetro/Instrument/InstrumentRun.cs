@@ -98,8 +98,10 @@ namespace Beltetro.Instrument
             {
                 // While a read is still in progress, the next read is retried in one second
                 // instead of being started.
-                this.periodTimer.Change(1 * 1000
-                    , -1);
+                Timer timer = this.periodTimer;
+                if (timer != null)
+                    timer.Change(1 * 1000
+                        , -1);
                 return;
             }
             else if (Instrument.Status.RunState != RunState.StartingRun)
