@@ -51,7 +51,7 @@ namespace Beltetro.Instrument
             Stream fs = null;
             try
             {
-                fs = new FileStream(filename, FileMode.Open);
+                fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 XmlSerializer serializer = new XmlSerializer(typeof(List<ProtocolSerializable>));
                 obj = (List<ProtocolSerializable>)serializer.Deserialize(fs);
             }
