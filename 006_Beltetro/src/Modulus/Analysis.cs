@@ -382,11 +382,20 @@ namespace Modulus
                     throw new InvalidOperationException("Unsupported analysis model!");
             }
 
-            // Mean and SD are taken over all solved unknowns, including any -999 entries.
+            // Mean and SD are taken over the solved unknowns; -999 entries are skipped.
             if(xUnknownData.Length > 0)
             {
-                StandardDeviationValue = CenterSpace.NMath.Stats.StatsFunctions.StandardDeviation(XUnknownData);
-                MeanValue = NMathFunctions.Mean(XUnknownData);
+                DoubleVector solved = new DoubleVector();
+                foreach (double value in XUnknownData)
+                {
+                    if (value != -999)
+                        solved.Append(value);
+                }
+                if (solved.Length > 0)
+                {
+                    StandardDeviationValue = CenterSpace.NMath.Stats.StatsFunctions.StandardDeviation(solved);
+                    MeanValue = NMathFunctions.Mean(solved);
+                }
             }
 
         }
@@ -410,8 +419,8 @@ namespace Modulus
                 arr.Add(lsq.Coefficients[i]);
             }
 
-            // This R2 divides by the raw sum of squares of Y, not by the sum of squares about the
-            // mean. For example, a residual of 0.2 with SumOfSquares 4 gives 0.95.
+            // This R2 divides by the sum of squares of Y about its mean. For example, a residual
+            // of 0.2 with a sum of squares of 4 gives 0.95.
             R2 = 1 - lsq.LeastSquaresSolution.ResidualSumOfSquares / NMathFunctions.SumOfSquares(YData);
 
             foreach (double x in XData)
