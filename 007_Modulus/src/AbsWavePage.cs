@@ -171,6 +171,9 @@ namespace Modulus {
       // A non-numeric value other than A or B throws a FormatException here.
       int wave = int.Parse(wavelength);
       for (int i = 0; i < 4; i++) {
+        if (absorbanceFilters[i] == "") {
+          return Math.Max(0, i - 1);
+        }
         int filter = int.Parse(absorbanceFilters[i]);
         if (filter == wave) {
           return i;
