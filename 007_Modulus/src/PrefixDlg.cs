@@ -18,6 +18,8 @@ namespace Modulus
 
         private DropPad dropPad = new DropPad();
         private DropSettingControl dropSetting;
+        private string savedPrefix;
+        private string savedList;
 
         public event EventHandler OKAction;
 
@@ -62,6 +64,7 @@ namespace Modulus
             // The prefix is written to the current protocol before the dialog shows, so the sample
             // file name shown matches it.
             Instrument.CurrentProtocol.GetCurrProtocolSerobj().Prefix = dropPad.Entries[0];
+            savedPrefix = dropPad.Entries[0];
             
             base.Show("Results File Prefix",
                             Instrument.BuildResultFilename(Instrument.CurrentProtocol),
@@ -81,8 +84,8 @@ namespace Modulus
 
         private void UpdateSample()
         {
-            // Every edit writes straight into the current protocol and the saved list, even if the
-            // dialog is later cancelled.
+            // Every edit writes straight into the current protocol and the saved list; both are
+            // restored if the dialog is cancelled.
             Instrument.CurrentProtocol.GetCurrProtocolSerobj().Prefix = this.EditText;
             this.Message = Instrument.BuildResultFilename(Instrument.CurrentProtocol);
             SaveList();
@@ -99,6 +102,7 @@ namespace Modulus
             // "Results" is the default when no list has been saved yet, so Entries always has at
             // least one item.
             list = (string)Beltetro.LLC.Client.ConfigSettings.Application.GetValue( "UserInterface", "Prefixes", "Results");
+            savedList = list;
             char[] split = new char[1] { ',' };
             dropPad.Entries = list.Split(split);
         }
@@ -143,6 +147,8 @@ namespace Modulus
                     break;
 
                 case DialogResult.Cancel:
+                    Instrument.CurrentProtocol.GetCurrProtocolSerobj().Prefix = savedPrefix;
+                    Beltetro.LLC.Client.ConfigSettings.Application.SetValue("UserInterface", "Prefixes", savedList);
                     break;
 
                 case DialogResult.Abort:
