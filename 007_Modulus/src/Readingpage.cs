@@ -225,9 +225,8 @@ namespace Modulus
                     // Limits are set before the value so that the stored value is checked against
                     // the range for this sub-page, not the previous one.
                     cmdSetting.Editing = true;
-                    // The current value is loaded from the injector whose group SubPageIndex falls
-                    // in.
-                    cmdSetting.CurrentValue = (float)RunWizard.Protocol.GetCurrProtocolSerobj().GetVolume((InjectorID)(SubPageIndex / subItemCount));
+                    // The current value is loaded from the injector the sub-page belongs to.
+                    cmdSetting.CurrentValue = (float)RunWizard.Protocol.GetCurrProtocolSerobj().GetVolume(DisplayedInjector());
                     break;
                 
                 case (int)ReadingPage.settingType.delay:
@@ -240,7 +239,7 @@ namespace Modulus
                     cmdSetting.MaxValue = 1000f;
                     cmdSetting.StepValue = 0.1f;
                     cmdSetting.Editing = true;
-                    cmdSetting.CurrentValue = RunWizard.Protocol.GetCurrProtocolSerobj().GetDelay((InjectorID)(SubPageIndex / subItemCount));
+                    cmdSetting.CurrentValue = RunWizard.Protocol.GetCurrProtocolSerobj().GetDelay(DisplayedInjector());
                     break;
                 case 2: //dispense speed
                     settingMessage.Text = Guide.Resources.GetString("readingSpeedMessage");
@@ -251,7 +250,7 @@ namespace Modulus
                     cmdSetting.MaxValue = 500f;
                     cmdSetting.StepValue = 1f;
                     cmdSetting.Editing = true;
-                    cmdSetting.CurrentValue = (float)RunWizard.Protocol.GetCurrProtocolSerobj().GetDispSpeed((InjectorID)(SubPageIndex / subItemCount));
+                    cmdSetting.CurrentValue = (float)RunWizard.Protocol.GetCurrProtocolSerobj().GetDispSpeed(DisplayedInjector());
                     break;
                 case 3: //integration time
                     DisplayReadingLabel();
@@ -275,7 +274,14 @@ namespace Modulus
             cmdSetting.MaxValue = 10f;
             cmdSetting.StepValue = 0.1f;
             cmdSetting.Editing = true;
-            cmdSetting.CurrentValue = RunWizard.Protocol.GetCurrProtocolSerobj().GetIntegrationTime((InjectorID)(SubPageIndex / subItemCount));
+            cmdSetting.CurrentValue = RunWizard.Protocol.GetCurrProtocolSerobj().GetIntegrationTime(DisplayedInjector());
+        }
+        private InjectorID DisplayedInjector()
+        {
+            InjectorID injectorID = (InjectorID)(SubPageIndex / subItemCount);
+            if (subPageCount != 0 && RunWizard.Protocol.GetCurrProtocolSerobj().GetInject(InjectorID.Left) == false)
+                injectorID = InjectorID.Right;
+            return injectorID;
         }
         /// <summary>
         /// Decides how many sub-pages the page has: none without injectors, one group of
