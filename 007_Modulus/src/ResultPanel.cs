@@ -80,6 +80,7 @@ namespace Modulus
 		{
 			this.MouseDown += new MouseEventHandler( this.ResultPanel_MouseDown );
 			this.MouseUp += new MouseEventHandler( this.ResultPanel_MouseUp );
+			this.MouseMove += new MouseEventHandler( this.ResultPanel_MouseMove );
 			parent.Controls.Add( this );
 			this.Protocol = protocol;
 			this.CalcGrid();
