@@ -1230,7 +1230,7 @@ namespace Modulus
 
             // The list items are matched to files by position, so files are sorted by name to
             // follow the list order.
-            dataFiles = ui.FilePad.GetFiles();
+            FileInfo[] dataFiles = ui.FilePad.GetFiles();
             Array.Sort(dataFiles, new NameComparer());
 
             ListView.ListViewItemCollection items = ui.FilePad.fileListBox.Items;
@@ -1462,9 +1462,11 @@ namespace Modulus
                 {
                     resultPanel.Protocol.GetMultiplexProtocol(resultPanel.RunIndex).WellList[woffset].IsOutlier = false;
                     // The whole protocol list is written back to the opened result file, so the
-                    // change persists. While a live run is shown, this path is the last file that
-                    // was opened.
-                    XMLUtility.SerializeData(currentOpenedResultFile, resultPanel.Protocol.ProtocolList);
+                    // change persists. A live run being shown has no opened file and is not written here.
+                    if (resultsFileIndex >= 0)
+                    {
+                        XMLUtility.SerializeData(currentOpenedResultFile, resultPanel.Protocol.ProtocolList);
+                    }
                     resultPanel.Refresh();
                 }
             }
