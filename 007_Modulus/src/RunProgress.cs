@@ -86,7 +86,7 @@ namespace Modulus
 				string[] subValues = page.GetSubValues(subIndex);
 				// A sub-title is lit once the flat sub-page index reaches its block; e.g.
 				// SubPageIndex 4 with 3 values per title lights titles 0 and 1.
-				if (page.Active && subIndex <= (page.SubPageIndex / subValues.Length))
+				if (page.Active && subValues != null && subValues.Length > 0 && subIndex <= (page.SubPageIndex / subValues.Length))
 					currentBrush = Guide.White;
 				else
 					currentBrush = Guide.Black;
