@@ -106,6 +106,7 @@ namespace Modulus
             // 
             // lblEC50
             // 
+            this.lblEC50.AutoSize = true;
             this.lblEC50.Font = new System.Drawing.Font("Tahoma", 10F, System.Drawing.FontStyle.Bold);
             this.lblEC50.Location = new System.Drawing.Point(23, 230);
             this.lblEC50.Name = "lblEC50";
