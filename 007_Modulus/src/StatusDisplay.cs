@@ -472,6 +472,8 @@ namespace Modulus
                 ClearIcon(iconTop, heaterIconLeft);
                 newGraph.FillRectangle(iconBrush, tempStringLeft, iconTop, 33, 15);
             }
+
+            newGraph.Dispose();
         }
 
         private void DrawInstrumentStatus()
