@@ -197,8 +197,8 @@ namespace Modulus
             int height = this.ImageHeight;
 
             // A new bitmap is made on every call, so Image always refers to the latest drawing.
-            this.image = new Bitmap(width, height);
-            Graphics graphics = Graphics.FromImage(this.image);
+            Bitmap newImage = new Bitmap(width, height);
+            Graphics graphics = Graphics.FromImage(newImage);
 
             // Calculate the plot values of the available points
             for (nextPixelIndex = 0; nextPixelIndex < ImageWidth; nextPixelIndex++)
@@ -222,10 +222,12 @@ namespace Modulus
             {
                 pen.Dispose();
                 graphics.Dispose();
+                newImage.Dispose();
                 return (false); // No new data
             }
 
             graphics.Clear(this.backColor);
+            this.image = newImage;
 
             this.lastPixelIndex = nextPixelIndex;
 
