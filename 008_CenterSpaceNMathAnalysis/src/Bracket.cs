@@ -208,7 +208,7 @@ namespace CenterSpace.NMath.Analysis
 
     /// <summary>
     /// Downhill bracketing. It leaves finterior_ &lt;= flower_ and finterior_ &lt;= fupper_ (or
-    /// returns early with an equivalent triple), and then orders lower_ &lt;= upper_.
+    /// leaves the loop early with an equivalent triple), and then orders lower_ &lt;= upper_.
     /// </summary>
     private void ComputeValues()
     {
@@ -251,7 +251,7 @@ namespace CenterSpace.NMath.Analysis
         // The vertex of the parabola through the three points. The denominator is held to at least
         // epsilon in magnitude, keeping its sign, so that collinear points do not divide by zero.
         qmid =
-          ( this.interior_ - ( ( this.interior_ - this.upper_ ) * q - ( this.interior_ - this.lower_ ) * r ) )
+          this.interior_ - ( ( this.interior_ - this.upper_ ) * q - ( this.interior_ - this.lower_ ) * r )
           / ( 2.0 * Sign( Math.Max( Math.Abs( q - r ), epsilon ), ( q - r ) ) );
 
         // A parabolic step may reach at most 100 times the last interval beyond upper_.
@@ -269,14 +269,14 @@ namespace CenterSpace.NMath.Analysis
 
             // A minimum lies between interior_ and upper_; the triple (interior, qmid, upper) is
             // the bracket.
-            return;
+            break;
           }
           else if ( fq > this.finterior_ )
           {
             // Here qmid rises above interior_, so (lower, interior, qmid) brackets the minimum.
             this.upper_ = qmid;
             this.fupper_ = fq;
-            return;
+            break;
           }
 
           // The parabolic point was not useful, so the default golden extension is used.
