@@ -158,7 +158,7 @@ public class BrentMinimizer : MinimizerBase, IOneVariableMinimizer
   {
     // pseudo translation of brent.c from "Numerical Recipes in C"
     double e = 0.0;
-    double lower, upper, d, x, w, v, u, tol1, tol2, xm;
+    double lower, upper, d = 0.0, x, w, v, u, tol1, tol2, xm;
     double fx, fu, fv, fw;
     // Endpoints may be given in either order; they are sorted into lower and upper.
     if ( a < c )
@@ -210,7 +210,7 @@ public class BrentMinimizer : MinimizerBase, IOneVariableMinimizer
 
         q = Math.Abs( q );
         double tmp = e;
-        e = 0.0;
+        e = d;
         // The parabolic step is rejected if it is not less than half the step before last or
         // leaves the bracket; a golden-section step into the larger part is taken instead.
         if ( ( Math.Abs( p ) >= Math.Abs( 0.5 * q * tmp ) ) ||
