@@ -429,9 +429,13 @@ namespace CenterSpace.NMath.Analysis
           throw new InvalidArgumentException(
             "Must have at least one iteration.");
         }
+        if (value < this.iters_.Length)
+        {
+          throw new InvalidArgumentException(
+            "Must have at least one iteration per step.");
+        }
         // The total is spread evenly, with the remainder on the last step. For example, 10 over 3
-        // steps gives 3, 3, 4. A total smaller than the step count leaves earlier steps at zero: 2
-        // over 3 steps gives 0, 0, 2.
+        // steps gives 3, 3, 4.
         this.totalIters_ = value;
         int sum = this.totalIters_;
         int iterPerStep = sum/this.iters_.Length;
@@ -457,7 +461,8 @@ namespace CenterSpace.NMath.Analysis
     {
       // The array and the vector are cloned so the copy shares neither with this instance.
       return new CustomAnnealingSchedule((int[]) this.iters_.Clone(),
-                                         (DoubleVector) this.temps_.Clone());
+                                         (DoubleVector) this.temps_.Clone(),
+                                         this.tolerance_);
     }
 
     /// <summary>
