@@ -247,7 +247,7 @@ namespace CenterSpace.NMath.Analysis
       double alam = 1.0;
 
       // TEMPORARY SELECTION CRITERION for iteration
-      sum = NMathFunctions.Sum( p );
+      sum = NMathFunctions.Sum( p*p );
       sum = Math.Sqrt( sum );
       if ( sum > stpmax )
       {
