@@ -92,10 +92,13 @@ namespace CenterSpace.NMath.Analysis
                 if ( value < 1 )
                     throw new InvalidArgumentException( "Must have at least one iteration." );
 
+                if ( value < steps_ )
+                    throw new InvalidArgumentException( "Must have at least one iteration per step." );
+
                 totalIters_ = value;
                 // Integer division: a total of 1005 over 10 steps gives 100 per step, while
-                // totalIters_ keeps 1005. A total below steps_ gives 0 per step, so each step runs
-                // no iterations.
+                // totalIters_ keeps 1005. A total below steps_ is rejected above, so each step runs
+                // at least one iteration.
                 iter_ = totalIters_ / steps_;
             }
         }
