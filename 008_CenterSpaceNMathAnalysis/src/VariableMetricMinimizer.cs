@@ -131,7 +131,7 @@ namespace CenterSpace.NMath.Analysis
         }
 
         // Saves the old gradient so that p = g1 - p below gives the change in gradient.
-        p = g1;
+        p = (DoubleVector)g1.Clone();
         for( i = 0; i < x.Length; i++ )
         {
           g1[i] = df[i].Evaluate( x );
@@ -169,8 +169,8 @@ namespace CenterSpace.NMath.Analysis
 
         g = NMathFunctions.Sum( hdg * hdg );
         sumdg = NMathFunctions.Sum( p * p );
-        a2 = NMathFunctions.Sum( p * hdg );
-        gdg = NMathFunctions.Sum( p * dgg );
+        a2 = NMathFunctions.Sum( p * dgg );
+        gdg = NMathFunctions.Sum( p * hdg );
         // The update runs only when the curvature term is large enough relative to the step and
         // gradient-change sizes; otherwise the current matrix is kept.
         test = gdg * gdg - double.Epsilon * sumdg * g;
@@ -179,7 +179,7 @@ namespace CenterSpace.NMath.Analysis
           gdg = 1.0 / gdg;
           fad = 1.0 / a2;
           // The vector for the extra rank-one term; a2 multiplies it in the update below.
-          p = gdg * hdg - gdg * dgg;
+          p = gdg * hdg - fad * dgg;
           for( i = 0; i < hdg.Length; i++ )
           {
             for( j = 0; j < hdg.Length; j++ )
