@@ -1785,8 +1785,8 @@ namespace CenterSpace.NMath.Kernel
         }
 
         /// <summary>
-        /// Despite the name, this counts the non-NaN elements. This loop is driven by x.Length and
-        /// the stride, not by n, whereas the double version iterates n times.
+        /// Despite the name, this counts the non-NaN elements. The loop visits the first n strided
+        /// positions, as the double version does.
         /// </summary>
         public static int NaNCount(int n,
                                    FloatDataBlock x,
@@ -1794,8 +1794,8 @@ namespace CenterSpace.NMath.Kernel
         {
             int nanCount = 0;
             // i is used directly as an index with no block offset, so the walk covers 0, stride,
-            // 2*stride, ... up to the end of the block.
-            for (int i = 0; i < x.Length; i += stride)
+            // 2*stride, ... for n positions.
+            for (int i = 0, count = 0; count < n; i += stride, count++)
             {
                 if (!Single.IsNaN(x[i]))
                 {
@@ -1812,7 +1812,7 @@ namespace CenterSpace.NMath.Kernel
         {
             float sum = 0.0f;
 
-            for (int i = 0; i < x.Length; i += stride)
+            for (int i = 0, count = 0; count < n; i += stride, count++)
             {
                 if (!float.IsNaN(x[i]))
                 {
@@ -1831,7 +1831,7 @@ namespace CenterSpace.NMath.Kernel
             float sum = 0.0f;
             int nanCount = 0;
 
-            for (int i = 0; i < x.Length; i += stride)
+            for (int i = 0, count = 0; count < n; i += stride, count++)
             {
                 if (!Single.IsNaN(x[i]))
                 {
@@ -2763,9 +2763,8 @@ namespace CenterSpace.NMath.Kernel
                 curIndex += stride;
             }
 
-            // The double result is narrowed through float here, so only single precision survives
-            // in the returned double.
-            return (float)(sum - (sum2 * sum2 / nanCount));
+            // The result is kept in double precision throughout.
+            return sum - (sum2 * sum2 / nanCount);
         }
 
         public static double NaNVariance(int n,
