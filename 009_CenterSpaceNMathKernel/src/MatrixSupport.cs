@@ -721,9 +721,9 @@ public class MatrixSupport
     [DllImport(NMATH_LAPACK_DLL, EntryPoint = "ztptrs_")]
     private static extern int ztptrs(ref sbyte uplo, ref sbyte trans, ref sbyte diag, ref int n, ref int nrhs, ref DoubleComplex ap, ref DoubleComplex b, ref int ldb, ref int info);
 
-    // The DLL import function is being renamed to 'ztrevc'. All parameters are passed by reference to maintain Fortran-style calling.
+    // The DLL import function is being renamed to 'ztrevc'. All parameters except select, which is already an address, are passed by reference to maintain Fortran-style calling.
     [DllImport(NMATH_LAPACK_DLL, EntryPoint = "ztrevc_")]
-    private static extern int ztrevc(ref sbyte side, ref sbyte howmny, ref nint select, ref int n, ref DoubleComplex t, ref int ldt, ref DoubleComplex vl, ref int ldvl, ref DoubleComplex vr, ref int ldvr, ref int mm, ref int m, ref DoubleComplex work, ref double rwork, ref int info);
+    private static extern int ztrevc(ref sbyte side, ref sbyte howmny, nint select, ref int n, ref DoubleComplex t, ref int ldt, ref DoubleComplex vl, ref int ldvl, ref DoubleComplex vr, ref int ldvr, ref int mm, ref int m, ref DoubleComplex work, ref double rwork, ref int info);
 
     // The DLL import function is being renamed to 'ztrmv'. All parameters are passed by reference to maintain Fortran-style calling.
     [DllImport(NMATH_LAPACK_DLL, EntryPoint = "ztrmv_")]
@@ -1769,9 +1769,9 @@ public class MatrixSupport
         // caller's responsibility.
         double[] rwork = new double[n];
         DoubleComplex[] work = new DoubleComplex[2 * n];
-        // select is passed by reference to the native routine. What is handed over is the address
-        // of this local parameter copy, not the caller's variable.
-        ztrevc(ref side, ref howmny, ref select, ref n, ref t, ref ldt, ref vl, ref ldvl,
+        // select already holds the address of the caller's array and is handed to the native
+        // routine as that address.
+        ztrevc(ref side, ref howmny, select, ref n, ref t, ref ldt, ref vl, ref ldvl,
                  ref vr, ref ldvr, ref mm, ref m, ref work[0], ref rwork[0], ref info);
     }
 
