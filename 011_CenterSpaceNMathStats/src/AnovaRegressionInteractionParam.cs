@@ -117,11 +117,10 @@ namespace CenterSpace.NMath.Stats
     /// <returns>A hash code.</returns>
     public override int GetHashCode()
     {
-      // This concatenation depends on order, so two params that Equals matches with their factors
-      // swapped can hash differently.
-      string hashString = factorAName_ + factorALevel_ + factorBName_ + 
-        factorBLevel_;
-      return hashString.GetHashCode();
+      // Each factor's name and level are hashed together and combined without regard to order,
+      // so two params that Equals matches with their factors swapped hash the same.
+      string hashString = factorAName_ + factorALevel_;
+      return hashString.GetHashCode() ^ ( factorBName_ + factorBLevel_ ).GetHashCode();
     }
     #endregion // Object methods
 
