@@ -84,7 +84,7 @@ namespace CenterSpace.NMath.Stats
         //
         public object Clone()
         {
-            // Copies the numeric state field by field onto a new instance built with the private
+            // Copies the numeric state and factor fields onto a new instance built with the private
             // constructor.
             AnovaRegressionSubjectParam clone = new AnovaRegressionSubjectParam();
             clone.paramIndex_ = this.paramIndex_;
@@ -94,6 +94,9 @@ namespace CenterSpace.NMath.Stats
             clone.parameterVariance_ = this.parameterVariance_;
             clone.sumOfSquares_ = this.sumOfSquares_;
             clone.subjectNumber_ = this.subjectNumber_;
+            clone.factorName_ = this.factorName_;
+            clone.factorLevel_ = this.factorLevel_;
+            clone.encoding_ = this.encoding_;
 
             return clone;
         }
