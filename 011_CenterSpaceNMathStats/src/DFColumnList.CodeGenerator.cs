@@ -37,6 +37,9 @@ namespace CenterSpace.NMath.Stats
     [NonSerialized]
     private int m_version;
 
+    [NonSerialized]
+    private object m_syncRoot;
+
     #endregion
 
     #region  Methods
@@ -154,9 +157,14 @@ namespace CenterSpace.NMath.Stats
 
     public virtual object SyncRoot
     {
-      // The backing array is the lock object. Capacity, Clear and growth replace the array, so a
-      // root fetched before one of those is no longer the list's current SyncRoot.
-      get { return m_array.SyncRoot; }
+      // A dedicated lock object that stays the same for the life of the list, even when Capacity,
+      // Clear or growth replace the backing array.
+      get
+      {
+        if ( m_syncRoot == null )
+          System.Threading.Interlocked.CompareExchange( ref m_syncRoot, new object(), null );
+        return m_syncRoot;
+      }
     }
     #endregion
     #region IList
@@ -383,9 +391,9 @@ namespace CenterSpace.NMath.Stats
 
     void ICollection.CopyTo( Array array, int start ) 
     {
-      // The cast throws InvalidCastException for any array that is not a DFColumn[] (or derived
-      // from one).
-      CopyTo ( (DFColumn[])array, start );
+      // Copies element by element, so any array whose element type accepts IDFColumn works.
+      IDFColumn[] items = ToArray();
+      Array.Copy ( items, 0, array, start, items.Length );
     }
 
     object IList.this[ int i ]
@@ -527,8 +535,8 @@ namespace CenterSpace.NMath.Stats
 
       internal SyncDFColumnList( DFColumnList list ) : base ( Tag.Default )
       {
-        // The root is captured once. If the inner list later replaces its array, the root no
-        // longer equals the inner list's SyncRoot.
+        // The root is captured once. The inner list's SyncRoot does not change, so it stays equal
+        // to it.
         m_root = list.SyncRoot;
         m_collection = list;
       }
