@@ -501,7 +501,7 @@ namespace CenterSpace.NMath.Stats
       else
       {
         foreach(DFColumn col in df.columns_)
-          AddColumn(col.SubColumn(new Subset(0)));
+          AddColumn(col.SubColumn(new Subset(IntArray.Index(col.Count))));
       }
       return this;
     }
