@@ -321,8 +321,10 @@ namespace CenterSpace.NMath.Stats
 
 		public override Object Clone()
 		{
-			// Shallow copy: fields are copied, but the objects they reference are not.
-			return this.MemberwiseClone();
+			// Shallow copy: entries are copied, but the keys and values they reference are not.
+			Dictionary dic = new Dictionary();
+			foreach( DictionaryEntry entry in this ) dic.Add( entry.Key, entry.Value );
+			return dic;
 		}
 	}
 }
