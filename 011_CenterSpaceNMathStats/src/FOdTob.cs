@@ -61,9 +61,9 @@ namespace CenterSpace.NMath.Stats
 				}
 
 				// With no operator, the text is either a single value or a closed range "a-b"
-				// split at the first '-'. A leading minus therefore counts as that separator, so
-				// "-5" is read as a range from an empty start and fails.
-				int i = filter.IndexOf("-");
+				// split at the first '-' after the first character. A leading minus is therefore
+				// read as the sign of the value or of the range start.
+				int i = filter.IndexOf("-", 1);
 				
 				if (i < 0)
 				{
