@@ -231,7 +231,7 @@ namespace CenterSpace.NMath.Stats {
       int n = 0;
       // With cumulative proportions 0.6, 0.9 and 1.0 and a threshold of 0.85, the loop stops at n
       // = 1 and 2 is returned.
-      while ( n < NumberOfVariables &&
+      while ( n < CumulativeVarianceProportions.Length - 1 &&
                CumulativeVarianceProportions[n] < varianceProportion ) {
         n++;
       }
