@@ -173,7 +173,7 @@ namespace CenterSpace.NMath.Stats
 		{
 			if ( x == null || x.Length == 0 ) return;
 
-			double total = NMathFunctions.Dot(x,x);
+			double total = Math.Sqrt( NMathFunctions.Dot(x,x) );
 			for( int i=0; i < x.Length; i++ )
 			{
 				x[i] = x[i] / total;
