@@ -176,6 +176,7 @@ internal class If{
     internal override bool Predicate( string x ) {return (x.CompareTo(d) < 0);}
     private string d;
   }
+  [Serializable]
   internal class StringLTOrEq: FOsTob{
     internal StringLTOrEq( string d ) { this.d = d; }
     internal override bool Predicate( string x ) {return (x.CompareTo(d) <= 0);}
