@@ -176,13 +176,13 @@ namespace CenterSpace.NMath.Stats
 
     public virtual object Clone()
     {
-      IntList newColl = new IntList( m_count );
+      IntList newColl = new IntList( this.Count );
 
-      // The copy gets exact capacity m_count. When that is zero, the next Add grows it to
+      // The copy gets exact capacity Count. When that is zero, the next Add grows it to
       // DEFAULT_CAPACITY.
-      System.Array.Copy( m_array, 0, newColl.m_array, 0, m_count );
+      this.CopyTo( newColl.m_array, 0 );
 
-      newColl.m_count = m_count;
+      newColl.m_count = newColl.m_array.Length;
       newColl.m_version = m_version;
 
       return ( newColl );
@@ -406,7 +406,7 @@ namespace CenterSpace.NMath.Stats
       // 32.
       if ( m_count + x.Count >= m_array.Length )
         EnsureCapacity( m_count + x.Count );
-      System.Array.Copy( x.m_array, 0, m_array, m_count, x.Count );
+      x.CopyTo( m_array, m_count );
       m_count += x.Count;
       m_version++;
       return this.m_count;
