@@ -1085,14 +1085,13 @@ namespace CenterSpace.NMath.Stats
       // Residual degrees of freedom are n minus p, the same as the divisor in Variance.
       int df = NumberOfObservations - NumberOfParameters;
       TDistribution t_dist = new TDistribution(df);
-      // v is the square root of x0 transpose times the inverse of X transpose X times x0. This
-      // half-width omits the additional 1 inside the root, so it reflects only the uncertainty in
-      // the mean.
-      double v = Math.Sqrt(NMathFunctions.Dot(xx, NMathFunctions.Product(this.XTXInv, xx)));
-      // The lower-tail quantile at (1 - level) / 2. For a level of 0.95 this is the 0.025
-      // quantile, which is negative, so del is negative and the interval bounds come out in
-      // reverse order.
-      double crit = t_dist.InverseCDF((1.0 - confidenceLevel)/2.0);
+      // v is the square root of 1 plus x0 transpose times the inverse of X transpose X times x0.
+      // The additional 1 inside the root accounts for the error of a new observation as well as
+      // the uncertainty in the mean.
+      double v = Math.Sqrt(1.0 + NMathFunctions.Dot(xx, NMathFunctions.Product(this.XTXInv, xx)));
+      // The upper-tail quantile at (1 + level) / 2. For a level of 0.95 this is the 0.975
+      // quantile, which is positive, so the interval bounds come out in order.
+      double crit = t_dist.InverseCDF((1.0 + confidenceLevel)/2.0);
       double del = Math.Sqrt(this.Variance) * v * crit;
       double yHat = PredictedObservation(x);
       Interval ret = new Interval((yHat - del), (yHat + del),
