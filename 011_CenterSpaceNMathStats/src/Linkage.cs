@@ -51,7 +51,7 @@ public class Linkage
 
    public static double UnweightedAverageLinkage( double Drp, double Drq, double Dpq, double Nr, double Np, double Nq )
    {
-      return (Drp + Drq)/2;
+      return (Np*Drp + Nq*Drq)/(Np+Nq);
    }
 
 
@@ -59,8 +59,8 @@ public class Linkage
 
    public static double WeightedAverageLinkage( double Drp, double Drq, double Dpq, double Nr, double Np, double Nq )
    {
-      // The weights follow the sizes of p and q; with Np = 1 and Nq = 3, A = 0.25 and B = 0.75.
-      double A =  Np/(Np+Nq),  B =  Nq/(Np+Nq),  C =  0.0,  D =  0.0; 
+      // p and q weigh the same whatever their sizes.
+      double A =  0.5,  B =  0.5,  C =  0.0,  D =  0.0; 
 
       return A*Drp + B*Drq + C*Dpq + D*Math.Abs(Drp - Drq);
    }
