@@ -242,7 +242,7 @@ namespace CenterSpace.NMath.Stats
       // This is excess kurtosis, because 3 is subtracted.
       kurtosis_ =
         Math.Exp( 4.0*sigmaSqr ) + 2.0*Math.Exp( 3.0*sigmaSqr ) +
-        3.0*Math.Exp( 2.0*sigmaSqr ) - 3.0;
+        3.0*Math.Exp( 2.0*sigmaSqr ) - 6.0;
 
       twoSigmaSqr_ = 2.0*sigmaSqr;
       sigmaRoot2pi_ = sigma_*root2pi;
