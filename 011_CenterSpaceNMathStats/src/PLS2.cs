@@ -61,7 +61,7 @@ namespace CenterSpace.NMath.Stats
     /// Uses the default implementation (determined by <see cref="DEFAULT_CALCULATOR"/>)
     /// for performing the regression calculations.
     /// </summary>
-    public PLS2() : this( DEFAULT_CALCULATOR ) 
+    public PLS2() : this( (IPLS2Calc)DEFAULT_CALCULATOR.Clone() ) 
     {}
 
 
@@ -107,7 +107,7 @@ namespace CenterSpace.NMath.Stats
     /// <seealso cref="IsGood"/>
     /// <seealso cref="Message"/>
     public PLS2( DoubleMatrix X, DoubleMatrix Y, int numComponents )
-        : this( DEFAULT_CALCULATOR, X, Y, numComponents )
+        : this( (IPLS2Calc)DEFAULT_CALCULATOR.Clone(), X, Y, numComponents )
     {}
 
     /// <summary>
@@ -311,7 +311,7 @@ namespace CenterSpace.NMath.Stats
     /// </returns>
     public object Clone()
     {
-      // Starts from the shared DEFAULT_CALCULATOR and then swaps in a cloned calculator, so the
+      // Starts from a copy of DEFAULT_CALCULATOR and then swaps in a cloned calculator, so the
       // clone never shares calculator state.
       PLS2 pls2 = new PLS2();
       pls2.calculator_ = (IPLS2Calc)calculator_.Clone();
