@@ -286,7 +286,7 @@ namespace CenterSpace.NMath.Stats
         DoubleVector u = U_.Col(i);
         // The power iteration starts from the first response column. The slice assignment fills
         // column i of U_ in place.
-        u[s] = Y.Col(0);
+        u[s] = Yj_.Col(0);
         DoubleVector w = W_.Col(i);
        
         DoubleVector t = T_.Col(i);
