@@ -288,11 +288,11 @@ public class PLS2SimplsAlgorithm : IPLS2Calc, ICloneable
             Slice firstNum = new Slice( 0, num );
 
             DoubleMatrix vi = V_[A, firstNum];
-            v_h -= NMathFunctions.Product(vi, NMathFunctions.TransposeProduct(vi, p_h));
+            v_h[A] = v_h - NMathFunctions.Product(vi, NMathFunctions.TransposeProduct(vi, p_h));
 
             DoubleMatrix ui = T_[A, firstNum];
             // u is made orthogonal to the earlier score vectors t, not to the earlier u vectors.
-            u_h -= NMathFunctions.Product(ui, NMathFunctions.TransposeProduct( ui, u_h ));
+            u_h[A] = u_h - NMathFunctions.Product(ui, NMathFunctions.TransposeProduct( ui, u_h ));
         }
 
         PLSFunctions.Normalize(v_h);
