@@ -369,8 +369,9 @@ namespace CenterSpace.NMath.Stats
         {
             SVDRegressionCalculation calc = new SVDRegressionCalculation();
 
-            // Tolerance is not copied, so the clone keeps zero unless it is set again; the
-            // truncation already in the decomposition does carry over.
+            // Tolerance is copied along with the decomposition, so the truncation already in the
+            // decomposition and later factorizations both carry over.
+            calc.tolerance_ = tolerance_;
             calc.decomp_ = (DoubleSVDecomp)( decomp_.Clone() );
 
             if ( soln_.Length > 0 )
