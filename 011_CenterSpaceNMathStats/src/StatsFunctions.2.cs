@@ -235,8 +235,8 @@ namespace CenterSpace.NMath.Stats
     }
 
     /// <summary>
-    /// When data is an int column with a typed sum, the missing check is made on sum, not on data.
-    /// In the other branches it is made on data.
+    /// Rows whose data entry is missing are skipped before the function is called.
+    /// The missing check is made on data in every branch.
     /// </summary>
     public static double NaNSumIf( IDFColumn data, LogicalIntFunction function,
       IDFColumn sum )
@@ -253,14 +253,14 @@ namespace CenterSpace.NMath.Stats
         {
           DFNumericColumn doubleSum = (DFNumericColumn)sum;
           for ( int i = 0; i < intData.Count; i++ )
-            if ( !doubleSum.IsMissing( i ) && function.Invoke( intData[i] ) )
+            if ( !intData.IsMissing( i ) && function.Invoke( intData[i] ) )
               result += doubleSum[i];
         }
         else if ( sum is DFIntColumn )
         {
           DFIntColumn intSum = (DFIntColumn)sum;
           for ( int i = 0; i < intData.Count; i++ )
-            if ( !intSum.IsMissing( i ) && function.Invoke( intData[i] ) )
+            if ( !intData.IsMissing( i ) && function.Invoke( intData[i] ) )
               result += intSum[i];
         }
         else
