@@ -1663,9 +1663,9 @@ namespace CenterSpace.NMath.Stats
       else if ( data is DFIntColumn )
       {
         DFIntColumn ic = (DFIntColumn) data;
-        // The int column is summed in an int, which can overflow for large sums, unlike the int[]
-        // overload.
-        int tmp = 0;
+        // The int column is summed in a double, like the int[] overload, so large sums do not
+        // overflow.
+        double tmp = 0;
         for ( int i = 0; i < ic.Count; i++ )
         {
           tmp += ic[i];
