@@ -1290,13 +1290,14 @@ namespace CenterSpace.NMath.Stats
         }
         /// <summary>
         /// This is a recursive binary search over an ascending range. It returns {lower, upper}
-        /// with upper == lower + 1 so that data[lower] and data[upper] bracket val.
+        /// with upper == lower + 1 (or upper == lower for a single element) so that data[lower]
+        /// and data[upper] bracket val.
         /// </summary>
         private static int[] Bounds( DoubleVector data, int lower, int upper, double val )
         {
             // The recursion stops once the range has shrunk to two neighbouring indexes, which the
             // interpolation in the caller needs.
-            if( upper == lower + 1 ) {
+            if( upper <= lower + 1 ) {
                 int[] retVal = new int[2];
                 retVal[0] = lower;
                 retVal[1] = upper;
@@ -1352,7 +1353,7 @@ namespace CenterSpace.NMath.Stats
         /// </summary>
         private static int[] Bounds( double[] data, int lower, int upper, double val )
         {
-            if( upper == lower + 1 ) {
+            if( upper <= lower + 1 ) {
                 int[] retVal = new int[2];
                 retVal[0] = lower;
                 retVal[1] = upper;
@@ -1407,7 +1408,7 @@ namespace CenterSpace.NMath.Stats
         /// </summary>
         private static int[] Bounds( int[] data, int lower, int upper, double val )
         {
-            if( upper == lower + 1 ) {
+            if( upper <= lower + 1 ) {
                 int[] retVal = new int[2];
                 retVal[0] = lower;
                 retVal[1] = upper;
@@ -1501,7 +1502,7 @@ namespace CenterSpace.NMath.Stats
         /// </summary>
         private static int[] Bounds( DFNumericColumn data, int lower, int upper, double val )
         {
-            if( upper == lower + 1 ) {
+            if( upper <= lower + 1 ) {
                 int[] retVal = new int[2];
                 retVal[0] = lower;
                 retVal[1] = upper;
@@ -1521,7 +1522,7 @@ namespace CenterSpace.NMath.Stats
         /// </summary>
         private static int[] Bounds( DFIntColumn data, int lower, int upper, double val )
         {
-            if( upper == lower + 1 ) {
+            if( upper <= lower + 1 ) {
                 int[] retVal = new int[2];
                 retVal[0] = lower;
                 retVal[1] = upper;
