@@ -86,8 +86,11 @@ namespace CenterSpace.NMath.Stats
     {
       // This binary search works over a range sorted in descending order and returns a 1-based
       // rank. It stops when the range has narrowed to two adjacent positions. The first call
-      // passes 0 and Count-1, so the range must hold at least two elements for this base case to
-      // be reached.
+      // passes 0 and Count-1; a range of one element, or none, is settled before it.
+      if ( upper < lower+1 )
+      {
+        return ( upper < lower || val >= data[lower] ) ? lower+1 : lower+2;
+      }
       if ( upper == lower+1 )
       {
         // A value at or above data[lower] ranks at lower's position. Ties therefore take the
@@ -127,6 +130,10 @@ namespace CenterSpace.NMath.Stats
                                                   int upper,
                                                double val)
     {
+      if ( upper < lower+1 )
+      {
+        return ( upper < lower || val <= data[lower] ) ? lower+1 : lower+2;
+      }
       if ( upper == lower+1 )
       {
         // This is the ascending case. For {1,3,5,7} and val 4, the range narrows through (0,3) and
@@ -165,6 +172,10 @@ namespace CenterSpace.NMath.Stats
                                              int      upper,
                                              double   val )
     {
+      if ( upper < lower+1 )
+      {
+        return ( upper < lower || val >= data[lower] ) ? lower+1 : lower+2;
+      }
       if ( upper == lower+1 )
       {
         if ( val >= data[lower] )
@@ -198,6 +209,10 @@ namespace CenterSpace.NMath.Stats
                                             int      upper,
                                             double   val )
     {
+      if ( upper < lower+1 )
+      {
+        return ( upper < lower || val <= data[lower] ) ? lower+1 : lower+2;
+      }
       if ( upper == lower+1 )
       {
         if ( val <= data[lower] )
@@ -231,6 +246,10 @@ namespace CenterSpace.NMath.Stats
                                              int     upper,
                                              double  val )
     {
+      if ( upper < lower+1 )
+      {
+        return ( upper < lower || val >= data[lower] ) ? lower+1 : lower+2;
+      }
       if ( upper == lower+1 )
       {
         if ( val >= data[lower] )
@@ -264,6 +283,10 @@ namespace CenterSpace.NMath.Stats
                                             int     upper,
                                             double  val )
     {
+      if ( upper < lower+1 )
+      {
+        return ( upper < lower || val <= data[lower] ) ? lower+1 : lower+2;
+      }
       if ( upper == lower+1 )
       {
         if ( val <= data[lower] )
@@ -299,6 +322,10 @@ namespace CenterSpace.NMath.Stats
                                              int             upper,
                                              double          val )
     {
+      if ( upper < lower+1 )
+      {
+        return ( upper < lower || val >= data[lower] ) ? lower+1 : lower+2;
+      }
       if ( upper == lower+1 )
       {
         if ( val >= data[lower] )
@@ -332,6 +359,10 @@ namespace CenterSpace.NMath.Stats
                                             int             upper,
                                             double          val )
     {
+      if ( upper < lower+1 )
+      {
+        return ( upper < lower || val <= data[lower] ) ? lower+1 : lower+2;
+      }
       if ( upper == lower+1 )
       {
         if ( val <= data[lower] )
@@ -365,6 +396,10 @@ namespace CenterSpace.NMath.Stats
                                              int         upper,
                                              double      val )
     {
+      if ( upper < lower+1 )
+      {
+        return ( upper < lower || val >= data[lower] ) ? lower+1 : lower+2;
+      }
       if ( upper == lower+1 )
       {
         if ( val >= data[lower] )
@@ -398,6 +433,10 @@ namespace CenterSpace.NMath.Stats
                                             int         upper,
                                             double      val )
     {
+      if ( upper < lower+1 )
+      {
+        return ( upper < lower || val <= data[lower] ) ? lower+1 : lower+2;
+      }
       if ( upper == lower+1 )
       {
         if ( val <= data[lower] )
@@ -1370,7 +1409,7 @@ namespace CenterSpace.NMath.Stats
 
       for ( int i=0; i<data.Length; i++ )
       {
-        sum += data[i]*data[i];
+        sum += (double) data[i]*data[i];
       }
       return Math.Sqrt( sum / data.Length );
     }
@@ -1399,7 +1438,7 @@ namespace CenterSpace.NMath.Stats
         DFIntColumn ddata = (DFIntColumn) data;
         for ( int i=0; i<ddata.Count; i++ )
         {
-          sum += ddata[i]*ddata[i];
+          sum += (double) ddata[i]*ddata[i];
         }
       }
       //---- Generic Data Frame ----//
