@@ -994,7 +994,7 @@ namespace CenterSpace.NMath.Stats
 			{
 				return NMathFunctions.Mean(data);
 			}
-			else if (k == data.Length)
+			else if (2*k >= data.Length)
 			{
 				return NMathFunctions.Median(data);
 			}
@@ -1026,7 +1026,7 @@ namespace CenterSpace.NMath.Stats
 			{
 				return Mean(data);
 			}
-			else if (k == data.Length)
+			else if (2*k >= data.Length)
 			{
 				return Median(data);
 			}
@@ -1070,7 +1070,7 @@ namespace CenterSpace.NMath.Stats
 			{
 				return Mean(data);
 			}
-			else if (k == data.Length)
+			else if (2*k >= data.Length)
 			{
 				return Median(data);
 			}
@@ -1110,7 +1110,7 @@ namespace CenterSpace.NMath.Stats
 			{
 				return Mean(data);
 			}
-			else if (k == data.Count)
+			else if (2*k >= data.Count)
 			{
 				return Median(data);
 			}
