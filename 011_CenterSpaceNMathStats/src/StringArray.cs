@@ -364,7 +364,7 @@ namespace CenterSpace.NMath.Stats
     internal static String[] ParseStatement( String str )
     {
       //// Remove comments
-      String regex = @"/\*.*\n?\*/";
+      String regex = @"/\*[\s\S]*?\*/";
       String newStr = Regex.Replace( str, regex, String.Empty );
 
       /// Get statements.
