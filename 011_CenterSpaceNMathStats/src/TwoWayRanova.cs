@@ -254,10 +254,9 @@ namespace CenterSpace.NMath.Stats
                int iV = 1;
                int iSubject = 0;
                int numLevelsFacB = factorB_.NumberOfLevels;
-               // Levels of factor B are walked from last to first, which fixes which block of
-               // dummy columns each subject parameter is matched to; reversing this loop changes
-               // that pairing.
-               for (int iB = numLevelsFacB - 1; iB >= 0; iB--) {
+               // Levels of factor B are walked from first to last, matching the order in which
+               // the dummy columns were filled; reversing this loop changes that pairing.
+               for (int iB = 0; iB < numLevelsFacB; iB++) {
                   level = factorB_.Levels[iB];
                   // The last subject of each B level gets no entry, because its effect is carried
                   // by the row of -1s in the subject matrix rather than by a column of its own.
