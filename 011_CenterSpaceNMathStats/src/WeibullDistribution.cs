@@ -164,8 +164,8 @@ namespace CenterSpace.NMath.Stats
 	  double inverseShape = 1.0 / shape;
 	  double onePlusInverseShape = 1 + inverseShape;
 	  double numerator = 
-		  6 * Math.Pow(Gamma(onePlusInverseShape),4) +
-		  12 * GammaSqr(onePlusInverseShape) * (1 + 2 * inverseShape) - 
+		  -6 * Math.Pow(Gamma(onePlusInverseShape),4) +
+		  12 * GammaSqr(onePlusInverseShape) * Gamma(1 + 2 * inverseShape) - 
 		  3 * GammaSqr(1 + 2 * inverseShape) - 
 		  4 * Gamma(onePlusInverseShape) * Gamma(1 + 3 * inverseShape) +
 		  Gamma(1 + 4 * inverseShape);
