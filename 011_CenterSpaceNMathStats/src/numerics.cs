@@ -385,7 +385,7 @@ namespace CenterSpace.NMath.Stats
     /// </summary>
     private static double GammaSeries( double a, double x )
     {
-      if ( a <= 0.0 || x <= 0.0 )
+      if ( a <= 0.0 || x < 0.0 )
       {
         return double.NaN;
       }
@@ -661,7 +661,7 @@ namespace CenterSpace.NMath.Stats
       if ( A == 0 )
       {
         // With A = 0, t is the real cube root of B, e.g. B = -8 gives -2.
-        return new double[1] { Math.Sign( B ) * Math.Pow( Math.Abs( B ), 1.0 / 3 ) };
+        return new double[1] { Math.Sign( B ) * Math.Pow( Math.Abs( B ), 1.0 / 3 ) - a2 / 3.0 };
       }
 
       // The roots are expressed as t = 2 sqrt(|A|/3) * u, where u solves 4u^3 ± 3u = _d, with _d =
@@ -832,14 +832,14 @@ namespace CenterSpace.NMath.Stats
     {
       if ( x1 == 0 )
       {
-        c = 1.0;
-        s = 0.0;
+        c = 0.0;
+        s = 1.0;
         return x2;
       }
       else if ( x2 == 0 )
       {
-        c = 0.0;
-        s = 1.0;
+        c = 1.0;
+        s = 0.0;
         return x1;
       }
       else
