@@ -312,7 +312,7 @@ namespace UIControls
         private void CreateButtons()
         {
             // Buttons from a previous Show are disposed so a reused dialog never keeps stale
-            // buttons; the Browse button is not cleared here.
+            // buttons.
             if(cmdOK != null)
             {
                 cmdOK.Dispose(); cmdOK = null;
@@ -328,6 +328,10 @@ namespace UIControls
             if(cmdCancel != null)
             {
                 cmdCancel.Dispose(); cmdCancel = null;
+            }
+            if(cmdBrowse != null)
+            {
+                cmdBrowse.Dispose(); cmdBrowse = null;
             }
 
             switch (DialogButtons)
