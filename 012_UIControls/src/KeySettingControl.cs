@@ -127,6 +127,10 @@ namespace UIControls
 					// remove last char from this.Text
 					if (this.Text.Length > 0)
 					{
+						if (this.Text.EndsWith("\n"))
+						{
+							totLines--;
+						}
 						this.Text = this.Text.Substring(0, this.Text.Length - 1);
 						// new last char any line break?
 						charPos = Text.LastIndexOfAny("\r\n".ToCharArray());
