@@ -128,8 +128,9 @@ namespace UIControls
             set
             {
                 stepValue = value;
-                // Derives the decimal digit count from 1/step, e.g. step 0.25 gives 4, so 1
-                // decimal. Steps below 0.001 keep the previous length.
+                // Derives the decimal digit count from 1/step, then adds digits, up to 3, while the
+                // step still has a fraction, e.g. step 0.25 gives 2 decimals. Steps below 0.001
+                // keep the previous length, raised to at most 3 if needed.
                 if (1 / stepValue <= 1)
                 {
                     decimalLength = 0;
@@ -145,6 +146,11 @@ namespace UIControls
                 else if (1 / stepValue <= 1000)
                 {
                     decimalLength = 3;
+                }
+                while (decimalLength < 3 && Math.Abs(stepValue * Math.Pow(10, decimalLength)
+                    - Math.Round(stepValue * Math.Pow(10, decimalLength))) > 0.0001)
+                {
+                    decimalLength++;
                 }
             }
         }
