@@ -65,9 +65,11 @@ namespace UIControls
         internal void DrawButton(SkinButton btn)
         {
             // Paints outside OnPaint, redrawing just one button right away.
-            Graphics g = CreateGraphics();
-            RectangleDraw(g, btn.Position, btn.State);
-            DrawText(g, btn);
+            using (Graphics g = CreateGraphics())
+            {
+                RectangleDraw(g, btn.Position, btn.State);
+                DrawText(g, btn);
+            }
         }
 
         protected override void OnPaint(PaintEventArgs e)
