@@ -10,7 +10,7 @@ namespace UIControls
     public class SkinPanel : Control
 	{
         /// <summary>
-        /// The panel owns both bitmaps; ChangePanel disposes them before loading replacements.
+        /// The panel owns both bitmaps; ChangePanel disposes the old ones no field keeps after loading replacements.
         /// </summary>
         private Bitmap normalArtBmp;
         private Bitmap downArtBmp;
@@ -29,16 +29,18 @@ namespace UIControls
 
         public void ChangePanel(string normalArt, string downArt)
         {
-            if (normalArtBmp != null)
-            {
-                normalArtBmp.Dispose();
-            }
-            if (downArtBmp != null)
-            {
-                downArtBmp.Dispose();
-            }
+            Bitmap oldNormal = normalArtBmp;
+            Bitmap oldDown = downArtBmp;
             LoadArtResources(normalArt, downArt);
             Size = normalArtBmp.Size;
+            if (oldNormal != null && oldNormal != normalArtBmp && oldNormal != downArtBmp)
+            {
+                oldNormal.Dispose();
+            }
+            if (oldDown != null && oldDown != oldNormal && oldDown != normalArtBmp && oldDown != downArtBmp)
+            {
+                oldDown.Dispose();
+            }
         }
 
         private void LoadArtResources(string normalArt, string downArt)
