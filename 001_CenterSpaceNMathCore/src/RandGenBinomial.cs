@@ -135,7 +135,7 @@ namespace CenterSpace.NMath.Core
             RandGenBinomial bin = new RandGenBinomial();
             bin.trials_ = this.trials_;
             bin.probability_ = this.probability_;
-            bin.UniformDeviateMethod = (UniformRandomNumber)this.rand_.Clone();
+            bin.UniformDeviateMethod = CloneUniformSource();
             bin.pold_ = this.pold_;
             bin.pc_ = this.pc_;
             bin.plog_ = this.plog_;

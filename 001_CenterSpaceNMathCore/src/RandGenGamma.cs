@@ -229,7 +229,7 @@ namespace CenterSpace.NMath.Core {
          RandGenGamma rng = new RandGenGamma( false );
          rng.order_ = order_;
          rng.scale_ = scale_;
-         rng.UniformDeviateMethod = (RandomNumberGenerator.UniformRandomNumber) this.rand_.Clone();
+         rng.UniformDeviateMethod = CloneUniformSource();
          rng.SetConstants();
          return rng;
       }

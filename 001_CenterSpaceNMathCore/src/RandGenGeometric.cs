@@ -107,9 +107,9 @@ namespace CenterSpace.NMath.Core
     /// <include file='codedoc/commonMembers.xml' path='doc/members[@name="clonable"]/Clone/*'/>
     public override Object Clone()
     {
-      // Cloning a delegate does not clone the object it targets. The clone and the original
-      // therefore draw from the same uniform sequence.
-      RandomNumberGenerator.UniformRandomNumber rand = (RandomNumberGenerator.UniformRandomNumber) rand_.Clone();
+      // The uniform source is cloned with the object it targets, so the clone continues the same
+      // uniform sequence independently.
+      RandomNumberGenerator.UniformRandomNumber rand = CloneUniformSource();
       return new RandGenGeometric( p_, rand );
     }
 

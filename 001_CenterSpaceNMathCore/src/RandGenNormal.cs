@@ -142,7 +142,7 @@ namespace CenterSpace.NMath.Core
             // original.
             newobj.haveNextRandom_= haveNextRandom_;
             newobj.nextRandom_ = nextRandom_;
-            newobj.UniformDeviateMethod = (UniformRandomNumber)rand_.Clone();
+            newobj.UniformDeviateMethod = CloneUniformSource();
             newobj.stdDeviation_ = Math.Sqrt(variance_);
 
             return newobj;

@@ -100,7 +100,7 @@ namespace CenterSpace.NMath.Core
             // clone of this generator's source. The clone therefore continues from the same state.
             RandGenPareto newobj = new RandGenPareto();
             newobj.c_ = c_;
-            newobj.UniformDeviateMethod = (UniformRandomNumber)rand_.Clone();
+            newobj.UniformDeviateMethod = CloneUniformSource();
 
             return newobj;
         }

@@ -41,7 +41,7 @@ namespace CenterSpace.NMath.Core
             poi.sq_ = this.sq_;
             poi.alxm_ = this.alxm_;
             poi.oldm_ = this.oldm_;
-            poi.UniformDeviateMethod = (UniformRandomNumber)this.rand_.Clone();
+            poi.UniformDeviateMethod = CloneUniformSource();
             return poi;
         }
 

@@ -226,7 +226,7 @@ namespace CenterSpace.NMath.Core {
          // sequence from here on.
          RandGenTriangular rng = new RandGenTriangular();
          rng.SetParameters( this.lowerBound_, this.upperBound_, this.mode_ );
-         rng.UniformDeviateMethod = (RandomNumberGenerator.UniformRandomNumber) this.rand_.Clone();
+         rng.UniformDeviateMethod = CloneUniformSource();
          return rng;
       }
       #endregion

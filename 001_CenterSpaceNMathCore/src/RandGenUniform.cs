@@ -110,7 +110,7 @@ namespace CenterSpace.NMath.Core {
             // Starts from the default [0, 1] generator, then replaces its source and range with
             // this one's.
             RandGenUniform clone = new RandGenUniform();
-            clone.UniformDeviateMethod = (UniformRandomNumber)rand_.Clone();
+            clone.UniformDeviateMethod = CloneUniformSource();
             clone.SetRange(lowerBound_, upperBound_);
             return clone;
         }
