@@ -37,6 +37,7 @@ namespace CenterSpace.NMath.Core
       // at that length.
       if (reader.Read() && reader.Name.Equals(DataName))
       {
+        bool emptyData = reader.IsEmptyElement;
         reader.Read(); // Read element start tag
         // Exactly Length Datum elements are read, each parsed by the DoubleComplex string
         // constructor.
@@ -45,6 +46,11 @@ namespace CenterSpace.NMath.Core
           var re = new DoubleComplex(reader.ReadElementContentAsString());
           block_[i] = re;
         }
+        if (!emptyData)
+        {
+          reader.ReadEndElement();
+        }
+        reader.ReadEndElement();
       }
     }
 

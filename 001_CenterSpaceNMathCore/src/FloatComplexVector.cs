@@ -1113,9 +1113,9 @@ namespace CenterSpace.NMath.Core
       StringBuilder token = new StringBuilder();
       for ( c = reader.Read(); c > -1; c = reader.Read() )
       {
-        // A space, ')' or ']' ends the current token. '(' is not a delimiter, so it stays in the
-        // token that is passed to FloatComplex.Parse.
-        if ( ((char) c) == ' ' || ((char) c) == ')' || ((char) c) == ']' )
+        // A space outside a pair, ')' or ']' ends the current token. '(' is not a delimiter, so it
+        // stays in the token that is passed to FloatComplex.Parse.
+        if ( ( ((char) c) == ' ' && !( token.Length > 0 && token[0] == '(' ) ) || ((char) c) == ')' || ((char) c) == ']' )
         {
           // Runs of delimiters produce empty tokens, and those are skipped. Several spaces
           // therefore do not create extra elements.
@@ -1134,7 +1134,7 @@ namespace CenterSpace.NMath.Core
             token = new StringBuilder();
           }
         }
-        else
+        else if ( ((char) c) != ' ' )
         {
           token.Append( (char) c );
         }
@@ -1332,6 +1332,7 @@ namespace CenterSpace.NMath.Core
 
       if ( reader.Read() && reader.Name.Equals( XmlDataElement ) )
       {
+        bool emptyData = reader.IsEmptyElement;
         reader.Read();
 
         // Exactly length Datum elements are consumed, one per slot, and each is parsed with the
@@ -1341,6 +1342,11 @@ namespace CenterSpace.NMath.Core
           FloatComplex val = new FloatComplex( reader.ReadElementContentAsString() );
           block_[ i ] = val;
         }
+        if ( !emptyData )
+        {
+          reader.ReadEndElement();
+        }
+        reader.ReadEndElement();
       }
 
     }
