@@ -283,8 +283,8 @@ public class DoublePCA : ICloneable {
 
     int i = 0;
     // The index i is 0-based, and the returned value is i + 1, a component count; if the threshold
-    // is never reached the result is NumberOfVariables + 1.
-    while ((i < NumberOfVariables) &&
+    // is never reached the result is the number of components.
+    while ((i < CumulativeVarianceProportions.Length - 1) &&
           (CumulativeVarianceProportions[i] < varianceProportion)) {
       ++i;
     }
