@@ -206,10 +206,10 @@ namespace CenterSpace.NMath.Stats
 
     public virtual Object Clone() 
     {
-      DFColumnList newColl = new DFColumnList( m_count );
+      DFColumnList newColl = new DFColumnList( this.Count );
       // The copy is shallow: both lists refer to the same column objects.
-      Array.Copy ( m_array, 0, newColl.m_array, 0, m_count);
-      newColl.m_count = m_count;
+      this.CopyTo ( newColl.m_array, 0 );
+      newColl.m_count = newColl.m_array.Length;
       // The version is carried over; enumerators belong to their own list, so this does not affect
       // them.
       newColl.m_version = m_version;
@@ -332,7 +332,7 @@ namespace CenterSpace.NMath.Stats
         EnsureCapacity ( m_count + x.Count );
       // Reads x.m_array directly. Passing a wrapper would throw, because a wrapper's array is
       // null.
-      Array.Copy ( x.m_array, 0, m_array, m_count, x.Count );
+      x.CopyTo ( m_array, m_count );
       m_count += x.Count;
       m_version++;
       return m_count;

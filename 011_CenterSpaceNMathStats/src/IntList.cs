@@ -99,19 +99,26 @@ namespace CenterSpace.NMath.Stats
 
     void System.Collections.ICollection.CopyTo( System.Array array, int start )
     {
-      this.CopyTo( ( int[] )array, start );
+      int[] items = ToArray();
+      Array.Copy( items, 0, array, start, items.Length );
     }
 
     public virtual bool IsSynchronized
     {
-      // A bare array is never synchronized and its SyncRoot is the array itself. Capacity changes
-      // replace the array, so this root object can change over time.
+      // A bare array is never synchronized.
       get { return m_array.IsSynchronized; }
     }
 
     public virtual object SyncRoot
     {
-      get { return m_array.SyncRoot; }
+      // A dedicated lock object that stays the same for the life of the list, even when Capacity,
+      // Clear or growth replace the backing array.
+      get
+      {
+        if ( m_syncRoot == null )
+          System.Threading.Interlocked.CompareExchange( ref m_syncRoot, new object(), null );
+        return m_syncRoot;
+      }
     }
     #endregion
 
@@ -499,6 +506,9 @@ namespace CenterSpace.NMath.Stats
     [NonSerialized]
     private int m_version;
 
+    [NonSerialized]
+    private object m_syncRoot;
+
     #endregion
 
     #region class SyncIntList
@@ -507,8 +517,7 @@ namespace CenterSpace.NMath.Stats
       internal SyncIntList( IntList list )
         : base( Tag.Default )
       {
-        // The wrapper takes the list's current SyncRoot. If the inner list later grows, its own
-        // SyncRoot changes, but callers that use this wrapper's root still share one lock.
+        // The wrapper takes the list's SyncRoot, which does not change, so it stays equal to it.
         m_root = list.SyncRoot;
         m_collection = list;
       }
