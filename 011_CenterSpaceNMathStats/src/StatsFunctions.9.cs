@@ -279,7 +279,7 @@ namespace CenterSpace.NMath.Stats
     /// </summary>
     //-------------------------------------------------------------------------
     public PLS1()
-      : this( DEFAULT_CALCULATOR )
+      : this( (IPLS1Calc)DEFAULT_CALCULATOR.Clone() )
     { }
 
     //-------------------------------------------------------------------------
@@ -348,7 +348,7 @@ namespace CenterSpace.NMath.Stats
     /// <param name="numComponents">number of principal components.</param>
     //-------------------------------------------------------------------------
     public PLS1( DoubleMatrix X, DoubleVector y, int numComponents )
-      : this( DEFAULT_CALCULATOR, X, y, numComponents )
+      : this( (IPLS1Calc)DEFAULT_CALCULATOR.Clone(), X, y, numComponents )
     { } 
     #endregion
 
@@ -465,8 +465,8 @@ namespace CenterSpace.NMath.Stats
     //-------------------------------------------------------------------------
     public object Clone()
     {
-      // The default constructor first attaches DEFAULT_CALCULATOR, which is then replaced by a
-      // clone of this object's calculator. This way the copies never share calculator state. X_
+      // The default constructor first attaches a copy of DEFAULT_CALCULATOR, which is then
+      // replaced by a clone of this object's calculator. This way the copies never share calculator state. X_
       // and y_ must be non-null for this to work.
       PLS1 pls1 = new PLS1();
       pls1.calculator_ = (IPLS1Calc)calculator_.Clone();
