@@ -404,11 +404,13 @@ namespace Modulus
 			// numbers.
 			int nwl = int.Parse(wavelength);
 
-			// This assumes slots 0-3 hold numeric, ascending wavelengths. int.Parse throws on an
-			// empty slot left by a short filter list, and also when the wavelength string is not
+			// This assumes slots 0-3 hold numeric, ascending wavelengths; an empty slot left by a
+			// short filter list ends them. int.Parse throws when the wavelength string is not
 			// numeric.
 			for (int idx = 0; idx < 4; idx++)
 			{
+				if (absorbanceFilters[idx] == "")
+					return Math.Max(0, idx - 1);
 				int wl = int.Parse(absorbanceFilters[idx]);
 				
 				if (wl == nwl)
