@@ -2260,7 +2260,9 @@ namespace Modulus
 				if ( response == DialogResult.Yes )
 				{
 					this.protocol.GetMultiplexProtocol( runIndex ).WellList[clickedWellIndex].IsOutlier = true;
-					Beltetro.Instrument.XMLUtility.SerializeData( ( this.Parent as ResultsTabPanel ).CurrentOpenedResultFile, this.protocol.ProtocolList );
+					// A live run being shown has no opened file and is not written here.
+					if ( ( this.Parent as ResultsTabPanel ).ResultsFileIndex >= 0 )
+						Beltetro.Instrument.XMLUtility.SerializeData( ( this.Parent as ResultsTabPanel ).CurrentOpenedResultFile, this.protocol.ProtocolList );
 					this.Refresh();
 				}
 			}

@@ -492,8 +492,9 @@ namespace Modulus
 			// new mode.
 			resultPanel.Refresh();
 			resultPanel.Parent.Invalidate();
-			//for the result mode changes.
-			XMLUtility.SerializeData(((ResultsTabPanel)Parent).CurrentOpenedResultFile, protocol.ProtocolList);
+			//for the result mode changes. A live run being shown has no opened file and is not written here.
+			if(((ResultsTabPanel)Parent).ResultsFileIndex >= 0)
+				XMLUtility.SerializeData(((ResultsTabPanel)Parent).CurrentOpenedResultFile, protocol.ProtocolList);
 			Refresh();
 			return;
 		}
