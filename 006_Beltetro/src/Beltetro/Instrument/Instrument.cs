@@ -2025,8 +2025,9 @@ namespace Beltetro.Instrument
 							dilution = 1;
 						}
 						// temp is consumed in the same order the unknowns were collected, which is
-						// why this loop must walk the wells in the same sorted order.
-						setWellConc(runningProtocol, index, Convert.ToSingle(temp[selectedWellCount] * dilution), runIndex);
+						// why this loop must walk the wells in the same sorted order. An unknown left
+						// unsolved keeps -999.
+						setWellConc(runningProtocol, index, temp[selectedWellCount] == -999 ? -999f : Convert.ToSingle(temp[selectedWellCount] * dilution), runIndex);
 						selectedWellCount++;
 					}
 					else if (wellList[index].SelectState == SelectState.standard)
