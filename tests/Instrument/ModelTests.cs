@@ -63,6 +63,18 @@ namespace InstrumentTests
 			Assert.Equal(expected, analysis.XUnknownData[0], 2);
 		}
 
+		[Fact]
+		public void UnknownOutsideTheCurveIsLeftOutOfMeanAndStandardDeviation()
+		{
+			Analysis analysis = new Analysis(new double[] { 1, 2, 4, 8 }, new double[] { 10 / 3.0, 5, 20 / 3.0, 8 });
+			analysis.SelectedFittingModel = Analysis.FittingModels.TwoParameter;
+			analysis.YUnknownData = new DoubleVector(new double[] { 5, 20 / 3.0, 9.5 });
+			analysis.Analyze();
+			Assert.Equal(-999, analysis.XUnknownData[2]);
+			Assert.Equal(3, analysis.MeanValue, 3);
+			Assert.InRange(analysis.StandardDeviationValue, 0.9, 1.5);
+		}
+
 		/// <summary>
 		/// A protocol read well by well: A1 a blank, the others unknowns of the given groups.
 		/// </summary>

@@ -84,6 +84,9 @@ namespace Modulus.Tests.NMathAnalysis
             Assert.Equal(2, new GoldenMinimizer().Minimize(f, 0, 5), 5);
             Assert.Equal(2, new BrentMinimizer().Minimize(bracket), 5);
             Assert.Equal(2, new DBrentMinimizer().Minimize(f, F(x => 2 * (x - 2)), 0, 5), 5);
+            // f rises from 0 to 1, so the search runs toward negative x and still ends ordered.
+            var down = new Bracket(F(x => (x + 1.5) * (x + 1.5)), 0, 1);
+            Assert.True(down.Lower < down.Interior && down.Interior < down.Upper);
         }
 
         static readonly MultiVariableFunction Bowl = new MultiVariableFunction(
@@ -105,6 +108,15 @@ namespace Modulus.Tests.NMathAnalysis
             AssertAtMinimum(new PowellMinimizer().Minimize(Bowl, V(0, 0)), 5);
             AssertAtMinimum(new ConjugateGradientMinimizer().Minimize(Bowl, BowlGradient, V(0, 0)), 5);
             AssertAtMinimum(new VariableMetricMinimizer().Minimize(Bowl, BowlGradient, V(0, 0)), 5);
+            // Rosenbrock's valley takes the inverse-Hessian updates to reach (1, 1).
+            var rosenbrock = new MultiVariableFunction(new NMathFunctions.DoubleVectorDoubleFunction(
+                v => (1 - v[0]) * (1 - v[0]) + 100 * (v[1] - v[0] * v[0]) * (v[1] - v[0] * v[0])));
+            MultiVariableFunction[] gradient = {
+                new MultiVariableFunction(new NMathFunctions.DoubleVectorDoubleFunction(v => -2 * (1 - v[0]) - 400 * v[0] * (v[1] - v[0] * v[0]))),
+                new MultiVariableFunction(new NMathFunctions.DoubleVectorDoubleFunction(v => 200 * (v[1] - v[0] * v[0]))) };
+            DoubleVector m = new VariableMetricMinimizer().Minimize(rosenbrock, gradient, V(-1.2, 1));
+            Assert.Equal(1, m[0], 4);
+            Assert.Equal(1, m[1], 4);
         }
 
         [Fact]

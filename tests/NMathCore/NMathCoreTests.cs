@@ -120,6 +120,11 @@ namespace Tests.NMathCore
       Assert.Equal( -0.2, inv[0, 1], 12 );
       Assert.Equal( -0.2, inv[1, 0], 12 );
       Assert.Equal( 0.4, inv[1, 1], 12 );
+      // A tall matrix: the second step swaps rows 1 and 3, and P shows it.
+      DoubleMatrix P = new DoubleLUFact( M( 4, 2, 1, 0, 0, 1, 0, 0, 0, 5 ) ).P;
+      Assert.Equal( 1, P[1, 3] );
+      Assert.Equal( 1, P[3, 1] );
+      Assert.Equal( 0, P[1, 1] );
     }
 
     [Fact]
@@ -145,6 +150,11 @@ namespace Tests.NMathCore
       Assert.Equal( 3, x[1].Real, 12 );
       Assert.Equal( new DoubleComplex( 0, 2 ), lu.Determinant() );
       Assert.Equal( new DoubleComplex( 0, -0.5 ), lu.Inverse()[0, 0] );
+      var tall = new DoubleComplexMatrix( 4, 2 );
+      tall[0, 0] = 1; tall[1, 1] = 1; tall[3, 1] = 5;
+      DoubleComplexMatrix P = new DoubleComplexLUFact( tall ).P;
+      Assert.Equal( new DoubleComplex( 1, 0 ), P[1, 3] );
+      Assert.Equal( new DoubleComplex( 0, 0 ), P[1, 1] );
     }
 
     [Fact]
@@ -191,6 +201,22 @@ namespace Tests.NMathCore
       Assert.Equal( 3, p.Integrate( 0, 1 ), 12 );
       var q = new Polynomial( new DoubleVector( 0.0, 1, 2 ), new DoubleVector( 1.0, 2, 5 ) );
       Assert.Equal( new[] { 1.0, 0, 1 }, q.Coeff.ToArray() );
+      Assert.Equal( new[] { 4.0, -2 }, ( 5 - new Polynomial( new DoubleVector( 1.0, 2 ) ) ).Coeff.ToArray() );
+      var r = new Polynomial( new DoubleVector( 1.0, 1 ) );
+      Assert.Equal( new[] { 1.0, 2, 1 }, ( r * r ).Coeff.ToArray() );
+    }
+
+    public class VectorHolder { public DoubleVector V; public int After; }
+
+    [Fact]
+    public void VectorXmlKeepsTheMembersAfterIt()
+    {
+      var s = new System.Xml.Serialization.XmlSerializer( typeof( VectorHolder ) );
+      var w = new System.IO.StringWriter();
+      s.Serialize( w, new VectorHolder { V = new DoubleVector( 1.0, 2 ), After = 7 } );
+      var back = (VectorHolder)s.Deserialize( new System.IO.StringReader( w.ToString() ) );
+      Assert.Equal( new[] { 1.0, 2 }, back.V.ToArray() );
+      Assert.Equal( 7, back.After );
     }
 
     [Fact]
@@ -285,6 +311,10 @@ namespace Tests.NMathCore
       var a = new RandGenUniform( 7 );
       var b = new RandGenUniform( 7 );
       Assert.Equal( a.NextDouble(), b.NextDouble() );
+      // A clone continues the same sequence on its own.
+      var beta = new RandGenBeta( 2, 3, 7 );
+      var copy = (RandGenBeta)beta.Clone();
+      Assert.Equal( beta.Next(), copy.Next() );
     }
   }
 

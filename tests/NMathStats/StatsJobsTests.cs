@@ -47,12 +47,14 @@ namespace Modulus.Tests.NMathStats
             Assert.Equal(2.5, StatsFunctions.Median(new[] { 4, 1, 3, 2 }), 12);
             Assert.Equal(25, StatsFunctions.Percentile(new double[] { 40, 10, 30, 20 }, 0.5), 12);
             Assert.Equal(3, StatsFunctions.TrimmedMean(new double[] { 1, 2, 3, 4, 100 }, 0.4), 12);
+            Assert.Equal(2.5, StatsFunctions.TrimmedMean(new double[] { 4, 1, 3, 2 }, 1.0), 12);
             Assert.Equal(2, StatsFunctions.GeometricMean(new double[] { 1, 2, 4 }), 12);
             Assert.Equal(2, StatsFunctions.Mode(new double[] { 1, 2, 2, 3 }), 12);
             Assert.Equal(1, StatsFunctions.Correlation(new double[] { 1, 2, 3 }, new double[] { 2, 4, 6 }), 12);
             Assert.Equal(1, StatsFunctions.Spearmans(new double[] { 1, 2, 3 }, new double[] { 1, 4, 9 }), 12);
             Assert.Equal(0, StatsFunctions.Skewness(new double[] { 1, 2, 3 }), 12);
             Assert.Equal(new[] { 3, 1, 2 }, StatsFunctions.Ranks(new double[] { 30, 10, 20 }));
+            Assert.Equal(2, StatsFunctions.Rank(new double[] { 5 }, 6, SortingType.Ascending));
             Assert.Equal(2, StatsFunctions.CountIf(new double[] { 1, 2, 3, 4 }, x => x > 2));
             Assert.Equal(7, StatsFunctions.SumIf(new double[] { 1, 2, 3, 4 }, x => x > 2), 12);
         }
@@ -104,6 +106,14 @@ namespace Modulus.Tests.NMathStats
             Assert.Equal(pdf, d.PDF(x), 5);
             Assert.Equal(cdf, d.CDF(x), 5);
             Assert.Equal(q, d.InverseCDF(p), 5);
+        }
+
+        // Excess kurtosis, as the other distributions give it: 6 for the exponential.
+        [Fact]
+        public void ExcessKurtosis()
+        {
+            Assert.Equal(6, new WeibullDistribution(1, 1).Kurtosis, 6);
+            Assert.Equal(110.936392, new LognormalDistribution(0, 1).Kurtosis, 5);
         }
 
         // A discrete inverse returns the smallest count whose CDF reaches p: on a step it returns
@@ -227,6 +237,10 @@ namespace Modulus.Tests.NMathStats
             Assert.Equal(26.45, anova.RegressionSumOfSquares, 10);
             Assert.Equal(26.45 / 26.75, anova.RSquared, 10);
             Assert.Equal(176.333333, anova.FStatistic, 5);
+            // A new observation's error widens the interval: t(0.975, 2) * s * sqrt(1 + x0'(X'X)^-1 x0).
+            Interval predicted = lr.PredictionInterval(V(1.5), 0.95);
+            Assert.Equal(2.386897, predicted.Min, 4);
+            Assert.Equal(6.113103, predicted.Max, 4);
         }
 
         [Fact]
@@ -273,7 +287,10 @@ namespace Modulus.Tests.NMathStats
             // PLS2 takes fewer components than predictors: a second, collinear predictor 2x.
             X = M(4, 1, 2, 2, 4, 3, 6, 4, 8);
             DoubleMatrix Y = M(4, 2, 3, 4, 6, 6, 9, 8, 12);
-            DoubleVector p = new PLS2(X, Y, 1).Predict(V(5, 10));
+            var pls2 = new PLS2(X, Y, 1);
+            // A second model fitted on other data leaves the first one's fit alone.
+            Assert.Equal(5, new PLS2(X, M(4, 1, 1, 2, 2, 3, 3, 4, 4), 1).Predict(V(5, 10))[0], 8);
+            DoubleVector p = pls2.Predict(V(5, 10));
             Assert.Equal(10, p[0], 8);
             Assert.Equal(15, p[1], 8);
             var cv2 = new PLS2CrossValidation(new KFoldSubsets(2));
@@ -292,6 +309,10 @@ namespace Modulus.Tests.NMathStats
             Assert.Equal(set[2], set[3]);
             Assert.NotEqual(set[0], set[2]);
             Assert.Equal(5, Distance.EuclideanDistance(V(0, 0), V(3, 4)), 12);
+            // {0, 1} joins {2}, then 10 joins: the unweighted average counts each point, the
+            // weighted one each cluster.
+            Assert.Equal(9, new ClusterAnalysis(M(4, 0, 1, 2, 10), Linkage.UnweightedAverageFunction).Linkages[2, 2], 10);
+            Assert.Equal(8.75, new ClusterAnalysis(M(4, 0, 1, 2, 10), Linkage.WeightedAverageFunction).Linkages[2, 2], 10);
         }
 
         [Fact]

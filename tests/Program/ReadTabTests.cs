@@ -273,5 +273,20 @@ namespace Modulus.Tests.Program
 			Assert.False(Saved(""));
 			Assert.False(ui.FilePad.Visible);
 		}
+
+		[Fact]
+		public void AbsorbanceWavelengthOnAReaderWithTwoFiltersShowsTheClosestOfThem()
+		{
+			ConfigSettings.Application.SetValue("AbsorbanceHead", "Filters", "450,560");
+			try
+			{
+				ReadAbsBody body = new ReadAbsBody(new Panel(), 0, 0);
+				Assert.Equal(1, body.FilterIndex(new Protocol(), "600"));
+			}
+			finally
+			{
+				ConfigSettings.Application.SetValue("AbsorbanceHead", "Filters", "450,560,600,750");
+			}
+		}
 	}
 }

@@ -53,6 +53,16 @@ namespace Modulus.Tests.Controls
 			Assert.Equal(12.5f, setting.CurrentValue);
 			Assert.True(edited.OutOfLimits);
 			Assert.False(pad.Visible);
+
+			// A quarter step takes two decimal places and keeps 0.75.
+			setting.StepValue = 0.25f;
+			Touch.Tap(setting);
+			foreach (char key in "0.75")
+			{
+				NumKey(pad, key);
+			}
+			Touch.Tap(pad.CmdOK);
+			Assert.Equal(0.75f, setting.CurrentValue);
 		}
 
 		[Fact]
