@@ -1,5 +1,5 @@
 // Stand-in for Mooseworks.GI, the third-party chart control that draws the curve-fit graph of the
-// Results tab (007 CFGraphPanel, ResultsTabPanel). Only the members those callers use: a Graph
+// Results tab (Modulus CFGraphPanel, ResultsTabPanel). Only the members those callers use: a Graph
 // control fed X/Y series (one row per plot), drawn as lines or as triangle symbols, on linear or
 // logarithmic axes with an X axis label. It scales and draws the plots itself.
 using System;

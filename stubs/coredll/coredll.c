@@ -1,9 +1,10 @@
 /*
  * Stand-in for the Windows CE system library coredll.dll: the memory, disk, locale, power and
  * clock calls the program makes with no WinCE guard (Instrument.LogMemory and
- * GetFreeSpaceAvailable in 006, RegionalSettings in 003, DateTimeDialog in 012). Figures are
- * read from this machine; the locale, power and clock requests are checked and accepted, and
- * leave this machine's clock alone; a reset ends the program instead of rebooting.
+ * GetFreeSpaceAvailable in Beltetro.Instrument, RegionalSettings and DateTimeDialog in
+ * UIControls). Figures are read from this machine; the locale, power and clock requests are
+ * checked and accepted, and leave this machine's clock alone; a reset ends the program instead
+ * of rebooting.
  */
 #include <errno.h>
 #include <stdio.h>

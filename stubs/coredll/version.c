@@ -1,7 +1,7 @@
 /*
  * Stand-in for the Windows CE system library coredll.dll: its version calls
  * GetFileVersionInfoSize, GetFileVersionInfo and VerQueryValue, which the software update
- * (007 ModulusIISetupCE/FileVersionInfo.cs) uses on an installer found on the flash drive.
+ * (Modulus ModulusIISetupCE/FileVersionInfo.cs) uses on an installer found on the flash drive.
  * They read the version resource (RT_VERSION) of a PE file; for a file that carries none,
  * GetFileVersionInfoSize answers 0, as Windows does.
  */

@@ -1,6 +1,7 @@
 /*
  * Stand-in for the non-standard entry points of nmath_lapack_ce.dll, the numerics kernel's
- * native BLAS/LAPACK for WinCE (009 DotNetBlas.cs and MatrixSupport.cs P/Invoke it).
+ * native BLAS/LAPACK for WinCE (DotNetBlas.cs and MatrixSupport.cs of CenterSpace.NMath.Kernel
+ * P/Invoke it).
  * Built as libnmath_lapack_ce.so, which Mono finds for "nmath_lapack_ce.dll" beside the
  * assembly. It is linked against the system liblapack/libblas, so the standard Fortran entry
  * points (daxpy_, dgetrf_, dgelsy_ ...) are looked up through it and handed to them unchanged.

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.NMathCore
 {
-  // Jobs of the NMath core (001/009), each through the library's public calls, with values
+  // Jobs of the NMath core and its kernel, each through the library's public calls, with values
   // that can be checked by hand.
   public class NMathCoreJobTests
   {
