@@ -107,18 +107,18 @@ namespace CenterSpace.NMath.Core {
 
       // diff is zero, and the divisions below fail, if two neighbouring xi_ are equal.
       double diff = xi_[upperIndex_] - xi_[lowerIndex_];
-      double divxlx, divxux;
+      double lowerWeight, upperWeight;
 
       // The two weights sum to 1. At x = xi_[lowerIndex_] they are 1 and 0, so the result is
       // exactly yi_[lowerIndex_].
-      divxlx = (xi_[upperIndex_] - x) / diff;
-      divxux = (x - xi_[lowerIndex_]) / diff;
+      lowerWeight = (xi_[upperIndex_] - x) / diff;
+      upperWeight = (x - xi_[lowerIndex_]) / diff;
 
       // The cubic term t^3 - t is zero at t = 0 and t = 1, so the second-derivative correction
       // vanishes at both knots and the curve passes through the data.
-      return divxlx * yi_[lowerIndex_] + divxux * yi_[upperIndex_] +
-        ((divxlx * divxlx * divxlx - divxlx) * yDoublePrime_[lowerIndex_] +
-         (divxux * divxux * divxux - divxux) * yDoublePrime_[upperIndex_]) *
+      return lowerWeight * yi_[lowerIndex_] + upperWeight * yi_[upperIndex_] +
+        ((lowerWeight * lowerWeight * lowerWeight - lowerWeight) * yDoublePrime_[lowerIndex_] +
+         (upperWeight * upperWeight * upperWeight - upperWeight) * yDoublePrime_[upperIndex_]) *
         (diff * diff) / 6.0;
     }
     #endregion PROTECTED
