@@ -2563,12 +2563,12 @@ namespace CenterSpace.NMath.Core {
       if (v.Length <= 0) {
         throw new InvalidArgumentException("Vector must have non-zero length.");
       }
-      double med = (double)0;
+      double med = 0.0;
       // Sorted copy with NaNs at the end. They count toward the length, unlike in NaNMedian.
       DoubleVector sort = Sort(v);
       // Even length: mean of the two middle values, so [4, 1, 3, 2] gives 2.5. Odd length: the
       // single middle value.
-      if ((v.Length%2) == 0) med = (sort[(sort.Length/2)-1]+sort[sort.Length/2])/(double)2;
+      if ((v.Length%2) == 0) med = (sort[(sort.Length/2)-1]+sort[sort.Length/2])/2.0;
       else med = sort[sort.Length/2];
       return med;
     }
@@ -6225,8 +6225,7 @@ namespace CenterSpace.NMath.Core {
       DoubleMatrix gramInverse = Inverse(gram);
       // The result is m x m, symmetric, and satisfies P*P = P. For A = [1; 1], A'A = 2 and every
       // entry of P is 0.5.
-      DoubleMatrix projection = Product(Product(A, gramInverse), A.Transpose());
-      return projection;
+      return Product(Product(A, gramInverse), A.Transpose());
     }
 
     //---------------------------------------------------------------------------

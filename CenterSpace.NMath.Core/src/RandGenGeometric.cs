@@ -109,8 +109,7 @@ namespace CenterSpace.NMath.Core
     {
       // The uniform source is cloned with the object it targets, so the clone continues the same
       // uniform sequence independently.
-      RandomNumberGenerator.UniformRandomNumber rand = CloneUniformSource();
-      return new RandGenGeometric( p_, rand );
+      return new RandGenGeometric( p_, CloneUniformSource() );
     }
 
     #endregion

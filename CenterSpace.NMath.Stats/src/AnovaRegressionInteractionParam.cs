@@ -119,8 +119,7 @@ namespace CenterSpace.NMath.Stats
     {
       // Each factor's name and level are hashed together and combined without regard to order,
       // so two params that Equals matches with their factors swapped hash the same.
-      string hashString = factorAName_ + factorALevel_;
-      return hashString.GetHashCode() ^ ( factorBName_ + factorBLevel_ ).GetHashCode();
+      return ( factorAName_ + factorALevel_ ).GetHashCode() ^ ( factorBName_ + factorBLevel_ ).GetHashCode();
     }
     #endregion // Object methods
 

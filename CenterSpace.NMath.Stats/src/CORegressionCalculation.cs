@@ -180,8 +180,7 @@ namespace CenterSpace.NMath.Stats
       // The solution occupies the first Cols entries of the overwritten right-hand side; the
       // remaining entries are dropped.
       Slice sl = new Slice( 0, regressionMatrix.Cols );
-      DoubleVector result = observeCopy[sl];
-      return result;
+      return observeCopy[sl];
     }
     #endregion // Methods
 

@@ -403,9 +403,7 @@ namespace CenterSpace.NMath.Stats {
             "One of the standard deviations is zero.");
         }
 
-        double result = covariance / (stddev1 * stddev2);
-
-        return result;
+        return covariance / (stddev1 * stddev2);
 
       }
 
@@ -497,9 +495,7 @@ namespace CenterSpace.NMath.Stats {
             "One of the standard deviations is zero.");
         }
 
-        double result = covariance / (stddev1 * stddev2);
-
-        return result;
+        return covariance / (stddev1 * stddev2);
 
       }
 
@@ -589,9 +585,7 @@ namespace CenterSpace.NMath.Stats {
             "One of the standard deviations is zero.");
         }
 
-        double result = covariance / (stddev1 * stddev2);
-
-        return result;
+        return covariance / (stddev1 * stddev2);
 
       }
 
@@ -681,9 +675,7 @@ namespace CenterSpace.NMath.Stats {
             "One of the standard deviations is zero.");
         }
 
-        double result = covariance / (stddev1 * stddev2);
-
-        return result;
+        return covariance / (stddev1 * stddev2);
 
       }
 

@@ -1665,12 +1665,10 @@ namespace CenterSpace.NMath.Stats
         DFIntColumn ic = (DFIntColumn) data;
         // The int column is summed in a double, like the int[] overload, so large sums do not
         // overflow.
-        double tmp = 0;
         for ( int i = 0; i < ic.Count; i++ )
         {
-          tmp += ic[i];
+          result += ic[i];
         }
-        result = (double) tmp;
       }
       else
       {
