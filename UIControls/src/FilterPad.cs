@@ -1,51 +1,28 @@
-using System.Drawing;
-using System.Windows.Forms;
-using System.Xml.Serialization;
-
 namespace UIControls
 {
-    /// <summary>
-    /// Summary description for ShakingIntensityPad.
-    /// </summary>
-    public class ShakingIntensityPad : RadioBtnPad
+	public class FilterPad : RadioBtnPad
+	{
+		public FilterPad()
+		{
+      Initialize("FilterPad.png", "", true);
+			// Each label gives the filter name with its numbers in parentheses; radio index
+			// follows this order.
+			AddRadio("UV  (365 / 410-460)");
+			AddRadio("Blue  (490 / 510-570)");
+			AddRadio("Green  (525 / 580-640)");
+			AddRadio("Red  (625 / 660-720)");
+			AddRadio("AFC  (405 / 495-505)");
+			ActivateRadio(0);
+		}
+
+    protected override void SetLocation(SettingControl setting)
     {
-        public ShakingIntensityPad()
-        {
-            // Empty down art makes the pressed look reuse the normal art.
-            base.Initialize("FilterPad.png", "", true);
-            AddRadio("Low");
-            AddRadio("Medium");
-            AddRadio("High");
-            AddRadio("Variable");
-        }
-
-        protected override void SetLocation(SettingControl setting)
-        {
-            base.SetLocation(setting);
-            Point pt = this.Location;
-            // Shifted 40 pixels left of the base position.
-            pt.X -= 40;
-            Location = pt;
-        }
+      base.SetLocation (setting);
+      System.Drawing.Point pt = Location;
+      // Offset from the base placement by -40 in x and +285 in y.
+      pt.X -= 40;
+      pt.Y += 285;
+      Location = pt;
     }
-
-    public class ShakingTypePad : RadioBtnPad
-    {
-        public ShakingTypePad()
-        {
-            base.Initialize("FilterPad.png", "", true);
-            AddRadio("Linear");
-            AddRadio("Orbital");
-        }
-
-        protected override void SetLocation(SettingControl setting)
-        {
-            base.SetLocation(setting);
-            Point pt = this.Location;
-            pt.X -= 40;
-            // Also dropped 290 pixels so it opens below the intensity pad's position.
-            pt.Y += 290;
-            Location = pt;
-        }
-    }
+	}
 }
