@@ -81,11 +81,11 @@ namespace Modulus
         public Protocol RunningProtocol
         {
             get { return runningProtocol; }
-            set { runningProtocol = value; DisplayRunningProtocool();}
+            set { runningProtocol = value; DisplayRunningProtocol();}
         }
         
 
-        private void DisplayRunningProtocool()
+        private void DisplayRunningProtocol()
         {
             // Index -1 marks the running protocol as the item shown, ahead of stored file 0.
             resultsFileIndex = -1;
@@ -896,7 +896,7 @@ namespace Modulus
 
             if (runningProtocol != null)
             {
-                DisplayRunningProtocool();
+                DisplayRunningProtocol();
             }
         }
 

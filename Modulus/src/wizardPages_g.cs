@@ -321,7 +321,7 @@ namespace Modulus
 			if( saveComplete )
 			{
 				Guide.GuideNumPad.Visible = false;
-				Result = BuldResultString( cmdDelaySetting.CurrentValue );
+				Result = BuildResultString( cmdDelaySetting.CurrentValue );
 			}
 
 			// The float from the control is truncated to whole minutes, so 12.0 is stored as 12.
@@ -330,7 +330,7 @@ namespace Modulus
 		}
 
 
-		private string BuldResultString( float wait )
+		private string BuildResultString( float wait )
 		{
 			// A zero wait reads "No Wait" and exactly 1 uses the singular form. Any other value
 			// uses the "wait" and "minutes" resource strings, for example "Wait 5 minutes".
