@@ -1230,15 +1230,15 @@ namespace Modulus
 
             // The list items are matched to files by position, so files are sorted by name to
             // follow the list order.
-            FileInfo[] dataFiles = ui.FilePad.GetFiles();
-            Array.Sort(dataFiles, new NameComparer());
+            FileInfo[] protocolFiles = ui.FilePad.GetFiles();
+            Array.Sort(protocolFiles, new NameComparer());
 
             ListView.ListViewItemCollection items = ui.FilePad.fileListBox.Items;
             for (int i = 0; i < items.Count; i++)
             {
                 try
                 {
-                    string destinationFileName = flashDirectory.FullName + @"\" + dataFiles[i].Name;
+                    string destinationFileName = flashDirectory.FullName + @"\" + protocolFiles[i].Name;
                     if (items[i].Checked == true)
                     {
                         // Existing protocols on the drive are replaced only after the user
@@ -1247,16 +1247,16 @@ namespace Modulus
                         {
                             DialogFrm dlg = new DialogFrm();
                             dlg.Show("Confirm File Replace", "Protocol named " +
-                                dataFiles[i].Name + " already exists. Overwrite?", -1, DialogButtons.YesNo);
+                                protocolFiles[i].Name + " already exists. Overwrite?", -1, DialogButtons.YesNo);
                             DialogResult res = dlg.DialogResult;
                             if (res == DialogResult.Yes)
                             {
-                                dataFiles[i].CopyTo(destinationFileName, true);
+                                protocolFiles[i].CopyTo(destinationFileName, true);
                             }
                         }
                         else
                         {
-                            dataFiles[i].CopyTo(destinationFileName);
+                            protocolFiles[i].CopyTo(destinationFileName);
                         }
                     }
                 }
