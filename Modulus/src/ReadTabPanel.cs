@@ -547,8 +547,7 @@ namespace Modulus
 			else
 				y = 0;
 
-			Point nextBtnLocation = new Point(20, y);
-			return nextBtnLocation;
+			return new Point(20, y);
 
 		}
 

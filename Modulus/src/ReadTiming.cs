@@ -119,8 +119,7 @@ namespace Modulus
 
         public int KinPlateTime(Protocol protocol)
         {
-            int time = (int)(protocol.WellMapTotal(0) * WellTime(protocol)) + PlateTime(protocol, true);
-            return time;
+            return (int)(protocol.WellMapTotal(0) * WellTime(protocol)) + PlateTime(protocol, true);
 
         }
 

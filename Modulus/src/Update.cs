@@ -248,8 +248,7 @@ namespace Modulus
         private bool NewerVersion(Version newVersion)
         {
             Version current = new Version("3.1.3.11073");
-            bool newer = newVersion > current ? true : false;
-            return newer;
+            return newVersion > current;
         }
 
         private Version GetInstallerVersion(FileInfo installer)

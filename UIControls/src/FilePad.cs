@@ -227,8 +227,7 @@ namespace UIControls
                 patternSearch = "*" + fileExtension;
             }
             // Throws if directory has not been set.
-            FileInfo[] files = directory.GetFiles(patternSearch);
-            return files;
+            return directory.GetFiles(patternSearch);
         }
 
         public FileInfo[] GetDateSortedFiles()
