@@ -209,11 +209,11 @@ namespace Beltetro.SerialProtocol
 		/// Boot loads specified load description files.
 		/// </summary>
 		/// <param name="LDFFiles">An array of files names (with .LDF extension) containing data to load.</param>
-		public void SendFiles(string portName, FileInfo[] LDFFiles, bool bFlag)
+		public void SendFiles(string portName, FileInfo[] LDFFiles, bool includeLFFile)
 		{
 			// SortLDFFiles reads this flag to decide whether LF.LDF is included. It is cleared
 			// once the send returns.
-			loadLFFile = bFlag;
+			loadLFFile = includeLFFile;
 			SendFiles(portName, LDFFiles);
 			loadLFFile = false;
 		}

@@ -474,9 +474,9 @@ namespace Modulus
 
             // The initial Bmax guess is the Y at the largest X. Kd starts at 0.1 regardless of the
             // data.
-            double D = getYatMaxX();
+            double Bmax = getYatMaxX();
             double Kd = 0.1;
-            DoubleVector init = new DoubleVector(new double[] { D, Kd });
+            DoubleVector init = new DoubleVector(new double[] { Bmax, Kd });
 
             NonlinearFittingFunction f = new NonlinearFittingFunction(
                 delegate(DoubleVector p, double x)

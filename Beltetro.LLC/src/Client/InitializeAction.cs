@@ -368,11 +368,11 @@ namespace Beltetro.LLC.Client
 
 		public DetectHeadAction(string headType)
 		{
-			Type headInstrumUType = typeof(INSTRUM);
+			Type instrumType = typeof(INSTRUM);
 			// Builds the type name from the head name in the namespace of INSTRUM; an unknown name
 			// gives null, and Execute then does nothing.
-			string headFullName = headInstrumUType.FullName.Replace(headInstrumUType.Name, headType);
-			headParams = (headInstrumUType.Assembly.CreateInstance(headFullName));
+			string headFullName = instrumType.FullName.Replace(instrumType.Name, headType);
+			headParams = (instrumType.Assembly.CreateInstance(headFullName));
 		}
 
 		public object HeadParams { get { return headParams; } }

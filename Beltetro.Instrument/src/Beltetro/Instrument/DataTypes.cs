@@ -559,9 +559,9 @@ namespace Beltetro.Instrument {
 		{
 			return( this.Volume[(int)injector] );
 		}
-		public void SetVolume(InjectorID injector, int state)
+		public void SetVolume(InjectorID injector, int volume)
 		{
-			this.Volume[(int)injector] = state;
+			this.Volume[(int)injector] = volume;
 		}
 		public int GetDispSpeed(InjectorID injector)
 		{
@@ -575,9 +575,9 @@ namespace Beltetro.Instrument {
 		{
 			return( this.Delay[(int)injector] );
 		}
-		public void SetDelay(InjectorID injector, float state)
+		public void SetDelay(InjectorID injector, float delay)
 		{
-			this.Delay[(int)injector] = state;
+			this.Delay[(int)injector] = delay;
 		}
 		public bool GetRead(InjectorID injector)
 		{
@@ -591,9 +591,9 @@ namespace Beltetro.Instrument {
 		{
 			return( this.IntegrationTime[(int)injector] );
 		}
-		public void SetIntegrationTime(InjectorID injector, float state)
+		public void SetIntegrationTime(InjectorID injector, float integrationTime)
 		{
-			this.IntegrationTime[(int)injector] = state;
+			this.IntegrationTime[(int)injector] = integrationTime;
 		}
 		public int GetWavelengthCount(InjectorID injector)
 		{

@@ -290,8 +290,8 @@ namespace Beltetro.Instrument
 		{
 			if (Status.RunState == RunState.RunComplete)
 			{
-				FileInfo[] LDFs = ProtocolFiles.GetArchiveFiles();
-				Results.SaveFinalResult(LDFs);
+				FileInfo[] archiveFiles = ProtocolFiles.GetArchiveFiles();
+				Results.SaveFinalResult(archiveFiles);
 				FlashDrive.DataWritten = true;
 				if (runningProtocol != null)
 				{
@@ -489,20 +489,20 @@ namespace Beltetro.Instrument
 			{
 				// Every filter uses 20. Unknown filters keep -1, which is the value the other
 				// dialogs pass for the same argument.
-				int systemTrayHeight = -1;
+				int helpKey = -1;
 				switch (protocol.GetCurrProtocolSerobj().FluoroFilter)
 				{
 					case FluorometerFP.UV:
-						systemTrayHeight = 20;
+						helpKey = 20;
 						break;
 					case FluorometerFP.Blue:
-						systemTrayHeight = 20;
+						helpKey = 20;
 						break;
 					case FluorometerFP.Green:
-						systemTrayHeight = 20;
+						helpKey = 20;
 						break;
 					case FluorometerFP.Red:
-						systemTrayHeight = 20;
+						helpKey = 20;
 						break;
 				}
 
@@ -519,7 +519,7 @@ namespace Beltetro.Instrument
 						frmDialog.Show(
 							string.Format("{0} Optical Kit Required", protocol.GetCurrProtocolSerobj().FluoroFilter),
 							string.Format("Open the door manually. \nInstall the {0} Optical Kit.", protocol.GetCurrProtocolSerobj().FluoroFilter),
-							systemTrayHeight, DialogButtons.OKCancel);
+							helpKey, DialogButtons.OKCancel);
 						if (frmDialog.DialogResult == DialogResult.Cancel)
 						{
 							CurrentStatus.IsValidResult = false;	
@@ -1044,7 +1044,7 @@ namespace Beltetro.Instrument
 			}
 
 			short intTime = (short)ConfigSettings.Application.GetValue("PlateCalibration", "CalIntegrationTimeLumi", (short)moveWellToWell);
-			short Interval = (short)ConfigSettings.Application.GetValue("PlateCalibration", "CalIntegrationModeLumi", (short)0);
+			short integrationMode = (short)ConfigSettings.Application.GetValue("PlateCalibration", "CalIntegrationModeLumi", (short)0);
 
 			if(bEnablePlateCalibration) 
 			{
@@ -1060,7 +1060,7 @@ namespace Beltetro.Instrument
 					PROT_LUMI lumiProtocol = new PROT_LUMI();
 					lumiProtocol.ti0 = 0;
 					lumiProtocol.ti1 = intTime;
-					lumiProtocol.im = Interval;
+					lumiProtocol.im = integrationMode;
 
 					Dialog dialog = new Dialog("DialogLarge.png");
 					DialogFrm frmDialog = new DialogFrm(dialog);
@@ -1562,8 +1562,8 @@ namespace Beltetro.Instrument
 					// keeps its earlier value.
 					if (currentStatus.DoorClosed)
 					{
-						int WellCount = instrumentClient.DetectPlate();
-						if (WellCount  > 0)
+						int plateStatus = instrumentClient.DetectPlate();
+						if (plateStatus  > 0)
 						{
 							currentStatus.Plate = true;
 						}
@@ -1790,8 +1790,8 @@ namespace Beltetro.Instrument
 							CurrentStatus.IsValidResult = true;
 						}
 
-						DateTime utcEnd = DateTime.Now + TimeSpan.FromMilliseconds(500);
-						while (utcEnd > DateTime.Now)
+						DateTime endTime = DateTime.Now + TimeSpan.FromMilliseconds(500);
+						while (endTime > DateTime.Now)
 						{
 							System.Threading.Thread.Sleep(maxAllowedTotalProtocols);
 							System.Windows.Forms.Application.DoEvents();
@@ -2433,13 +2433,13 @@ namespace Beltetro.Instrument
 			else
 			{
 				// With several protocols multiplexed, runIndex counts runs across all of them.
-				// indexHelper finds which protocol owns the run, and subtracting the run counts of
+				// protocolIndex finds which protocol owns the run, and subtracting the run counts of
 				// earlier protocols gives the local index. Example: run counts 3 and 2 with
 				// runIndex 4 give protocol 1, local run 1.
-				int indexHelper = 0;
+				int protocolIndex = 0;
 				if (runIndex < runningProtocol.GetMultiplexProtocol(0).RunCount)
 				{
-					indexHelper = 0;
+					protocolIndex = 0;
 				}
 				else
 				{
@@ -2447,16 +2447,16 @@ namespace Beltetro.Instrument
 					{
 						if (runIndex >= runningProtocol.GetToatalRunTill(i - 1) && runIndex < runningProtocol.GetToatalRunTill(i))
 						{
-							indexHelper = i;
+							protocolIndex = i;
 						}
 					}
 				}
-				int length1 = runIndex;
-				for (int i = 0; i < indexHelper; i++)
+				int localRunIndex = runIndex;
+				for (int i = 0; i < protocolIndex; i++)
 				{
-					length1 -= runningProtocol.ProtocolList[i].RunCount;
+					localRunIndex -= runningProtocol.ProtocolList[i].RunCount;
 				}
-				wellConc = Convert.ToSingle(analyzedValue[length1]);
+				wellConc = Convert.ToSingle(analyzedValue[localRunIndex]);
 			}
 			return wellConc;
 		}
@@ -2470,10 +2470,10 @@ namespace Beltetro.Instrument
 			}
 			else
 			{
-				int indexHelper = 0;
+				int protocolIndex = 0;
 				if (runIndex < runningProtocol.GetMultiplexProtocol(0).RunCount)
 				{
-					indexHelper = 0;
+					protocolIndex = 0;
 				}
 				else
 				{
@@ -2481,16 +2481,16 @@ namespace Beltetro.Instrument
 					{
 						if (runIndex >= runningProtocol.GetToatalRunTill(i - 1) && runIndex < runningProtocol.GetToatalRunTill(i))
 						{
-							indexHelper = i;
+							protocolIndex = i;
 						}
 					}
 				}
-				int length1 = runIndex;
-				for (int i = 0; i < indexHelper; i++)
+				int localRunIndex = runIndex;
+				for (int i = 0; i < protocolIndex; i++)
 				{
-					length1 -= runningProtocol.ProtocolList[i].RunCount;
+					localRunIndex -= runningProtocol.ProtocolList[i].RunCount;
 				}
-				multiplexProtocol.WellList[idx].AnalyzedValue[length1] = value;
+				multiplexProtocol.WellList[idx].AnalyzedValue[localRunIndex] = value;
 			}
 		}
 
@@ -2616,10 +2616,10 @@ namespace Beltetro.Instrument
 					}
 					else if (multiplexProtocol.RunCount > 1 && getValuesPerWell(runningProtocol, runIndex) == 1)
 					{
-						int indexHelper = 0;
+						int protocolIndex = 0;
 						if (runIndex < runningProtocol.GetMultiplexProtocol(0).RunCount)
 						{
-							indexHelper = 0;
+							protocolIndex = 0;
 						}
 						else
 						{
@@ -2627,23 +2627,23 @@ namespace Beltetro.Instrument
 							{
 								if (runIndex >= runningProtocol.GetToatalRunTill(i - 1) && runIndex < runningProtocol.GetToatalRunTill(i))
 								{
-									indexHelper = i;
+									protocolIndex = i;
 								}
 							}
 						}
-						int length1 = runIndex;
-						for (int i = 0; i < indexHelper; i++)
+						int localRunIndex = runIndex;
+						for (int i = 0; i < protocolIndex; i++)
 						{
-							length1 -= runningProtocol.ProtocolList[i].RunCount;
+							localRunIndex -= runningProtocol.ProtocolList[i].RunCount;
 						}
-						result.Add(wellInfo[length1]);
+						result.Add(wellInfo[localRunIndex]);
 					}
 					else
 					{
-						int indexHelper = 0;
+						int protocolIndex = 0;
 						if (runIndex < runningProtocol.GetMultiplexProtocol(0).RunCount)
 						{
-							indexHelper = 0;
+							protocolIndex = 0;
 						}
 						else
 						{
@@ -2651,27 +2651,27 @@ namespace Beltetro.Instrument
 							{
 								if (runIndex >= runningProtocol.GetToatalRunTill(i - 1) && runIndex < runningProtocol.GetToatalRunTill(i))
 								{
-									indexHelper = i;
+									protocolIndex = i;
 								}
 							}
 						}
-						int length1 = runIndex;
-						for (int i = 0; i < indexHelper; i++)
+						int localRunIndex = runIndex;
+						for (int i = 0; i < protocolIndex; i++)
 						{
-							length1 -= runningProtocol.ProtocolList[i].RunCount;
+							localRunIndex -= runningProtocol.ProtocolList[i].RunCount;
 						}
 						// With two readings and several runs, absorbance keeps the first readings of
 						// all runs in the front half and the second ones in the back half; the other
 						// reads keep each run's two readings side by side.
 						if (multiplexProtocol.Type == OperationType.Absorbance)
 						{
-							result.Add(wellInfo[length1]);
-							result.Add(wellInfo[length1 + wellInfo.Count / 2]);
+							result.Add(wellInfo[localRunIndex]);
+							result.Add(wellInfo[localRunIndex + wellInfo.Count / 2]);
 						}
 						else
 						{
-							result.Add(wellInfo[2 * length1]);
-							result.Add(wellInfo[2 * length1 + 1]);
+							result.Add(wellInfo[2 * localRunIndex]);
+							result.Add(wellInfo[2 * localRunIndex + 1]);
 						}
 					}
 				}
@@ -3116,10 +3116,10 @@ namespace Beltetro.Instrument
 
 			while (ProtocolFiles[index].GetCurrProtocolSerobj().PlateColumns == 24 && index < ProtocolFiles.Script.Count) index++;
 
-			int numberOfRows = ProtocolFiles[index].GetCurrProtocolSerobj().WellMap.Length;
+			int wellMapLength = ProtocolFiles[index].GetCurrProtocolSerobj().WellMap.Length;
 			// The volume limit is chosen from the length of the well-map string. Any other length
 			// throws.
-			switch (numberOfRows)
+			switch (wellMapLength)
 			{
 				case 2:
 					MaximumAllowedVolume = 4000;
@@ -3454,8 +3454,8 @@ namespace Beltetro.Instrument
 			{
 				Sleep.BuzzerOn = true;
 				// Buzzes once a second for up to 10 s, or until Sleep.BuzzerOn is cleared.
-				DateTime utcEnd = DateTime.Now + TimeSpan.FromSeconds(10);  //1000 * 10 = 10sec
-				while (DateTime.Now < utcEnd && Sleep.BuzzerOn)
+				DateTime endTime = DateTime.Now + TimeSpan.FromSeconds(10);  //1000 * 10 = 10sec
+				while (DateTime.Now < endTime && Sleep.BuzzerOn)
 				{
 					UIControls.Sounds sound = new UIControls.Sounds();
 					sound.Warning();
@@ -4236,7 +4236,7 @@ namespace Beltetro.Instrument
 				{
 					lock (currentStatus)
 					{
-						int num2;
+						int wellsRead;
 
 						// Data is returned from lumi starting with read number 1,
 						// so when (result.si / ValuesPerWell) is used to calculated the
@@ -4251,41 +4251,41 @@ namespace Beltetro.Instrument
 								// Absorbance results start with extra reads that are skipped. With
 								// two readings, wells are counted from read 3 onward.
 								if (result.si > 3)
-									num2 = (result.si - 3 + 1) / runningProtocol.ValuesPerWell;
+									wellsRead = (result.si - 3 + 1) / runningProtocol.ValuesPerWell;
 								else
-									num2 = 0;
+									wellsRead = 0;
 							}
 							else if (result.si > 1)
-								num2 = (result.si - 2 + 1) / runningProtocol.ValuesPerWell;
+								wellsRead = (result.si - 2 + 1) / runningProtocol.ValuesPerWell;
 							else
-								num2 = 0;
+								wellsRead = 0;
 						}
 						else
 						{
-							num2 = (result.si + 1) / runningProtocol.ValuesPerWell;
+							wellsRead = (result.si + 1) / runningProtocol.ValuesPerWell;
 						}
 
 						if (runningProtocol.GetCurrProtocolSerobj().Kinetics)
 						{
-							num2 = (result.si + 1) / runningProtocol.GetCurrProtocolSerobj().KineticCount;
+							wellsRead = (result.si + 1) / runningProtocol.GetCurrProtocolSerobj().KineticCount;
 						}
 						if (runningProtocol.GetCurrProtocolSerobj().MultiReadsPerWell)
 						{
 							if (runningProtocol.GetCurrProtocolSerobj().PlateRows == 2)
 							{
-								num2 = result.si / 9;
+								wellsRead = result.si / 9;
 							}
 							else
 							{
-								num2 = result.si / 5;
+								wellsRead = result.si / 5;
 							}
 						}
-						Point point = runningProtocol.WellMapLocation(num2, runningProtocol.GetCurrProtocolSerobj().WellMap);
+						Point point = runningProtocol.WellMapLocation(wellsRead, runningProtocol.GetCurrProtocolSerobj().WellMap);
 						currentStatus.Row = point.Y;
 						currentStatus.Column = point.X;
 						// Remaining time = wells left × ms per well / 1000. Example: 10 × 1500 /
 						// 1000 = 15 s.
-						currentStatus.TimeRemaining = (totalWells - num2) * wellReadInterval / dispenseTime;
+						currentStatus.TimeRemaining = (totalWells - wellsRead) * wellReadInterval / dispenseTime;
 						if (currentStatus.TimeRemaining < 0)
 						{
 							currentStatus.TimeRemaining = 0;
@@ -4447,9 +4447,9 @@ namespace Beltetro.Instrument
 			try
 			{
 				instrumentClient.EndShakePlate();
-				DateTime utcEnd = DateTime.Now + TimeSpan.FromMilliseconds(1000);
+				DateTime endTime = DateTime.Now + TimeSpan.FromMilliseconds(1000);
 				// The condition is always true, so the code sleeps once for 200 ms.
-				if (DateTime.Now < utcEnd)
+				if (DateTime.Now < endTime)
 				{
 					System.Threading.Thread.Sleep(200);
 					System.Windows.Forms.Application.DoEvents();

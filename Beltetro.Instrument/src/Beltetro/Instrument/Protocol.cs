@@ -2205,11 +2205,11 @@ namespace Beltetro.Instrument
 			int bitCounter = 0;
 			// Reference indexes count only the active wells, in map order. For example, if cells
 			// 0, 2 and 3 are active and cell 3 is a reference, the index recorded is 2.
-			for( int rowIndex = 0; rowIndex < wellMapBits.Count; ++rowIndex )
+			for( int wellIndex = 0; wellIndex < wellMapBits.Count; ++wellIndex )
 			{
-				if( wellMapBits[rowIndex] )
+				if( wellMapBits[wellIndex] )
 				{
-					if( refBitArr[rowIndex] )
+					if( refBitArr[wellIndex] )
 					{
 						refIndexes.Add(bitCounter);
 					}
@@ -2575,14 +2575,14 @@ namespace Beltetro.Instrument
 				bool useTwoWavelengths = false;
 				if( type == OperationType.Absorbance )
 				{
-					float dif = GetAbsOD(dataPoint);
+					float od = GetAbsOD(dataPoint);
 					if (!addSecondReading)
 					{
-						well.OD.Add(dif);
+						well.OD.Add(od);
 					}
 					else
 					{
-						well.OD.Insert(secondReadingIndex, dif);
+						well.OD.Insert(secondReadingIndex, od);
 					}
 
 					if( currprotocolSerobj.WaveLengthCount[0] == 2 )
@@ -2640,11 +2640,11 @@ namespace Beltetro.Instrument
 			// OD = -log10((reading - ref2) / (ref1 - ref2)), capped at 5. For example, with ref1 =
 			// 1000 and ref2 = 0, a reading of 10 gives -log10(0.01) = 2.
 			float dif = GetAbsWavelengthsDifference(_wellValueIndex);
-			float denom = dataPoint - GetAbsRef2Wavelength(_wellValueIndex);
+			float numerator = dataPoint - GetAbsRef2Wavelength(_wellValueIndex);
 			// A reading below ref2 is clamped to 0, and the branch below turns a ratio of 0 into
 			// the ceiling OD of 5 instead of taking log10(0).
-			denom = Math.Max(denom, 0);
-			float granularValue = denom / dif;
+			numerator = Math.Max(numerator, 0);
+			float granularValue = numerator / dif;
 			float finalval = 0;
 
 			if (granularValue == 0)
