@@ -329,8 +329,7 @@ namespace Modulus
         // average of min and max X value:
         private double getAvgXValue()
         {
-            double temp = getMinXValue() + (getMaxXValue() - getMinXValue()) / 2;
-            return temp;
+            return getMinXValue() + (getMaxXValue() - getMinXValue()) / 2;
         }
         #endregion
 

@@ -348,7 +348,7 @@ namespace Beltetro.Instrument {
 		}
 		public float KineticIntTime
 		{
-			get { return (float)kineticIntTime; }
+			get { return kineticIntTime; }
 			set { kineticIntTime = value; }
 		}
 		public int KineticCount
@@ -368,7 +368,7 @@ namespace Beltetro.Instrument {
 		}
 		public float IncubateTemp
 		{
-			get { return (float)incubateTemp; }
+			get { return incubateTemp; }
 			set { incubateTemp = value; }
 		}
 

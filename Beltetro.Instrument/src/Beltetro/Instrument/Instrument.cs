@@ -2581,7 +2581,7 @@ namespace Beltetro.Instrument
 					float totalRawData = 0;
 					foreach (object o in wellInfo)
 					{
-						totalRawData += (float)Convert.ToSingle(o);
+						totalRawData += Convert.ToSingle(o);
 					}
 					// Several reads of one well are averaged into one value.
 					totalRawData = totalRawData / (wellInfo.Count);
@@ -2764,8 +2764,7 @@ namespace Beltetro.Instrument
 		// This method is called by ArrayList.Sort() when sorting the SampleGroupId
 		private static int CompareBySampleGroupId(object info1, object info2)
 		{
-			int value = string.Compare(((WellDetails)info1).SampleGroupId, ((WellDetails)info2).SampleGroupId);
-			return value;
+			return string.Compare(((WellDetails)info1).SampleGroupId, ((WellDetails)info2).SampleGroupId);
 		}
 
 		// This method is called by ArrayList.Sort() when sorting the concentration
@@ -2781,8 +2780,7 @@ namespace Beltetro.Instrument
 			}
 			else
 			{
-				int value = CompareByReplicateId(info1, info2);
-				return value;
+				return CompareByReplicateId(info1, info2);
 			}
 		}
 
@@ -2855,14 +2853,12 @@ namespace Beltetro.Instrument
 			double min = xValues[0];
 			foreach (double i in xValues)
 			{
-				double tempI = (double)i;
-				min = Math.Min(min, tempI);
+				min = Math.Min(min, i);
 			}
 			double max = xValues[0];
 			foreach (double i in xValues)
 			{
-				double tempI = (double)i;
-				max = Math.Max(max, tempI);
+				max = Math.Max(max, i);
 			}
 			// Spreads 31 evenly spaced X values across the range of the standards for drawing the
 			// curve. Example: X from 0 to 30 gives steps of 1.
@@ -4171,11 +4167,11 @@ namespace Beltetro.Instrument
 			if (prot_FLUO.nk > 1)
 			{
 				// nlck holds the kinetic interval in seconds, so it is scaled by 1000 to ms.
-				wellReadInterval = 500 + prot_FLUO.nk * prot_FLUO.nlck * dispenseTime;
+				wellReadInterval = moveWellToWell + prot_FLUO.nk * prot_FLUO.nlck * dispenseTime;
 			}
 			else
 			{
-				wellReadInterval = 500 + runningProtocol.ValuesPerWell * prot_FLUO.ti * 2 + prot_FLUO.td1 + prot_FLUO.td2;
+				wellReadInterval = moveWellToWell + runningProtocol.ValuesPerWell * prot_FLUO.ti * 2 + prot_FLUO.td1 + prot_FLUO.td2;
 			}
 			if (runningProtocol.GetCurrProtocolSerobj().GetInject(InjectorID.Right))
 			{

@@ -437,8 +437,7 @@ namespace Beltetro.Instrument
         /// <returns></returns>
         public string GetResultPath()
         {
-            string dataPath = Path.Combine(DataPath, "Results");
-            return dataPath;
+            return Path.Combine(DataPath, "Results");
         }
 
         /// <summary>

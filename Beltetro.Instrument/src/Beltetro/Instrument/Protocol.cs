@@ -2943,7 +2943,7 @@ namespace Beltetro.Instrument
 				if (pInfo.Name != "")
 				{
 					string filename = directory.FullName + "\\" + pInfo.Name + fileExtension;
-					//Added for fixing protocol load error
+					// Files of 100 KB or more show a "please wait" dialog while deserializing.
 					FileInfo info = new FileInfo(filename);
 					if (info.Length >= 102400) 
 					{

@@ -431,7 +431,7 @@ namespace Beltetro.Instrument
                 switch (parsed[1])
                 {
                     case "RefOnOff":
-                        obj[protocolNumber].RefOnOff[index] = (string)(parsed[2]); break;
+                        obj[protocolNumber].RefOnOff[index] = parsed[2]; break;
                     case "Inject":
                         obj[protocolNumber].Inject[index] = Convert.ToBoolean(parsed[2]); break;
                     case "Volume":
@@ -449,9 +449,9 @@ namespace Beltetro.Instrument
                     case "WaveLengthCount":
                         obj[protocolNumber].WaveLengthCount[index] = Convert.ToInt32(parsed[2]); break;
                     case "WaveLength1":
-                        obj[protocolNumber].WaveLength1[index] = (string)(parsed[2]); break;
+                        obj[protocolNumber].WaveLength1[index] = parsed[2]; break;
                     case "WaveLength2":
-                        obj[protocolNumber].WaveLength2[index] = (string)(parsed[2]); break;
+                        obj[protocolNumber].WaveLength2[index] = parsed[2]; break;
                     default:
                         break;
                 }
