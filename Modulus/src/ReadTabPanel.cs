@@ -399,7 +399,7 @@ namespace Modulus
 					// just want to setnumWaveforms set to1 if it not 1, unless sweeping
 					protocol.GetCurrProtocolSerobj().SetWavelengthCount(InjectorID.Left, 1);
 					readingsPanel.Visible = true;
-					readLumBody.Update(protocol);
+					readFluorBody.Update(protocol);
 					break;
 				case OperationType.Shaking:
 					this.shakingPanel.BringToFront();
@@ -628,11 +628,6 @@ namespace Modulus
 								DeleteArchiveFile();
 							}
 						}while (Instrument.GetFreeSpaceAvailable("Hard Disk") < 10485760); 
-
-						{
-							// now that is the space check passed show edit name dialog
-							resultsDlg.ShowDialog();
-						}
 					}
 
 					// When adding to an existing run, the prefix dialog is skipped and the current

@@ -128,10 +128,11 @@ namespace Modulus.Tests.Program
 		}
 
 		[Fact]
-		public void ThreeStepProtocolIsComposedAndItsSettingsReadBack()
+		public void FourStepProtocolIsComposedAndItsSettingsReadBack()
 		{
-			Drop("cmdAbs", "cmdShake", "cmdLumi");
-			Assert.Equal(3, read.ScriptingPanel.Controls.Count);
+			ui.ActivateTab(TabSelector.Tabs.Read);
+			Drop("cmdAbs", "cmdShake", "cmdLumi", "cmdFluo");
+			Assert.Equal(4, read.ScriptingPanel.Controls.Count);
 
 			Control abs = Step(0);
 			// A move that reaches the step after the list was rebuilt under it is not a drag.
@@ -144,12 +145,17 @@ namespace Modulus.Tests.Program
 			Step(2);
 			Number(Part<SettingControl>("readLumBody", "cmdLeftIntegration"), "2");
 			Number(Part<SettingControl>("cmdLoop"), "3");
+			Step(3);
+			Assert.True(Part<Control>("readFluorBody").Visible);
+			Touch.Tap(Part<Control>("readFluorBody", "filterSetting"));
+			Choose(Part<RadioBtnPad>("readFluorBody", "filterPad"), "Green");
 
 			ProtocolSerializable[] steps = Instr.ProtocolFiles.Script.Cast<Protocol>().Select(p => p.GetCurrProtocolSerobj()).ToArray();
-			Assert.Equal(new[] { OperationType.Absorbance, OperationType.Shaking, OperationType.Luminescence }, steps.Select(s => s.Type).ToArray());
+			Assert.Equal(new[] { OperationType.Absorbance, OperationType.Shaking, OperationType.Luminescence, OperationType.Fluorescence }, steps.Select(s => s.Type).ToArray());
 			Assert.Equal("600", steps[0].GetWavelength1(InjectorID.Left));
 			Assert.Equal(ShakeIntensities.High, steps[1].ShakeIntensity);
 			Assert.Equal(2f, steps[2].GetIntegrationTime(InjectorID.Left));
+			Assert.Equal(FluorometerFP.Green, steps[3].FluoroFilter);
 			Assert.All(steps, s => Assert.Equal(3, s.LoopCount));
 		}
 
