@@ -25,8 +25,10 @@ namespace UIControls
 
     public void CreateButtons(string[] enumArray)
     {
-      // Call once per pad; calling again adds more buttons to the skin panel without removing the
-      // old ones.
+      // Calling again replaces the buttons of the previous call on the skin panel.
+      if (cmdEnums != null)
+        foreach (TouchButton cmd in cmdEnums)
+          cmd.Dispose();
       cmdEnums = new TouchButton[enumArray.GetLength(0)];
       for (int i = 0; i < enumArray.GetLength(0); ++i)
       {

@@ -100,6 +100,11 @@ namespace Modulus.Tests.Controls
 
 			Assert.Equal("490", setting.CurrentValue);
 			Assert.False(pad.Visible);
+
+			// Opened again, the pad holds one button a value.
+			Touch.Tap(setting);
+			Touch.Tap(Touch.Skin(pad).Controls.OfType<TouchButton>().Single(b => b.Text == "630"), 5, 5);
+			Assert.Equal("630", setting.CurrentValue);
 		}
 
 		[Fact]
