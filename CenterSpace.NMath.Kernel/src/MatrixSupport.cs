@@ -1695,11 +1695,11 @@ public class MatrixSupport
     }
 
     /// <summary>
-    /// ilo, ihi and lda are taken by value and passed to the native routine by reference to these
-    /// local copies. The balancing range it computes therefore stays inside this method.
+    /// lda is taken by value and passed to the native routine by reference to a local copy; ilo
+    /// and ihi return the balancing range it computes.
     /// </summary>
     public static void nmath_gebal(ref sbyte job, ref int n, ref DoubleComplex a,
-            int lda, int ilo, int ihi, ref double scale, ref int info)
+            int lda, ref int ilo, ref int ihi, ref double scale, ref int info)
     {
         zgebal(ref job, ref n, ref a, ref lda, ref ilo, ref ihi, ref scale, ref info);
     }

@@ -1,5 +1,6 @@
 using System;
 using CenterSpace.NMath.Core;
+using CenterSpace.NMath.Kernel;
 using Xunit;
 
 namespace Tests.NMathCore
@@ -70,6 +71,18 @@ namespace Tests.NMathCore
       Assert.Equal( 6, z.OneNorm() );
       Assert.Equal( 5, z.InfinityNorm() );
       Assert.Equal( new DoubleComplex( 3, -4 ), z.ConjTranspose()[0, 0] );
+    }
+
+    [Fact]
+    public void BalancingGivesTheRangeItLeavesUnisolated()
+    {
+      // Column-major [[1, 2, 3], [4, 5, 6], [0, 0, 7]]: the last row isolates the eigenvalue 7.
+      DoubleComplex[] a = { 1, 4, 0, 2, 5, 0, 3, 6, 7 };
+      double[] scale = new double[3];
+      sbyte job = (sbyte)'P';
+      int n = 3, ilo = 0, ihi = 0, info = -1;
+      MatrixSupport.nmath_gebal( ref job, ref n, ref a[0], 3, ref ilo, ref ihi, ref scale[0], ref info );
+      Assert.Equal( new[] { 0, 1, 2 }, new[] { info, ilo, ihi } );
     }
   }
 }
