@@ -115,6 +115,28 @@ namespace Modulus.Tests.Program
 		}
 
 		[Fact]
+		public void DoseResponseOfAMiddleStepTakesEachCVFromItsOwnWells()
+		{
+			Rig.Add(OperationType.Absorbance, "U1");
+			ProtocolSerializable step = Rig.Add(OperationType.Absorbance, "S1", "S1", "S2", "S2", "S3", "S3", "S4", "S4");
+			step.CurveFit = "Dose-Response";
+			for (int i = 0; i < 8; i++)
+			{
+				step.WellList[i].IsSample = true;
+				step.WellList[i].SampleGroupId = "G1";
+				step.WellList[i].ConcDil = 1 << (i / 2);
+			}
+			Rig.Add(OperationType.Absorbance, "U1");
+			Save();
+			Touch.Tap(Touch.Part<PlainButton>(Touch.Part<Control>(results, "runpanel"), "cmdNextRun"));
+			Instr.PerformCurveFitAnalysis(grid.Protocol, grid.RunIndex);
+
+			WellDetails well = grid.Protocol.GetMultiplexProtocol(1).WellList[2];
+			Assert.NotEqual(0, well.StDev);
+			Assert.Equal(well.StDev / well.AvgRawData, well.CVValue, 5);
+		}
+
+		[Fact]
 		public void PreviousAndNextStepThroughResultsAndRuns()
 		{
 			Rig.Add(OperationType.Absorbance, "U1");

@@ -2221,7 +2221,7 @@ namespace Beltetro.Instrument
 					// Here StDev and CV are taken from the raw values, not from the
 					// concentrations.
 					wellList[index].StDev = (float)StatsFunctions.StandardDeviation(rawValue);
-					wellList[index].CVValue = wellList[index].StDev / protocol.GetCurrProtocolSerobj().WellList[index].AvgRawData;
+					wellList[index].CVValue = wellList[index].StDev / wellList[index].AvgRawData;
 					if (refValue == 0)
 					{
 						wellList[index].SignalBlankRatio = wellList[index].AvgRawData;
