@@ -370,7 +370,7 @@ namespace CenterSpace.NMath.Stats
       N2_ = sorted2.Length;
       statistic_ = ComputeKSStatistic( sorted1, sorted2 );
       double rootn1p2 =
-        Math.Sqrt( N1_ * N2_ / (double)( N1_ + N2_ ) );
+        Math.Sqrt( (double)N1_ * N2_ / ( N1_ + N2_ ) );
       // The effective-size term sqrt(N1 N2 / (N1 + N2)) is adjusted by 0.12 + 0.11/sqrt. For
       // example, N1 = N2 = 50 gives sqrt = 5, so ksConst = 5 + 0.12 + 0.022 = 5.142.
       ksConst_ = rootn1p2 + 0.12 + 0.11 / rootn1p2;
@@ -448,7 +448,7 @@ namespace CenterSpace.NMath.Stats
       N2_ = sorted2.Length;
       statistic_ = ComputeKSStatistic( sorted1, sorted2 );
       double rootn1p2 =
-        Math.Sqrt( N1_ * N2_ / (double)( N1_ + N2_ ) );
+        Math.Sqrt( (double)N1_ * N2_ / ( N1_ + N2_ ) );
       ksConst_ = rootn1p2 + 0.12 + 0.11 / rootn1p2;
       p_ = ProbKS( ksConst_ * statistic_ );
     }
@@ -511,7 +511,7 @@ namespace CenterSpace.NMath.Stats
       N2_ = sorted2.Length;
       statistic_ = ComputeKSStatistic( sorted1, sorted2 );
       double rootn1p2 =
-        Math.Sqrt( N1_ * N2_ / (double)( N1_ + N2_ ) );
+        Math.Sqrt( (double)N1_ * N2_ / ( N1_ + N2_ ) );
       ksConst_ = rootn1p2 + 0.12 + 0.11 / rootn1p2;
       p_ = ProbKS( ksConst_ * statistic_ );
     }
@@ -573,7 +573,7 @@ namespace CenterSpace.NMath.Stats
       N2_ = sorted2.Count;
       statistic_ = ComputeKSStatistic( sorted1, sorted2 );
       double rootn1p2 =
-        Math.Sqrt( N1_ * N2_ / (double)( N1_ + N2_ ) );
+        Math.Sqrt( (double)N1_ * N2_ / ( N1_ + N2_ ) );
       ksConst_ = rootn1p2 + 0.12 + 0.11 / rootn1p2;
       p_ = ProbKS( ksConst_ * statistic_ );
     }

@@ -148,6 +148,11 @@ namespace Modulus.Tests.NMathStats
             Assert.Equal(0.25, f.Statistic, 10);
             Assert.Equal(0.4, f.P, 5);
             Assert.Equal(1, new TwoSampleKSTest(new double[] { 1, 2, 3 }, new double[] { 4, 5, 6 }).Statistic, 10);
+            // Two samples of 50,000 values, the second shifted by 316: D = 0.00632, and the
+            // effective size 50,000 * 50,000 / 100,000 is past an int's range as a product.
+            double[] first = new double[50000], shifted = new double[50000];
+            for (int i = 0; i < first.Length; i++) { first[i] = i; shifted[i] = i + 316; }
+            Assert.Equal(0.269954, new TwoSampleKSTest(first, shifted).P, 4);
         }
 
         [Fact]
