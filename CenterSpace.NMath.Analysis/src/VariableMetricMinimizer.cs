@@ -172,8 +172,8 @@ namespace CenterSpace.NMath.Analysis
         a2 = NMathFunctions.Sum( p * dgg );
         gdg = NMathFunctions.Sum( p * hdg );
         // The update runs only when the curvature term is large enough relative to the step and
-        // gradient-change sizes; otherwise the current matrix is kept.
-        test = gdg * gdg - double.Epsilon * sumdg * g;
+        // gradient-change sizes, by machine precision; otherwise the current matrix is kept.
+        test = gdg * gdg - 2.220446049250313e-16 * sumdg * g;
         if( test > 0.0 )
         {
           gdg = 1.0 / gdg;
