@@ -720,7 +720,7 @@ namespace Modulus
                 throw new InvalidArgumentException("Invalid input data");
             }
 
-            // sum of squared data points
+            // sum of squares of the data points about their mean
             double data2Sum = NMathFunctions.SumOfSquares(data);
             if (data2Sum == 0)
             {
